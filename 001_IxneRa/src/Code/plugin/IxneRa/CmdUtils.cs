@@ -1,0 +1,313 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Rhino;
+using Rhino.Commands;
+using Rhino.DocObjects;
+using Rhino.Input;
+using Rhino.Input.Custom;
+using Rhino.Geometry;
+using static System.Net.Mime.MediaTypeNames;
+using ELVOVEX.Libs;
+using Rhino.UI;
+
+namespace IxneRa
+{
+    public static class CmdUtils
+    {
+
+        #region ポイント
+
+        public static List<Point3d> GetPoints_Multiple(RhinoDoc aDoc, string promptMessage)
+        {
+
+            var go = new GetObject();
+            go.SetCommandPrompt(promptMessage);
+            go.GeometryFilter = Rhino.DocObjects.ObjectType.Point;
+            go.GroupSelect = true;
+            go.GetMultiple(1, 0);
+
+            Result aResult = go.CommandResult();
+            if (aResult != Rhino.Commands.Result.Success)
+            {
+                RhUtils.DebugStr("CmdUtils.GetPoints_Multiple() キャンセルされました。");
+                return null;
+            }
+
+            if (go.Objects().Count() == 0)
+            {
+                RhUtils.DebugStr("CmdUtils.GetPoints_Multiple()　ポイントが取得できません。");
+                return null;
+            }
+
+            var points = new List<Point3d>();
+            int skippedNonPoint = 0;
+            foreach (var obj in RhUtils.CollectWithGroupMembers(aDoc, go.Objects()))
+            {
+                var pt = obj.Geometry as Point;
+                if (pt != null)
+                    points.Add(pt.Location);
+                else
+                    skippedNonPoint++;
+            }
+
+            if (skippedNonPoint > 0)
+                Rhino.RhinoApp.WriteLine($"点でない図形が {skippedNonPoint} 個含まれていたため無視しました。");
+
+            return points;
+
+
+        }
+
+        #endregion
+
+
+        #region カーブ
+
+
+        //**************************************************************************************************
+        // オフセットして追加の入力を求める
+        public static bool SelCrvs_OffsetR_AddInOut_ByRhinoGUI2(
+            RhinoDoc aDoc,
+            ToolData aTool,
+            PathData aPath,
+            ProcessMethod pm,
+            List<Guid> SelectedIDs,
+            List<Guid> PathIDs)
+        {
+            if (pm == ProcessMethod.Pocket)
+            {
+                Rhino.RhinoApp.WriteLine("ProcessMethod == Pocketで SelCrvs_OffsetRがコールされました");
+                return false;
+            }
+            //　カーブを選択する
+            var getObject = new GetObject();
+            getObject.SetCommandPrompt("曲線を選択してください。");
+            getObject.GeometryFilter = ObjectType.Curve;
+            getObject.EnablePreSelect(true, true);
+            //　Contour のみ複数選択できる
+            while (true)
+            {
+                if (pm == ProcessMethod.Contour)
+                {
+                    getObject.GroupSelect = true;
+                    getObject.GetMultiple(1, 0);
+                }
+                else
+                {
+                    getObject.Get();
+                }
+                if (getObject.CommandResult() != Rhino.Commands.Result.Success)
+                    return false;
+                if (getObject.Result() == Rhino.Input.GetResult.Object)
+                    break;
+            }
+
+            if (pm == ProcessMethod.Contour)
+            {
+                var aOrigin = new Rhino.Geometry.Point3d(0, 0, 0);
+                int skippedSmall = 0;
+                foreach (var objRef in getObject.Objects())
+                {
+                    // ツールパスを作成
+                    var crvTool = new PolyCurve();
+                    Curve aCrv = objRef.Curve();
+                    if (aCrv == null || aCrv.IsShort(RhinoMath.ZeroTolerance))
+                    {
+                        skippedSmall++;
+                        continue;
+                    }
+                    SelectedIDs.Add(objRef.ObjectId);
+                    CreateToolPath.OffsetCrv(aCrv, aOrigin, 0.0, ref crvTool);
+                    if (crvTool != null)
+                    {
+                        PathIDs.Add(aDoc.Objects.Add(crvTool));
+                    }
+                }
+                if (skippedSmall > 0)
+                    RhinoApp.WriteLine($"処理できない曲線が {skippedSmall} 本含まれていたため無視しました。");
+                CreateToolPath.ObjectsToLayer(aDoc, PathIDs, "ELVOVEX_TP_CALC");
+                return PathIDs.Count > 0;
+            }
+            else
+            {
+                var objRef0 = getObject.Object(0);
+                SelectedIDs.Add(objRef0.ObjectId);
+                var crv = objRef0.Curve();
+                if (crv == null || crv.IsShort(RhinoMath.ZeroTolerance))
+                    return false;
+                // { 出力ツールパスに沿ってオフセットし追加の入力を求める }
+
+                GetPoint_CurveSide getPoint_CurveSide = new();
+                if (pm == ProcessMethod.ProfileIn || pm == ProcessMethod.ProfileOut)
+                {
+                    double maxSideOffset = 0.5 * aTool.Dia + aPath.ROffsetStart;
+                    double minSideOffset = 0.5 * aTool.Dia + aPath.ROffsetEnd;
+                    if (maxSideOffset <= 0 || minSideOffset <= 0)
+                    {
+                        RhinoApp.WriteLine("オフセットできません(tool.Dia + path.OffsetStart/End が0以下)");
+                        return false;
+                    }
+                    getPoint_CurveSide.ConstrainToTargetPlane();
+                    getPoint_CurveSide.SetCommandPrompt(
+                        "進行方向を選択してください（工具の側 G41/G42 は EdgeUpcut 設定に従います）。");
+                    getPoint_CurveSide.SetParameters(crv, false, minSideOffset);
+                    // 対象カーブの左右のオフセットをクリックで指示して、描画する
+                    getPoint_CurveSide.SetSideByEdgeUpcut(aPath.EdgeUpcut, aTool.Dia / 2.0, maxSideOffset);
+                }
+
+                List<PolyCurve> tmpToolPaths = new();
+                while (true)
+                {
+                    var go_sro_result = getPoint_CurveSide.Get();
+                    if (getPoint_CurveSide.CommandResult() != Rhino.Commands.Result.Success)
+                        return false;
+                    if (go_sro_result == GetResult.Point)
+                    {
+                        if (getPoint_CurveSide.IsCurveReversed()) crv.Reverse();
+                        PolyCurve tmp_Crv = null;
+
+                        double tmpOffsetInOut = aPath.ROffsetStart;
+                        double step = aPath.ResolveROffsetStep(aTool.Dia);
+                        int cOffsetCount = 1;
+                        if (step > 0)
+                        {
+                            cOffsetCount = (int)System.Math.Ceiling((aPath.ROffsetStart - aPath.ROffsetEnd) / step) + 1;
+                        }
+
+                        for (int i = 0; i < cOffsetCount; i++)
+                        {
+                            double totalOfs = aTool.Dia / 2.0 + tmpOffsetInOut;
+                            tmp_Crv = new PolyCurve();
+                            CreateToolPath.OffsetCrv(crv, getPoint_CurveSide.OffsetPoint(), totalOfs, ref tmp_Crv);
+                            tmpToolPaths.Add(tmp_Crv);
+
+                            tmpOffsetInOut -= step;
+                            if (tmpOffsetInOut < aPath.ROffsetEnd)
+                                tmpOffsetInOut = aPath.ROffsetEnd;
+                        }
+                        CreateToolPath.ObjectsToLayer(aDoc, PathIDs, "ELVOVEX_TP_CALC");
+                        //*********************************リードアーク*************************************************************************
+                        if (tmpToolPaths.Count > 0)
+                        {
+                            if (aPath.HasLeadArc)
+                            {
+                                Vector3d planeZAxis = aDoc.Views.ActiveView.ActiveViewport.ConstructionPlane().ZAxis;
+                                List<PolyCurve> resultToolPaths = new List<PolyCurve>();
+                                foreach (var it in tmpToolPaths)
+                                {
+                                    var tmpToolPath = new PolyCurve();
+
+                                    var tanSt = it.TangentAtStart;
+                                    var topVecIn = CreateToolPath.OffsetOutward(tanSt, planeZAxis, aPath.EdgeUpcut);
+                                    Arc getCrv1 = default;
+                                    if (LeadArcGeom.BuildRadiusAngleLeadArc(
+                                            it.PointAtStart, tanSt, topVecIn,
+                                            aPath.PVLeadArcRadius, aPath.PVLeadArcAngleDeg, true,
+                                            ref getCrv1))
+                                        tmpToolPath.Append(getCrv1);
+                                    tmpToolPath.Append(it);
+
+                                    var tanEnd = it.TangentAtEnd;
+                                    var topVecOut = CreateToolPath.OffsetOutward(tanEnd, planeZAxis, aPath.EdgeUpcut);
+                                    Arc getCrv2 = default;
+                                    if (LeadArcGeom.BuildRadiusAngleLeadArc(
+                                            it.PointAtEnd, tanEnd, topVecOut,
+                                            aPath.PVLeadArcRadius, aPath.PVLeadArcAngleDeg, false,
+                                            ref getCrv2))
+                                        tmpToolPath.Append(getCrv2);
+
+                                    resultToolPaths.Add(tmpToolPath);
+                                }
+                                tmpToolPaths = resultToolPaths;
+                                RhUtils.DebugStr("ToolPaths Count = " + tmpToolPaths.Count);
+                            }
+                            //**********************************リードアーク***************************************************************
+                            string cRadiusCompValue = aPath.EdgeUpcut ? "42" : "41";
+                            foreach (var it in tmpToolPaths)
+                            {
+                                var id = aDoc.Objects.Add(it);
+                                PathIDs.Add(id);
+                                // G41/G42 を U 属性ではなくカーブ側に Tag として記録する
+                                var toolPathObj = aDoc.Objects.Find(id);
+                                if (toolPathObj is not null)
+                                {
+                                    ELVOVEX.Libs.CamGeomAttributes.SetRadiusCompSide(toolPathObj.Attributes, cRadiusCompValue);
+                                    toolPathObj.CommitChanges();
+                                }
+                            }
+
+                            //**********************************************************************************************************
+                            return true;
+                        }
+                    }
+                    break;
+                }
+                return false;
+
+            }
+        }
+
+
+
+
+        #endregion //カーブ
+
+
+        #region ベクトル
+
+        public static bool TryParseVector(string input, out Vector3d vector)
+        {
+            vector = Vector3d.Unset;
+            var arrayText = input.Split(',');
+            if (arrayText.Length != 3)
+                return false;
+
+            double x, y, z;
+            if (double.TryParse(arrayText[0], out x) &&
+                double.TryParse(arrayText[1], out y) &&
+                double.TryParse(arrayText[2], out z)
+                )
+            {
+
+                vector = new Vector3d(x, y, z);
+                return true;
+            }
+            return false;
+        }
+        #endregion
+
+
+        #region　オプション
+
+        public static bool GetOption_ToolPath_ProcessMethod(ProcessMethod current, out ProcessMethod selected)
+        {
+            var go = new GetOption();
+            go.SetCommandPrompt("作成するツールパスの種類を選択してください。 (Enterで決定)");
+            go.AcceptNothing(true);
+            var iNdxMethod = go.AddOptionList("Method", System.Enum.GetNames(typeof(ProcessMethod)), (int)current);
+
+            selected = current; // デフォルトは現在値
+            while (true)
+            {
+                var result = go.Get();
+                if(result == GetResult.Option)
+                {
+                    if(go.OptionIndex() == iNdxMethod)
+                        selected = (ProcessMethod)go.Option().CurrentListOptionIndex;
+                    continue;
+                }
+                // ESCでキャンセル
+                if (result == GetResult.Cancel) return false;
+                // Enterで確定
+                if (result == GetResult.Nothing) break;
+            }
+            return true;
+        }
+        #endregion
+    }
+
+
+
+
+}

@@ -1,0 +1,13 @@
+using System.Xml.Serialization;
+
+namespace ELVOVEX.Libs;
+
+[XmlInclude(typeof(RedundantHint_BF6x))]
+public class RedundantHint
+{
+    public int IndexForPV3;
+
+    public RedundantHint()
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace ELVOVEX.Libs;
+
+public enum LogCategory
+{
+    General,
+    GCode,
+    Gui,
+    Simulation,
+    CmdPocket,
+    RhinoOperation,
+}

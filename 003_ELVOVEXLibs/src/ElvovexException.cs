@@ -1,0 +1,10 @@
+using System;
+
+namespace ELVOVEX.Libs
+{
+
+  public class ElvovexException : Exception
+  {
+    public ElvovexException(string msg) : base(msg) { }
+  }
+}
