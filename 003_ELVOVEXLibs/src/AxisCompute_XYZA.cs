@@ -11,7 +11,7 @@ namespace ELVOVEX.Libs
   {
     private double _offsetA;
 
-    public AxisCompute_XYZA(TextWriter debugStream, ToolRetractParams ret, SubDivideParams sub)
+    public AxisCompute_XYZA(TextWriter debugStream, ToolRetractParams ret, SubDivideParams sub = null)
         : base(debugStream, ret, sub) { }
 
     public override AxisPos DefaultAxisPos()

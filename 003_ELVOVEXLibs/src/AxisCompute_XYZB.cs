@@ -11,7 +11,7 @@ namespace ELVOVEX.Libs
   {
     private double _offsetB;
 
-    public AxisCompute_XYZB(TextWriter debugStream, ToolRetractParams ret, SubDivideParams sub)
+    public AxisCompute_XYZB(TextWriter debugStream, ToolRetractParams ret, SubDivideParams sub = null)
         : base(debugStream, ret, sub) { }
 
 

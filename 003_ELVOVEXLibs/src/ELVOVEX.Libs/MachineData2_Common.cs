@@ -522,9 +522,11 @@ public class PathData2
         this.Axis.CopyFrom(src.Axis);
         this.WorkSystem.CopyFrom(src.WorkSystem);
     }
-    static public PathData2 GetDefault()
+    static public PathData2 GetDefault() => InitDefault(new PathData2());
+
+    /// <summary>既定値を設定して返す（派生の旧 PathData.GetDefault と共用）。</summary>
+    protected static T InitDefault<T>(T defaultData) where T : PathData2
     {
-        var defaultData = new PathData2();
         defaultData.Name = "Default";
         defaultData.Method = ProcessMethod.DirectMultiCurves;
 
@@ -614,7 +616,7 @@ public static class PathData2AttributeResolver
 {
     public static bool IsUsedBy(System.Reflection.PropertyInfo property, ProcessMethod method)
     {
-        ArgumentNullException.ThrowIfNull(property);
+        if (property == null) throw new ArgumentNullException(nameof(property));
         var attr = property.GetCustomAttribute<UsedByAttribute>();
         if (attr != null) return Array.IndexOf(attr.Methods, method) >= 0;
         return IsUsedBy(property.DeclaringType!, method);
@@ -622,7 +624,7 @@ public static class PathData2AttributeResolver
 
     public static bool IsUsedBy(Type groupType, ProcessMethod method)
     {
-        ArgumentNullException.ThrowIfNull(groupType);
+        if (groupType == null) throw new ArgumentNullException(nameof(groupType));
         var attr = groupType.GetCustomAttribute<UsedByAttribute>();
         if (attr == null) return true;               // 無印は常時使用
         return Array.IndexOf(attr.Methods, method) >= 0;
@@ -630,7 +632,7 @@ public static class PathData2AttributeResolver
 
     public static bool IsDisabledFor(System.Reflection.PropertyInfo property, ProcessMethod method)
     {
-        ArgumentNullException.ThrowIfNull(property);
+        if (property == null) throw new ArgumentNullException(nameof(property));
         var attr = property.GetCustomAttribute<DisabledForAttribute>();
         if (attr == null) return false;
         return Array.IndexOf(attr.Methods, method) >= 0;
@@ -638,7 +640,7 @@ public static class PathData2AttributeResolver
 
     public static bool IsInTab(System.Reflection.PropertyInfo property, string tabKey)
     {
-        ArgumentNullException.ThrowIfNull(property);
+        if (property == null) throw new ArgumentNullException(nameof(property));
         var attr = property.GetCustomAttribute<GuiTabAttribute>();
         if (attr != null) return attr.TabKey == tabKey;
         return IsInTab(property.DeclaringType!, tabKey);
@@ -646,7 +648,7 @@ public static class PathData2AttributeResolver
 
     public static bool IsInTab(Type groupType, string tabKey)
     {
-        ArgumentNullException.ThrowIfNull(groupType);
+        if (groupType == null) throw new ArgumentNullException(nameof(groupType));
         var attr = groupType.GetCustomAttribute<GuiTabAttribute>();
         if (attr == null) return false;              // 無印は不所属
         return attr.TabKey == tabKey;
@@ -654,7 +656,7 @@ public static class PathData2AttributeResolver
 
     public static bool IsHidden(System.Reflection.PropertyInfo property)
     {
-        ArgumentNullException.ThrowIfNull(property);
+        if (property == null) throw new ArgumentNullException(nameof(property));
         return property.GetCustomAttribute<GuiHiddenAttribute>() != null;
     }
 }

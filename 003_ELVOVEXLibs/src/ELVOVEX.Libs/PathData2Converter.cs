@@ -120,7 +120,7 @@ public static class PathData2Converter
 
             HelicalRetractTurns = src.Drill.HelicalRetractTurns,
 
-            ToolLoc = src.ToolLoc.ToolLoc,
+            ToolLoc = { ToolLoc = src.ToolLoc.ToolLoc },
             ArcA_Coef = src.ToolLoc.LeadArc.ArcA_Coef,
             PVLeadArcRadius = src.ToolLoc.LeadArc.LeadArcRadius,
             PVLeadArcAngleDeg = src.ToolLoc.LeadArc.LeadArcAngleDeg,

@@ -85,7 +85,7 @@ namespace ELVOVEX.Libs
         {
             string simName = Path.GetFileNameWithoutExtension(zipPath); // sim.smpsim_z -> sim
             string dir = PrepareWorkDir(simName);
-            System.IO.Compression.ZipFile.ExtractToDirectory(zipPath, dir, true);
+            System.IO.Compression.ZipFile.ExtractToDirectory(zipPath, dir);
             string manifest = FindManifestXml(dir);
             if (manifest == null) throw new ElvovexException("パッケージ内にマニフェスト(.smpsim)が見つかりません: " + zipPath);
             return manifest;

@@ -68,7 +68,7 @@ namespace ELVOVEX.Libs
             current.TotalSec = StartSec + DurationSec;
         }
 
-        internal void AddTask_ExtendBlockDuration(TaskDef_Base tsk , double taskStartTime, GCodeBlockSim durationExtendBlock, params TaskDef_Base[] durationExtendTasks)
+        internal void AddTask_ExtendBlockDuration(TaskDef_Base tsk , double taskStartTime, GCodeBlockSim durationExtendBlock = null, params TaskDef_Base[] durationExtendTasks)
         {
             tsk.SetStartEndSec(taskStartTime, 0);
             this.AdditionalTasks.Add(tsk);
@@ -90,7 +90,7 @@ namespace ELVOVEX.Libs
             Extend_TaskDuration(insBlock.DurationSec, durationTasks);
         }
 
-        internal static void ConvergeTasks_SetDuration (TaskDef_Base[] convergeTasks , GCodeBlockSim[] durationBlocks, TaskDef_Base[] durationTasks)
+        internal static void ConvergeTasks_SetDuration (TaskDef_Base[] convergeTasks , GCodeBlockSim[] durationBlocks, params TaskDef_Base[] durationTasks)
         {
             double maxDur = 0;
             foreach (var tsk in convergeTasks)

@@ -56,9 +56,12 @@ public class ToolData2
     }
 
     /// <summary>既定値の工具情報を返します。</summary>
-    public static ToolData2 GetDefault()
+    public static ToolData2 GetDefault() => InitDefault(new ToolData2());
+
+    /// <summary>既定値を設定して返します（派生の旧 ToolData.GetDefault と共用）。</summary>
+    protected static T InitDefault<T>(T tool) where T : ToolData2
     {
-        var tool = new ToolData2 { Name = "Default" };
+        tool.Name = "Default";
         tool.Geometry.Dia = 5.0;
         tool.Geometry.ZAddPos = 0.0;
         tool.Feed.Spin = 3000.0;

@@ -33,6 +33,9 @@ public class ToolLocGroup
     /// </summary>
     public LeadArcGroup LeadArc { get; set; } = new();
 
+    /// <summary>旧 PathData.ToolLoc（ToolLocation）として読む呼び出し側のための変換。</summary>
+    public static implicit operator ToolLocation(ToolLocGroup g) => g.ToolLoc;
+
     /// <summary>コピーを作成します。LeadArc も複製します。</summary>
     public ToolLocGroup CreateCopy()
     {

@@ -10,6 +10,10 @@ namespace ELVOVEX.Libs
     /// </summary>
     public static class XmlHelper
     {
+        /// <summary>改行を文字参照で書き出す設定（G コード等の複数行文字列を往復させる）。</summary>
+        public static System.Xml.XmlWriterSettings EntitizeXmlSettings(System.Text.Encoding encoding)
+            => new System.Xml.XmlWriterSettings { Encoding = encoding, Indent = true, NewLineHandling = System.Xml.NewLineHandling.Entitize };
+
         /// <summary>XML にシリアライズしてファイル書き出し。</summary>
         public static void SaveToXml<T>(string filePath, T data)
         {

@@ -40,6 +40,13 @@ namespace ELVOVEX.Libs
             string folder = DocumentAppFolder() + @"\machines";
             return folder;
         }
+        /// <summary>
+        /// 新スキーマ（CamPropertyData2）プレビューの保存ファイル。kind = machines / tools / paths
+        /// </summary>
+        public static string PreviewFilePath(string kind)
+        {
+            return PropertyFolder() + @"" + PropertyProfile + ".preview." + kind + ".dat";
+        }
         public static string SamplesFolder()
         {
             string folder = DocumentAppFolder() + @"\samples";

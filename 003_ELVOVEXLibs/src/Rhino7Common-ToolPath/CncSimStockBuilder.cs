@@ -68,7 +68,7 @@ namespace ELVOVEX.Libs
 
             if (stock is Extrusion ex) stock = ex.ToBrep();
 
-            stock.GetBoundingBox(refPlane, out BoundingBox localBox);
+            stock.GetBoundingBox(refPlane, out Box localBox);
             if (!localBox.IsValid)
             {
                 error = "ストックの外接箱を求められませんでした。";

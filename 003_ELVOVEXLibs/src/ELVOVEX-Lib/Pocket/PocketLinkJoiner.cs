@@ -33,11 +33,11 @@ namespace ELVOVEX.Libs {
         /// </summary>
         public static List<Curve>? BuildCorridor(
             Curve? outerLocal, IReadOnlyList<Curve>? islandsLocal,
-            double offsetAmt, double tol) {
+            double offsetAmt, double tol, double? outerOffsetAmt = null) {
 
             if (outerLocal == null || offsetAmt <= 0) return null;
 
-            Curve? oIn = OffsetClosed(outerLocal, offsetAmt, inward: true, tol);
+            Curve? oIn = OffsetClosed(outerLocal, outerOffsetAmt ?? offsetAmt, inward: true, tol);
             if (oIn == null) return null;
 
             var result = new List<Curve> { oIn };

@@ -81,6 +81,11 @@ namespace ELVOVEX.Libs
         public static void WarnRaw(string message) => _logger.Warning("{Message}", message);
         public static void ErrorRaw(string message) => _logger.Error("{Message}", message);
 
+        public static bool IsCategoryEnabled(LogCategory category) => _levelSwitch.MinimumLevel <= LogEventLevel.Debug;
+        public static void DebugRaw(LogCategory category, string message) => _logger.Debug("[{Category}] {Message}", category, message);
+        public static void WarnRaw(LogCategory category, string message) => _logger.Warning("[{Category}] {Message}", category, message);
+        public static void ErrorRaw(LogCategory category, string message) => _logger.Error("[{Category}] {Message}", category, message);
+
         public static bool RunSafe(string context, System.Action body)
         {
             try

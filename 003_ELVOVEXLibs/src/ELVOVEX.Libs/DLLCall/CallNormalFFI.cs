@@ -316,7 +316,13 @@ public enum MachineAxis
     XYZB    = 1,
     XYZA    = 2,
     XYZAC   = 3,
-    BF6Ax   = 4
+    BF6Ax   = 4,
+    Robo6Ax     = 5,
+    Robo6AxWork = 6,
+    Robo6AxURDF = 7,
+    None    = -1,
+    BF6Axis = BF6Ax,
+    AX6BF   = BF6Ax,
 }
 
 /// <summary>
@@ -357,6 +363,15 @@ public enum ProcessMethod
 
     AxisDrill,
     AxisXYNormal,
+    AxisCurveNormal,
+    SolidRough,
+
+    p   = Pocket,
+    P   = PointDrill,
+    pI1 = AxisSrfNormal,
+    pI2 = AxisSrfUV,
+    PpI = AxisRefProject,
+    PI  = AxisXYNormal,
 }
 
 /// <summary>

@@ -452,7 +452,7 @@ public class ZLayerToolPath
         var ptLocal = CPlaneTransform.WorldToLocal(_refPlane, ptWorld);
         double cx = ptLocal.X;
         double cy = ptLocal.Y;
-        var dir = GeomToAxisPosList25D.OrbitDirFromEdgeUpcut(_path.EdgeUpcut, helixOrStdOffset: true);
+        var dir = GeomToAxisPosList25D.OrbitDirFromEdgeUpcut(_path.EdgeUpcut, insideCut: true);
         int nQuarters = Math.Max(_path.HelicalRetractTurns, 1);
         double zStep = _path.ZStep > 1e-9 ? _path.ZStep : zHi - zLo;
         double refZ = zStep / nQuarters;
@@ -492,7 +492,7 @@ public class ZLayerToolPath
         double cx = ptLocal.X;
         double cy = ptLocal.Y;
         double zBot = ptLocal.Z + _path.ZEnd;
-        var dir = GeomToAxisPosList25D.OrbitDirFromEdgeUpcut(_path.EdgeUpcut, helixOrStdOffset: true);
+        var dir = GeomToAxisPosList25D.OrbitDirFromEdgeUpcut(_path.EdgeUpcut, insideCut: true);
 
         var attr = new ObjectAttributes();
 

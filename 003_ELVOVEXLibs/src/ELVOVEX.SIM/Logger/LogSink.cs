@@ -8,4 +8,5 @@ public enum LogCategory
     Simulation,
     CmdPocket,
     RhinoOperation,
+    Toolpath,
 }

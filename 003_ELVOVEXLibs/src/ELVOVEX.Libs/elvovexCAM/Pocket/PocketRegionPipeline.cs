@@ -59,7 +59,7 @@ public static class PocketRegionPipeline
             outerLocal, islandsLocal, plane,
             offsetDistance, initialGap, offsetCount, tol,
             outerStockMode, outerPreOffset);
-        var offsetCurves = gen.ProcessCurves;
+        var offsetCurves = gen.Curves;
         var diag = gen.Diagnostics;
         if (offsetCurves.Count == 0)
             return (items, diag);

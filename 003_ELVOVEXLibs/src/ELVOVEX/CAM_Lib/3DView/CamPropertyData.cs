@@ -253,10 +253,11 @@ namespace ELVOVEX.Libs
         /// <summary>
         /// デフォルトの機械データを生成する
         /// </summary>
-        public static MachineData2 GetDefault() {
-            var m = new MachineData2 {
-                Name = "Default"
-            };
+        public static MachineData2 GetDefault() => InitDefault(new MachineData2());
+
+        /// <summary>既定値を設定して返す（派生の旧 MachineData.GetDefault と共用）。</summary>
+        protected static T InitDefault<T>(T m) where T : MachineData2 {
+            m.Name = "Default";
             //PostCodeGroup
             m.PostCode.StartCode
                 = "G21; (mm) \r\nG17; (XYPlane)\r\nG90;(ABS)\r\nG0 G40 G49 G80; (G0,ToolD Cancel, ToolH Cancel, FixedCancel, \r\nG28 G91 Z0; (Move Z To Machine)\r\n ";
@@ -463,14 +464,14 @@ namespace ELVOVEX.Libs
         /// クラスレベル・プロパティレベルともに属性がない場合はすべての軸で使用するとみなす。
         /// </summary>
         public static bool IsUsedBy(PropertyInfo property, MachineAxis axis) {
-            ArgumentNullException.ThrowIfNull(property, nameof(property));
+            if (property == null) throw new ArgumentNullException(nameof(property));
             var propAttr = property.GetCustomAttribute<UsedByMachineAxisAttribute>();
             if (propAttr != null) return Array.IndexOf(propAttr.Axes, axis) >= 0;
             return IsUsedBy(property.DeclaringType, axis);
         }
 
         public static bool IsUsedBy(Type groupType, MachineAxis axis) {
-            ArgumentNullException.ThrowIfNull(groupType, nameof(groupType));
+            if (groupType == null) throw new ArgumentNullException(nameof(groupType));
             var attr = groupType.GetCustomAttribute<UsedByMachineAxisAttribute>();
             // クラスに属性がない場合はすべての軸で使用できるとみなす
             if (attr == null) return true;
@@ -481,7 +482,7 @@ namespace ELVOVEX.Libs
         /// プロパティが指定した軸で無効化されていれば true。
         /// </summary>
         public static bool IsDisabledFor(PropertyInfo property, MachineAxis axis) {
-            ArgumentNullException.ThrowIfNull(property, nameof(property));
+            if (property == null) throw new ArgumentNullException(nameof(property));
             var attr = property.GetCustomAttribute<DisabledForMachineAxisAttribute>();
             if (attr == null) return false;
             return Array.IndexOf(attr.Axes, axis) >= 0;
@@ -492,7 +493,7 @@ namespace ELVOVEX.Libs
         /// プロパティレベルの属性が優先され、なければクラスレベルにフォールバックする
         /// </summary>
         public static bool IsInTab(PropertyInfo property, string tabKey) {
-            ArgumentNullException.ThrowIfNull(property, nameof(property));
+            if (property == null) throw new ArgumentNullException(nameof(property));
             var propAttr = property.GetCustomAttribute<MachineGuiTabAttribute>();
             // プロパティレベルに属性があれば使用（クラス属性を上書き）
             if (propAttr != null) return propAttr.TabKey == tabKey;
@@ -500,7 +501,7 @@ namespace ELVOVEX.Libs
             return IsInTab(property.DeclaringType, tabKey);
         }
         public static bool IsInTab(Type groupType, string tabKey) {
-            ArgumentNullException.ThrowIfNull(groupType, nameof(groupType));
+            if (groupType == null) throw new ArgumentNullException(nameof(groupType));
             var attr = groupType.GetCustomAttribute<MachineGuiTabAttribute>();
             if (attr == null) return false;
             return attr.TabKey == tabKey;
@@ -510,7 +511,7 @@ namespace ELVOVEX.Libs
         /// GUI では表示しないプロパティなら true
         /// </summary>
         public static bool IsHidden(PropertyInfo property) {
-            ArgumentNullException.ThrowIfNull(property, nameof(property));
+            if (property == null) throw new ArgumentNullException(nameof(property));
             return property.GetCustomAttribute<GuiHiddenAttribute>() != null;
         }
 

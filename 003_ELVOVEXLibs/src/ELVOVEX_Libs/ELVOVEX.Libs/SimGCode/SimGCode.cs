@@ -22,6 +22,9 @@ namespace ELVOVEX.Libs
         internal MachineData Machine = null;
         public GCodeBlockSim PreModalBlock;
         public List<TaskDef_Base> Tasks = null;
+        /// <summary>実行中ブロックの工具番号（T）</summary>
+        public int CurrentToolNo => SimBlocks != null && Current.ExecBlockIndex >= 0 && Current.ExecBlockIndex < SimBlocks.Count
+            ? SimBlocks[Current.ExecBlockIndex].TCode : 0;
 
 
         public SimGCode(MachineData machine = null)

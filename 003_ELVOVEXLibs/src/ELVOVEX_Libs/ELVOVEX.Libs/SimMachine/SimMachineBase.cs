@@ -27,6 +27,11 @@ namespace ELVOVEX.Libs
 
         public BlockNameManager BlockManager { get; set; } = null;
 
+        /// <summary>工具データ（TCP 計算用）</summary>
+        public ToolData2List Tools { get; set; } = null;
+        /// <summary>現在のツール座標系（TCP 平面, World）</summary>
+        public Plane CurrentToolFrame { get; protected set; } = Plane.WorldXY;
+
         // ATC/APC 定数は static 準備フェーズで構築できないため
         // 最初の ATC/APC シミュレーション呼び出し時に lazy 初期化する。
         bool _atcApcParamsInited = false;

@@ -32,6 +32,7 @@ namespace ELVOVEX.Libs
 
         /// <summary>現在の CAMDebugInfo の値</summary>
         public static bool IsCamDebugInfoEnabled { get; private set; } = false;
+        public static bool IsCamGCodeExtraInfoEnabled => IsCamDebugInfoEnabled;
 
         //パス表示言語設定
         public string Lang { get; set; } = "";
@@ -267,5 +268,18 @@ namespace ELVOVEX.Libs
 
 
 
+    }
+
+    public static class MachineAxisAllowFlagsExtensions
+    {
+        /// <summary>MachineAxis に対応する使用許可ビット（対応ビットが無い軸は None）</summary>
+        public static MachineAxisAllowFlags ToAllowFlag(this MachineAxis axis) => axis switch
+        {
+            MachineAxis.XYZA => MachineAxisAllowFlags.XYZA,
+            MachineAxis.XYZB => MachineAxisAllowFlags.XYZB,
+            MachineAxis.XYZAC => MachineAxisAllowFlags.XYZAC,
+            MachineAxis.BF6Ax => MachineAxisAllowFlags.BF6Ax,
+            _ => MachineAxisAllowFlags.None,
+        };
     }
 }

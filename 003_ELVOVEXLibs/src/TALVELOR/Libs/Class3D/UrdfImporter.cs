@@ -181,7 +181,7 @@ namespace ELVOVEX.Libs
             // 0.3 –閉形式IK の前提（球面手首/対向平行/回転軸交点）を検証
             try
             {
-                var check = new Robo6AxURDFKinematics(centers, dirs, lower, upper); // 0.3 –構造検証用に構築（中身は使わない）
+                var check = new Robo6AxURDFKinematics(centers, dirs, lower, upper, null, null, null, null, null, null); // 0.3 –構造検証用に構築（中身は使わない）
                 if (!check.ValidateStructure(out var structErr)) // 0.3 –閉形式IK 前提（手首/対向/交点）検証
                 {
                     error = "この URDF は閉形式IK（球面手首＋平面アーム）の前提を満たしません: " + structErr;

@@ -159,7 +159,7 @@ public abstract class AxisCompute
     /// <param name="cutPt"></param>
     /// <param name="targetMachineZ"></param>
     /// <returns></returns>
-    public Point3d RetractPointToMachineZ(PV3 cutPv, Point3d cutPt, double targetMachineZ)
+    public virtual Point3d RetractPointToMachineZ(PV3 cutPv, Point3d cutPt, double targetMachineZ)
     {
         PV3 r = new PV3(cutPv);
         r.Pt = cutPt;
@@ -413,6 +413,14 @@ public abstract class AxisCompute
         return true;
     }
     
+    // 工具TCP・姿勢ヒント（6軸ロボットで上書き）
+    public virtual void ApplyToolTcp(ToolData2? tool) { }
+
+    public virtual (Vector3d XRefVector, double RAngleDeg) ResolveEffectiveToolPose(PVLine pvList, int pointIndex)
+        => (pointIndex >= 0 && pointIndex < pvList.Points.Count ? pvList.Points[pointIndex].Tangent : Vector3d.XAxis, 0);
+
+    public virtual (Vector3d XWorldDir, ToolXRefMode Mode) GetDefaultXRefContext() => (Vector3d.XAxis, ToolXRefMode.Tangent);
+
     public static readonly string[] AxisName =
         { "X", "Y", "Z", "A", "B", "C", "U", "V", "W"};
     

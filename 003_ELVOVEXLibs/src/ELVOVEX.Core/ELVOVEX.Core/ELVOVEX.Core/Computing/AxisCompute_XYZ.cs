@@ -11,7 +11,7 @@ namespace ELVOVEX.Libs;
 public class AxisCompute_XYZ : AxisCompute
 {
     
-    public AxisCompute_XYZ(TextWriter debugStream, ToolRetractParams ret, SubDivideParams sub
+    public AxisCompute_XYZ(TextWriter debugStream, ToolRetractParams ret, SubDivideParams sub = null
     ) : base(debugStream, ret, sub) {}
     
     public override bool DoCalc(PV3 pv, AxisPos result_axis, AxisPos prev_axis)
