@@ -13,7 +13,9 @@
 #define RC_BAD 3
 #define EPS 1e-9      /* parameter / degenerate length */
 #define JOIN 1e-6     /* two positions are the same */
-#define VALID 1e-4    /* offset slice closer than |d| - VALID to the input is invalid */
+#define STITCH 1e-4   /* slice ends joined */
+#define VALID 1e-7    /* offset slice closer than |d| - VALID to the input is invalid */
+#define TINY 1e-6     /* smallest loop area kept */
 #define PROBE 1e-4    /* side probe for coincident boolean edges */
 
 typedef struct { double x, y, b; } vtx;
@@ -216,8 +218,9 @@ static int pl_wn(const pline *p, double x, double y)
     for (uint32_t i = 0, ns = pl_nseg(p); i < ns; i++)
     {
         seg s = pl_seg(p, i);
-        double ax = s.x0 - x, ay = s.y0 - y, bx = s.x1 - x, by = s.y1 - y;
-        sum += atan2(ax * by - ay * bx, ax * bx + ay * by);
+        double ax = s.x0 - x, ay = s.y0 - y, bx = s.x1 - x, by = s.y1 - y, cr = ax * by - ay * bx, dt = ax * bx + ay * by;
+        if (s.arc && dt < 0 && fabs(cr) <= 1e-12 * hypot(ax, ay) * hypot(bx, by)) { sum += s.sw > 0 ? M_PI : -M_PI; continue; } /* on the chord */
+        sum += atan2(cr, dt);
         if (s.arc && dist(x, y, s.cx, s.cy) < s.r
             && ((s.x1 - s.x0) * (y - s.y0) - (s.y1 - s.y0) * (x - s.x0)) * s.sw < 0)
             sum += s.sw > 0 ? 2 * M_PI : -2 * M_PI;
@@ -268,9 +271,9 @@ static void sp_norm(const pline *p, sptv *v)
     }
     qsort(v->p, v->n, sizeof(spt), sp_cmp);
     int k = 0;
-    for (int i = 0; i < v->n; i++)
-        if (k == 0 || dist(v->p[k - 1].x, v->p[k - 1].y, v->p[i].x, v->p[i].y) >= JOIN) v->p[k++] = v->p[i];
-    if (p->closed && k > 1 && dist(v->p[0].x, v->p[0].y, v->p[k - 1].x, v->p[k - 1].y) < JOIN) k--;
+    for (int i = 0; i < v->n; i++) /* the same place on the path, found twice */
+        if (k == 0 || v->p[k - 1].seg != v->p[i].seg || dist(v->p[k - 1].x, v->p[k - 1].y, v->p[i].x, v->p[i].y) >= JOIN)
+            v->p[k++] = v->p[i];
     v->n = k;
 }
 static double sub_bulge(const seg *s, double t0, double t1) { return s->arc ? tan(s->sw * (t1 - t0) / 4) : 0; }
@@ -307,9 +310,11 @@ static void make_slices(const pline *p, sptv *sp, plist *out)
         return;
     }
     spt s0 = { 0, 0, p->v[0].x, p->v[0].y }, s1 = { ns - 1, 1, p->v[p->n - 1].x, p->v[p->n - 1].y };
-    pll_add(out, slice(p, &s0, &sp->p[0]));
-    for (int i = 0; i + 1 < sp->n; i++) pll_add(out, slice(p, &sp->p[i], &sp->p[i + 1]));
-    pll_add(out, slice(p, &sp->p[sp->n - 1], &s1));
+    for (int i = -1; i < sp->n; i++)
+    {
+        const spt *a = i < 0 ? &s0 : &sp->p[i], *b = i + 1 < sp->n ? &sp->p[i + 1] : &s1;
+        if (a->seg < b->seg || (a->seg == b->seg && a->t < b->t)) pll_add(out, slice(p, a, b));
+    }
 }
 /* a point in the middle of an (open) slice */
 static void mid_pt(const pline *p, double *x, double *y)
@@ -331,7 +336,7 @@ static void stitch(plist *sl, int keep_open, plist *out)
         for (;;)
         {
             vtx e = c->v[c->n - 1];
-            if (c->n > 2 && dist(e.x, e.y, c->v[0].x, c->v[0].y) < JOIN)
+            if (c->n > 2 && dist(e.x, e.y, c->v[0].x, c->v[0].y) < STITCH)
             {
                 c->n--; c->closed = 1; pl_clean(c);
                 if (c->n > 1) pll_add(out, c); else pl_free(c);
@@ -339,7 +344,7 @@ static void stitch(plist *sl, int keep_open, plist *out)
                 break;
             }
             int best = -1;
-            double bd = JOIN;
+            double bd = STITCH;
             for (uint32_t k = 1; k <= sl->n; k++)
             {
                 uint32_t j = (i + k) % sl->n;
@@ -475,7 +480,7 @@ static plist *parallel_offset(const pline *p, double d)
     else
         stitch(ok, !p->closed, res);
     for (uint32_t i = 0; i < res->n; i++)
-        if (res->p[i]->closed && fabs(pl_area(res->p[i])) < 1e-9) { pl_free(res->p[i]); res->p[i--] = res->p[--res->n]; }
+        if (res->p[i]->closed && fabs(pl_area(res->p[i])) < TINY) { pl_free(res->p[i]); res->p[i--] = res->p[--res->n]; }
     free(sp.p); pll_free(sl); pll_free(ok); pl_free(raw);
     return res;
 }
@@ -549,7 +554,7 @@ static int boolean(const pline *pa, const pline *pb, uint32_t op, plist *pos, pl
     for (uint32_t i = 0; i < res->n; i++)
     {
         double ar = pl_area(res->p[i]);
-        if (fabs(ar) > 1e-9) pll_add(ar > 0 ? pos : neg, res->p[i]); else pl_free(res->p[i]);
+        if (fabs(ar) > TINY) pll_add(ar > 0 ? pos : neg, res->p[i]); else pl_free(res->p[i]);
         res->p[i] = NULL;
     }
     free(sa.p); free(sb.p); pll_free(la); pll_free(lb); pll_free(keep); pll_free(res); pl_free(a); pl_free(b);

@@ -99,4 +99,20 @@ public class SimGCodeTests
         Assert.Equal(-5, sim.SimBlocks[1].ToPos.Pos[2], 6);
         Assert.Equal(-5 + 50, sim.SimBlocks[2].ToPos.Pos[2], 6);            // tool length H1
     }
+
+    [Fact]
+    public void ToolChangeRunsTheAtcTaskAndSelectsTheTool()
+    {
+        var m = Machine();
+        m.SimBasic.ATCCode = "M06 T";
+        m.TaskDefs.Add(new TaskDef_M06_ArmStyleATC());
+        var sim = Run(m, "G90 G00 X0 Y0 Z50", "T2 M06", "G01 X10 F600");
+
+        Assert.NotEmpty(sim.Tasks);                                         // arm / slide tasks of the ATC
+        var atcBlocks = sim.SimBlocks.Where(b => b.GLineIndex == 1).ToList();
+        Assert.True(atcBlocks.Count > 1);                                   // inserted ATC motion blocks
+        Assert.True(sim.SimBlocks.Last().TotalSec > atcBlocks.Sum(b => b.DurationSec));
+        Assert.True(sim.CalcCurrentFromTotalSec(sim.GetTotalDurationSec(), out _));
+        Assert.Equal(2, sim.CurrentToolNo);
+    }
 }

@@ -4,7 +4,7 @@ namespace ELVOVEX.Forms;
 /// 自動処理の経過表示と中止ボタンを持つモーダルフォーム。
 /// UpdateProgress は任意スレッドから呼び出し可能（UIスレッドへマーシャリング）。
 /// </summary>
-public class ProgressCancelForm : Form
+public partial class ProgressCancelForm : Form
 {
     private readonly CancellationTokenSource _cts;
 

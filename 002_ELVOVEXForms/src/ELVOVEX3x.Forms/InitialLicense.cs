@@ -51,7 +51,7 @@ public static class InitialLicense {
     public static void ApplyTo(ElvovexConfig config) {
         config.NoServerDebug = NoServerDebug;
         config.MaxMachineCount = MaxMachineCount;
-        config.AllowedMachineAxisFlags = AllowedMachineAxisFlags;
+        config.AllowedMachineAxisFlags = (int)AllowedMachineAxisFlags;
         config.ConfirmCAMPropertyBeforeGenerate = ConfirmCAMPropertyBeforeGenerate;
         config.CAMDebugInfo = CAMDebugInfo;
         config.SimAutoSelectAll = SimAutoSelectAll;

@@ -180,7 +180,7 @@ namespace ELVOVEX.Libs
         {
             Check(CallNormalFFI.cavc_pline_get_is_closed(p, out byte closed));
             Check(CallNormalFFI.cavc_pline_eval_area(p, out double a));
-            bool ok = closed != 0 && (ccw ? a > 1e-9 : a < -1e-9);
+            bool ok = closed != 0 && (ccw ? a > 1e-6 : a < -1e-6);
             if (!ok)
                 CallNormalFFI.cavc_pline_f(p);
             else

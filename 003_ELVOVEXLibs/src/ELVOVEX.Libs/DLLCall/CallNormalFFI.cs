@@ -305,6 +305,9 @@ public enum MachineAxisAllowFlags
     XYZB    = 2,
     XYZAC   = 4,
     BF6Ax   = 8,
+    XYZ     = None,     // XYZ は常に使用可（ビット無し）
+    OneAxisMachine = XYZ,   // 初期ライセンス（LS0001）: XYZ 機のみ
+    AX6BF   = BF6Ax,
 }
 
 /// <summary>

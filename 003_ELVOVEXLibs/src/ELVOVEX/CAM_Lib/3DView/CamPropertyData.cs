@@ -98,14 +98,14 @@ namespace ELVOVEX.Libs
                     using (var archive = new ZipArchive(fs, ZipArchiveMode.Create)) {
                         var entry = archive.CreateEntry(ZipEntryName, CompressionLevel.Optimal);
                         using (var stream = entry.Open()) {
-                            using (var sw = new StreamWriter(stream, System.Text.Encoding.GetEncoding("utf-8"))) {
+                            using (var sw = System.Xml.XmlWriter.Create(stream, XmlHelper.EntitizeXmlSettings(System.Text.Encoding.GetEncoding("utf-8")))) {
                                 serializer.Serialize(sw, this);
                             }
                         }
                     }
                 }
             } else {
-                using (var sw = new StreamWriter(fileName, false, System.Text.Encoding.GetEncoding("utf-8"))) {
+                using (var sw = System.Xml.XmlWriter.Create(fileName, XmlHelper.EntitizeXmlSettings(System.Text.Encoding.GetEncoding("utf-8")))) {
                     serializer.Serialize(sw, this);
                 }
             }

@@ -152,6 +152,64 @@ namespace ELVOVEX.Libs
         /// <summary>現在の PVListVectorLength の値</summary>
         public static double CurrentPVListVectorLength { get; private set; } = 10.0;
 
+        // ── カメラ/動画キャプチャ設定（ConfigCameraForm）──
+        public bool CamToolCameraEnabled { get; set; } = true;
+        public bool CamPersCameraEnabled { get; set; } = false;
+        public string CamFramesFolder { get; set; } = "";
+        public string CamMovieFolder { get; set; } = "";
+        public int CamFps { get; set; } = 30;
+        public int CamWidth { get; set; } = 1920;
+        public int CamHeight { get; set; } = 1080;
+        public double CamLensMm { get; set; } = 50.0;
+        public double CamOffsetBack { get; set; } = 0.0;
+        public string CamCaptureMode { get; set; } = "Display";
+        public string CamDisplayModeName { get; set; } = "Shaded";
+        public int CamRaytracePasses { get; set; } = 100;
+        /// <summary>撮影開始/停止の M コード（-1 = 使わない）</summary>
+        public int CamStartMCode { get; set; } = -1;
+        public int CamStopMCode { get; set; } = -1;
+        public string FfmpegPath { get; set; } = "";
+        public string CamVideoContainer { get; set; } = "mp4";
+        public string CamFileNamePrefix { get; set; } = "frame_";
+        public int CamFrameStartIndex { get; set; } = 0;
+        public bool CamOpenFolderAfter { get; set; } = true;
+        public bool CamBBoxTrackEnabled { get; set; } = false;
+        public bool CamBBoxDrawEnabled { get; set; } = false;
+        public string CamBBoxObjectName { get; set; } = "";
+        public int CamBBoxColorArgb { get; set; } = unchecked((int)0xFFFF0000);
+        public int CamBBoxLineWidth { get; set; } = 2;
+        public bool CamTextInfoEnabled { get; set; } = false;
+        public int CamTextHeight { get; set; } = 9;
+        public int CamTextColorArgb { get; set; } = unchecked((int)0xFFFFFFFF);
+
+        /// <summary>レジストリに保存するカメラ設定（Cam* と FfmpegPath）</summary>
+        private static System.Reflection.PropertyInfo[] CamSettings() => Array.FindAll(
+            typeof(ElvovexConfig).GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance),
+            p => p.Name.StartsWith("Cam", StringComparison.Ordinal) || p.Name == nameof(FfmpegPath));
+
+        // bool は 1/0、int はそのまま、double は "R" の文字列、string はそのまま（他の設定と同じ形式）
+        private void SaveCamSettings(RegistryKey key)
+        {
+            foreach (var p in CamSettings())
+            {
+                object v = p.GetValue(this);
+                key.SetValue(p.Name, v is bool b ? (b ? 1 : 0) : v is double d ? d.ToString("R", CultureInfo.InvariantCulture) : v ?? "");
+            }
+        }
+
+        private void LoadCamSettings(RegistryKey key)
+        {
+            foreach (var p in CamSettings())
+            {
+                object v = key.GetValue(p.Name);
+                if (p.PropertyType == typeof(bool) && v is int b) p.SetValue(this, b != 0);
+                else if (p.PropertyType == typeof(int) && v is int i) p.SetValue(this, i);
+                else if (p.PropertyType == typeof(double) && v is string ds
+                    && double.TryParse(ds, NumberStyles.Float, CultureInfo.InvariantCulture, out double d)) p.SetValue(this, d);
+                else if (p.PropertyType == typeof(string) && v is string s) p.SetValue(this, s);
+            }
+        }
+
         /// <summary>
         /// SMP設定情報をレジストリに保存する
         /// </summary>
@@ -172,6 +230,7 @@ namespace ELVOVEX.Libs
             key.SetValue("FirstLaunchDate", FirstLaunchDate.ToString("o", CultureInfo.InvariantCulture));
             key.SetValue("PVListPlotInterval", PVListPlotInterval.ToString("R", CultureInfo.InvariantCulture));
             key.SetValue("PVListVectorLength", PVListVectorLength.ToString("R", CultureInfo.InvariantCulture));
+            SaveCamSettings(key);
             return true;
         }
 
@@ -218,6 +277,7 @@ namespace ELVOVEX.Libs
             if (key.GetValue("PVListVectorLength") is string pvLengthStr
                 && double.TryParse(pvLengthStr, NumberStyles.Float, CultureInfo.InvariantCulture, out double pvLength))
                 PVListVectorLength = pvLength;
+            LoadCamSettings(key);
 
             return true;
         }
