@@ -21,7 +21,7 @@
 typedef struct { double x, y, b; } vtx;
 typedef struct cavc_pline { vtx *v; uint32_t n, cap; uint8_t closed; } pline;
 typedef struct cavc_plinelist { pline **p; uint32_t n, cap; } plist;
-typedef struct { double x0, y0, x1, y1, cx, cy, r, a0, sw; int arc; } seg;
+typedef struct { double x0, y0, x1, y1, cx, cy, r, a0, sw; int arc; double bx0, by0, bx1, by1; } seg; /* bx..by: bounding box */
 typedef struct { uint32_t seg; double t, x, y; } spt;
 typedef struct { spt *p; int n, cap; } sptv;
 
@@ -59,9 +59,14 @@ static void sp_add(sptv *v, uint32_t s, double t, double x, double y)
 
 /* ---- segments ---- */
 static double dist(double ax, double ay, double bx, double by) { return hypot(bx - ax, by - ay); }
+static int box_apart(const seg *a, const seg *b)
+{
+    return a->bx0 > b->bx1 + JOIN || b->bx0 > a->bx1 + JOIN || a->by0 > b->by1 + JOIN || b->by0 > a->by1 + JOIN;
+}
+static void set_box(seg *s);
 static seg mkseg(double x0, double y0, double x1, double y1, double b)
 {
-    seg s = { x0, y0, x1, y1, 0, 0, 0, 0, 0, 0 };
+    seg s = { x0, y0, x1, y1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 };
     double L = dist(x0, y0, x1, y1);
     if (fabs(b) > 1e-12 && L > EPS)
     {
@@ -73,6 +78,7 @@ static seg mkseg(double x0, double y0, double x1, double y1, double b)
         s.r = dist(x0, y0, s.cx, s.cy);
         s.a0 = atan2(y0 - s.cy, x0 - s.cx);
     }
+    set_box(&s);
     return s;
 }
 static uint32_t pl_nseg(const pline *p) { return p->n < 2 ? 0 : p->closed ? p->n : p->n - 1; }
@@ -97,6 +103,17 @@ static double arc_t(const seg *s, double x, double y)
     if ((2 * M_PI - d) * s->r < JOIN) d = 0;
     return d / fabs(s->sw);
 }
+static void set_box(seg *s)
+{
+    s->bx0 = fmin(s->x0, s->x1); s->by0 = fmin(s->y0, s->y1); s->bx1 = fmax(s->x0, s->x1); s->by1 = fmax(s->y0, s->y1);
+    if (s->arc) /* extreme points of the circle that the arc passes */
+    {
+        if (arc_t(s, s->cx + s->r, s->cy) <= 1) s->bx1 = s->cx + s->r;
+        if (arc_t(s, s->cx - s->r, s->cy) <= 1) s->bx0 = s->cx - s->r;
+        if (arc_t(s, s->cx, s->cy + s->r) <= 1) s->by1 = s->cy + s->r;
+        if (arc_t(s, s->cx, s->cy - s->r) <= 1) s->by0 = s->cy - s->r;
+    }
+}
 static double seg_dist(const seg *s, double x, double y)
 {
     if (s->arc)
@@ -109,11 +126,41 @@ static double seg_dist(const seg *s, double x, double y)
     t = t < 0 ? 0 : t > 1 ? 1 : t;
     return dist(x, y, s->x0 + t * dx, s->y0 + t * dy);
 }
-static double pl_dist(const pline *p, double x, double y)
+#define CH 32 /* segments per chunk: s[ns + k] holds only the bounding box of s[k*CH .. k*CH+CH) */
+static seg *pl_segs(const pline *p)
 {
-    double m = INFINITY;
-    for (uint32_t i = 0, ns = pl_nseg(p); i < ns; i++) { seg s = pl_seg(p, i); m = fmin(m, seg_dist(&s, x, y)); }
-    if (p->n == 1) m = dist(x, y, p->v[0].x, p->v[0].y);
+    uint32_t ns = pl_nseg(p), nc = (ns + CH - 1) / CH;
+    seg *s = malloc((ns + nc + 1) * sizeof(seg));
+    for (uint32_t i = 0; i < ns; i++)
+    {
+        s[i] = pl_seg(p, i);
+        seg *c = &s[ns + i / CH];
+        if (i % CH == 0) *c = s[i];
+        c->bx0 = fmin(c->bx0, s[i].bx0); c->by0 = fmin(c->by0, s[i].by0);
+        c->bx1 = fmax(c->bx1, s[i].bx1); c->by1 = fmax(c->by1, s[i].by1);
+    }
+    return s;
+}
+static double box_dist(const seg *s, double x, double y)
+{
+    return fmax(fmax(fmax(s->bx0 - x, x - s->bx1), 0), fmax(fmax(s->by0 - y, y - s->by1), 0));
+}
+/* distance from a point to segments s[0..ns) (from pl_segs); *hint: the nearest one last time, tried first */
+static double segs_dist(const seg *s, uint32_t ns, double x, double y, uint32_t *hint)
+{
+    if (ns == 0) return INFINITY;
+    uint32_t h = *hint < ns ? *hint : 0;
+    double m = seg_dist(&s[h], x, y);
+    for (uint32_t k = 0; k * CH < ns; k++)
+    {
+        if (box_dist(&s[ns + k], x, y) >= m) continue;
+        for (uint32_t i = k * CH; i < ns && i < k * CH + CH; i++)
+        {
+            if (i == h || box_dist(&s[i], x, y) >= m) continue;
+            double di = seg_dist(&s[i], x, y);
+            if (di < m) { m = di; *hint = i; }
+        }
+    }
     return m;
 }
 
@@ -412,10 +459,10 @@ static pline *raw_offset(const pline *p, double d)
     }
     return o;
 }
-static int slice_valid(const pline *sl, const pline *src, double d)
+static int slice_valid(const pline *sl, const seg *src, uint32_t nsrc, double d)
 {
     static const double ts[] = { 0.25, 0.5, 0.75 };
-    uint32_t ns = pl_nseg(sl);
+    uint32_t ns = pl_nseg(sl), hint = 0;
     if (ns == 0) return 0;
     for (uint32_t i = 0; i < ns; i++)
     {
@@ -424,7 +471,7 @@ static int slice_valid(const pline *sl, const pline *src, double d)
         {
             double x, y;
             seg_pt(&s, ts[k], &x, &y);
-            if (pl_dist(src, x, y) < fabs(d) - VALID) return 0;
+            if (segs_dist(src, nsrc, x, y, &hint) < fabs(d) - VALID) return 0;
         }
     }
     return 1;
@@ -435,15 +482,17 @@ static plist *parallel_offset(const pline *p, double d)
     if (p->n < 2) return res;
     if (fabs(d) < EPS) { pll_add(res, pl_copy(p)); return res; }
     pline *raw = raw_offset(p, d);
-    uint32_t m = pl_nseg(raw);
+    uint32_t m = pl_nseg(raw), nsrc = pl_nseg(p);
+    seg *rs = pl_segs(raw), *src = pl_segs(p);
     sptv sp = { 0 };
     double out[4][4];
     for (uint32_t i = 0; i < m; i++)
     {
-        seg a = pl_seg(raw, i);
+        seg a = rs[i];
         for (uint32_t j = i + 1; j < m; j++)
         {
-            seg b = pl_seg(raw, j);
+            seg b = rs[j];
+            if (box_apart(&a, &b)) continue;
             int adj = j == i + 1, wrap = raw->closed && i == 0 && j == m - 1;
             int n = seg_int(&a, &b, out);
             for (int k = 0; k < n; k++)
@@ -459,11 +508,12 @@ static plist *parallel_offset(const pline *p, double d)
         for (int e = 0; e < 2; e++)
         {
             vtx v = p->v[e ? p->n - 1 : 0];
-            seg c = { v.x + fabs(d), v.y, v.x + fabs(d), v.y, v.x, v.y, fabs(d), 0, 2 * M_PI, 1 };
+            seg c = { v.x + fabs(d), v.y, v.x + fabs(d), v.y, v.x, v.y, fabs(d), 0, 2 * M_PI, 1, 0, 0, 0, 0 };
+            set_box(&c);
             for (uint32_t i = 0; i < m; i++)
             {
-                seg a = pl_seg(raw, i);
-                int n = seg_int(&a, &c, out);
+                if (box_apart(&rs[i], &c)) continue;
+                int n = seg_int(&rs[i], &c, out);
                 for (int k = 0; k < n; k++) sp_add(&sp, i, out[k][0], out[k][2], out[k][3]);
             }
         }
@@ -471,7 +521,7 @@ static plist *parallel_offset(const pline *p, double d)
     make_slices(raw, &sp, sl);
     for (uint32_t i = 0; i < sl->n; i++)
     {
-        if (slice_valid(sl->p[i], p, d)) { pll_add(ok, sl->p[i]); sl->p[i] = NULL; }
+        if (slice_valid(sl->p[i], src, nsrc, d)) { pll_add(ok, sl->p[i]); sl->p[i] = NULL; }
     }
     if (sp.n == 0 && ok->n == 1 && raw->closed)
     {
@@ -481,17 +531,18 @@ static plist *parallel_offset(const pline *p, double d)
         stitch(ok, !p->closed, res);
     for (uint32_t i = 0; i < res->n; i++)
         if (res->p[i]->closed && fabs(pl_area(res->p[i])) < TINY) { pl_free(res->p[i]); res->p[i--] = res->p[--res->n]; }
-    free(sp.p); pll_free(sl); pll_free(ok); pl_free(raw);
+    free(sp.p); free(rs); free(src); pll_free(sl); pll_free(ok); pl_free(raw);
     return res;
 }
 
 /* ---- boolean of two closed polylines (0 OR, 1 AND, 2 NOT = a - b) ---- */
 enum { OUT, IN, SAME, OPP };
-static int classify(const pline *sl, const pline *other)
+static int classify(const pline *sl, const pline *other, const seg *os)
 {
     double x, y;
+    uint32_t hint = 0;
     mid_pt(sl, &x, &y);
-    if (pl_dist(other, x, y) > JOIN * 10) return pl_wn(other, x, y) ? IN : OUT;
+    if (segs_dist(os, pl_nseg(other), x, y, &hint) > JOIN * 10) return pl_wn(other, x, y) ? IN : OUT;
     seg s = pl_seg(sl, pl_nseg(sl) / 2);
     double x2, y2;
     seg_pt(&s, 0.5 + 1e-6, &x2, &y2);
@@ -507,14 +558,14 @@ static int boolean(const pline *pa, const pline *pb, uint32_t op, plist *pos, pl
     if (pl_area(a) < 0) pl_invert(a);
     if (pl_area(b) < 0) pl_invert(b);
     sptv sa = { 0 }, sb = { 0 };
+    seg *as = pl_segs(a), *bs = pl_segs(b);
     double out[4][4];
     for (uint32_t i = 0, na = pl_nseg(a); i < na; i++)
     {
-        seg s = pl_seg(a, i);
         for (uint32_t j = 0, nb = pl_nseg(b); j < nb; j++)
         {
-            seg t = pl_seg(b, j);
-            int n = seg_int(&s, &t, out);
+            if (box_apart(&as[i], &bs[j])) continue;
+            int n = seg_int(&as[i], &bs[j], out);
             for (int k = 0; k < n; k++) { sp_add(&sa, i, out[k][0], out[k][2], out[k][3]); sp_add(&sb, j, out[k][1], out[k][2], out[k][3]); }
         }
     }
@@ -537,12 +588,12 @@ static int boolean(const pline *pa, const pline *pb, uint32_t op, plist *pos, pl
     {
         for (uint32_t i = 0; i < la->n; i++)
         {
-            int c = classify(la->p[i], b);
+            int c = classify(la->p[i], b, bs);
             if (c == OUT ? op != 1 : c == IN ? op == 1 : c == SAME ? op != 2 : op == 2) { pll_add(keep, la->p[i]); la->p[i] = NULL; }
         }
         for (uint32_t i = 0; i < lb->n; i++)
         {
-            int c = classify(lb->p[i], a);
+            int c = classify(lb->p[i], a, as);
             if (c == OUT ? op == 0 : c == IN && op != 0)
             {
                 if (op == 2) pl_invert(lb->p[i]);
@@ -557,7 +608,7 @@ static int boolean(const pline *pa, const pline *pb, uint32_t op, plist *pos, pl
         if (fabs(ar) > TINY) pll_add(ar > 0 ? pos : neg, res->p[i]); else pl_free(res->p[i]);
         res->p[i] = NULL;
     }
-    free(sa.p); free(sb.p); pll_free(la); pll_free(lb); pll_free(keep); pll_free(res); pl_free(a); pl_free(b);
+    free(sa.p); free(sb.p); free(as); free(bs); pll_free(la); pll_free(lb); pll_free(keep); pll_free(res); pl_free(a); pl_free(b);
     return RC_OK;
 }
 

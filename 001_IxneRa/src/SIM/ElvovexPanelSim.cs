@@ -71,7 +71,7 @@ namespace IxneRa
 
             var parentIdx = RhUtils.FindLayerIndex(Doc, "ELVOVEX_SIM");
             // コピー先の子レイヤーを作成（既存なら再利用）
-            var destLayerIdx = CreateOrGetChildLayer(Doc, parentIdx, this.SimWorkLayerName, System.Drawing.Color.Cyan);
+            var destLayerIdx = CreateOrGetChildLayer(Doc, parentIdx, SimWorkLayerName, System.Drawing.Color.Cyan);
             if (destLayerIdx < 0)
             {
                 RhUtils.Error("DefineSimBlockAllVisible() WORK_LAYER の作成に失敗しました");
@@ -115,7 +115,7 @@ namespace IxneRa
                 return;
             }
 
-            var simBlockLayerIdx = CreateOrGetChildLayer(Doc, parentIdx, this.SimBlockLayerName, System.Drawing.Color.LightBlue);
+            var simBlockLayerIdx = CreateOrGetChildLayer(Doc, parentIdx, SimBlockLayerName, System.Drawing.Color.LightBlue);
             var prevLayerIdx = Doc.Layers.CurrentLayerIndex;
             if (simBlockLayerIdx >= 0) Doc.Layers.SetCurrentLayerIndex(simBlockLayerIdx, true);
             var copiedRefs = copiedGuids

@@ -6,13 +6,11 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
 using ELVOVEX.Forms;
-using ELVOVEX.Forms.Prop;
 using ELVOVEX.Libs;
 using static ELVOVEX.Libs.GCodeBlockSim;
 
 namespace IxneRa
 {
-	[Guid("85689E78-86C8-4DF6-ABBE-80DAE973561E")]
 	public partial class SIMPanel : UserControl, SIMPanelIntf
 	{
 		/// <summary> シミュレーション実行中のリミット超過チェック（CurrentPos の更新直後に呼ぶ） </summary>
@@ -25,7 +23,7 @@ namespace IxneRa
 			for (int i = 0; i < n; i++) {
 				bool over = (_simLimitPlus != null && i < _simLimitPlus.Length && pos[i] > _simLimitPlus[i]) ||
 							(_simLimitMinus != null && i < _simLimitMinus.Length && pos[i] < _simLimitMinus[i]);
-				if (over) MarkAxisLimitError(i, runtime: true);
+				if (over) MarkAxisLimitError(i, fromExecution: true);
 			}
 		}
 
@@ -286,10 +284,10 @@ namespace IxneRa
 			layout.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 120));
 			layout.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100));
 
-			_txtInitialPos = MakeInitRow();
-			_txtSimPreModalCode = MakeInitRow();
-			_txtG00Feed = MakeInitRow();
-			_txtATCPos = MakeInitRow();
+			_txtInitialPos = ci();
+			_txtSimPreModalCode = ci();
+			_txtG00Feed = ci();
+			_txtATCPos = ci();
 			_chkAcceptUnknownCode = new CheckBox {
 				Text = "未知のコードを許容する",
 				AutoSize = true,
@@ -297,8 +295,8 @@ namespace IxneRa
 				Margin = new Padding(3, 3, 6, 3),
 			};
 
-			_txtInitialPos.Leave += (_, _) => { if (!_initTabLoading) { Machine.InitialPos = _txtInitialPos.Text.Trim(); ApplyInitialState(); MarkSimRebuildPending(); } };
-			_txtSimPreModalCode.Leave += (_, _) => { if (!_initTabLoading) { Machine.SimPreModalCode = _txtSimPreModalCode.Text.Trim(); ApplyInitialState(); MarkSimRebuildPending(); } };
+			_txtInitialPos.Leave += (_, _) => { if (!_initTabLoading) { Machine.InitialPos = _txtInitialPos.Text.Trim(); InitializeSimToInitialState(); MarkSimRebuildPending(); } };
+			_txtSimPreModalCode.Leave += (_, _) => { if (!_initTabLoading) { Machine.SimPreModalCode = _txtSimPreModalCode.Text.Trim(); InitializeSimToInitialState(); MarkSimRebuildPending(); } };
 			_txtATCPos.Leave += (_, _) => { if (!_initTabLoading) { Machine.ATCPos = _txtATCPos.Text.Trim(); MarkSimRebuildPending(); } };
 			_txtG00Feed.Leave += (_, _) => {
 				if (!_initTabLoading) {
@@ -315,10 +313,10 @@ namespace IxneRa
 				}
 			};
 
-			AddInitRow(layout, "初期位置:", _txtInitialPos);
-			AddInitRow(layout, "モーダル初期値:", _txtSimPreModalCode);
-			AddInitRow(layout, "急速フィード:", _txtG00Feed);
-			AddInitRow(layout, "ATC待機位置:", _txtATCPos);
+			addLayoutRow(layout, "初期位置:", _txtInitialPos);
+			addLayoutRow(layout, "モーダル初期値:", _txtSimPreModalCode);
+			addLayoutRow(layout, "急速フィード:", _txtG00Feed);
+			addLayoutRow(layout, "ATC待機位置:", _txtATCPos);
 			int row = layout.RowCount;
 			layout.RowStyles.Add(new RowStyle(SizeType.AutoSize));
 			layout.Controls.Add(_chkAcceptUnknownCode, 1, row);
@@ -496,7 +494,7 @@ namespace IxneRa
 					LblLimitError.Text = "＋リミット超過 (" + axisLabel + ")";
 					LblLimitError.Visible = true;
 					_limitErrorIsPlus = true;
-					MarkAxisLimitError(axisIndex, runtime: false);
+					MarkAxisLimitError(axisIndex, fromExecution: false);
 					return false;
 				}
 			} else {
@@ -504,7 +502,7 @@ namespace IxneRa
 					LblLimitError.Text = "－リミット超過 (" + axisLabel + ")";
 					LblLimitError.Visible = true;
 					_limitErrorIsPlus = false;
-					MarkAxisLimitError(axisIndex, runtime: false);
+					MarkAxisLimitError(axisIndex, fromExecution: false);
 					return false;
 				}
 			}

@@ -130,7 +130,7 @@ public sealed class PathDataControlMap2
     {
         var current = (comboBox.SelectedItem as EnumComboItem)?.Value;
         comboBox.Items.Clear();
-        foreach (var v in Enum.GetValues(enumType))
+        foreach (var v in Enum.GetValues(enumType).Cast<object>().Distinct())   // 別名（ProcessMethod.p 等）は 1 つに
         {
             var key = $"Enum{enumType.Name}_{v}";
             var text = CamPropRes.ResourceManager.GetString(key, CamPropRes.Culture) ?? v.ToString()!;
@@ -142,6 +142,10 @@ public sealed class PathDataControlMap2
             if (item != null) comboBox.SelectedItem = item;
         }
     }
+
+    /// <summary>コンボで選択中の enum 値（未選択は null）</summary>
+    public static object? GetSelectedEnumValue(ComboBox comboBox)
+        => comboBox.SelectedItem is EnumComboItem item ? item.Value : null;
 
     private sealed class EnumComboItem
     {

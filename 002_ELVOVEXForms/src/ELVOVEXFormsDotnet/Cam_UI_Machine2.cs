@@ -71,7 +71,7 @@ namespace ELVOVEX.Forms
             RadioButton? checked_ = AxisRadios.FirstOrDefault(r => r.Checked);
             string? tag = checked_?.Tag as string;
             return tag != null && System.Enum.TryParse<MachineAxis>(tag, out var axis)
-                ? axis : MachineAxis.Lathe2Ax;
+                ? axis : MachineAxis.XYZ;
         }
 
         /// <summary>GrpRoboInstall / URDF インポートボタンの有効・無効を現在の機械種別に合わせて更新する。</summary>
@@ -167,8 +167,8 @@ namespace ELVOVEX.Forms
             // GCode 出力文字セットラジオボタン
             switch (data.GCodeOutput.OutputCharSet)
             {
-                case GCodeCharSet.ClassicGBK: RbtnGCodeOutput_CharSetClassic.Checked = true; break;
-                case GCodeCharSet.ShiftJIS: RbtnGCodeOutput_CharSetSjis.Checked = true; break;
+                case GCodeCharSet.Classic: RbtnGCodeOutput_CharSetClassic.Checked = true; break;
+                case GCodeCharSet.ShiftJis: RbtnGCodeOutput_CharSetSjis.Checked = true; break;
                 default: RbtnGCodeOutput_CharSetUtf8.Checked = true; break;
             }
 
@@ -215,9 +215,9 @@ namespace ELVOVEX.Forms
                 }
 
                 // GCode 出力文字セットラジオボタン
-                data.GCodeOutput.OutputCharSet = RbtnGCodeOutput_CharSetClassic.Checked ? GCodeCharSet.ClassicGBK
-                    : RbtnGCodeOutput_CharSetSjis.Checked ? GCodeCharSet.ShiftJIS
-                    : GCodeCharSet.UTF8;
+                data.GCodeOutput.OutputCharSet = RbtnGCodeOutput_CharSetClassic.Checked ? GCodeCharSet.Classic
+                    : RbtnGCodeOutput_CharSetSjis.Checked ? GCodeCharSet.ShiftJis
+                    : GCodeCharSet.Utf8;
 
                 return true;
             }

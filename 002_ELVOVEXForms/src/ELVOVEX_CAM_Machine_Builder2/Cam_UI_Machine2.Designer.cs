@@ -488,7 +488,7 @@ namespace ELVOVEX.Forms
             // 
             this.TxtRoboInstall_Origin.Location = new System.Drawing.Point(303, 20);
             this.TxtRoboInstall_Origin.Name = "TxtRoboInstall_Origin";
-            this.TxtRoboInstall_Origin.PlaceholderText = "X, Y, Z";
+            this._toolTip.SetToolTip(this.TxtRoboInstall_Origin, "X, Y, Z");   // net48 の TextBox に PlaceholderText は無い
             this.TxtRoboInstall_Origin.Size = new System.Drawing.Size(192, 23);
             this.TxtRoboInstall_Origin.TabIndex = 1;
             // 
@@ -505,7 +505,7 @@ namespace ELVOVEX.Forms
             // 
             this.TxtRoboInstall_XDir.Location = new System.Drawing.Point(303, 50);
             this.TxtRoboInstall_XDir.Name = "TxtRoboInstall_XDir";
-            this.TxtRoboInstall_XDir.PlaceholderText = "X, Y, Z";
+            this._toolTip.SetToolTip(this.TxtRoboInstall_XDir, "X, Y, Z");   // net48 の TextBox に PlaceholderText は無い
             this.TxtRoboInstall_XDir.Size = new System.Drawing.Size(192, 23);
             this.TxtRoboInstall_XDir.TabIndex = 3;
             // 
@@ -522,7 +522,7 @@ namespace ELVOVEX.Forms
             // 
             this.TxtRoboInstall_ZDir.Location = new System.Drawing.Point(303, 80);
             this.TxtRoboInstall_ZDir.Name = "TxtRoboInstall_ZDir";
-            this.TxtRoboInstall_ZDir.PlaceholderText = "X, Y, Z";
+            this._toolTip.SetToolTip(this.TxtRoboInstall_ZDir, "X, Y, Z");   // net48 の TextBox に PlaceholderText は無い
             this.TxtRoboInstall_ZDir.Size = new System.Drawing.Size(192, 23);
             this.TxtRoboInstall_ZDir.TabIndex = 5;
             // 

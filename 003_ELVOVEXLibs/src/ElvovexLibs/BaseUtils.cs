@@ -65,6 +65,20 @@ namespace ELVOVEX.Libs
             return Double.Parse(s);
         }
 
+        // "x,y,z" 形式（各 StrF3）の座標・ベクトル文字列
+        public static string StrF3Triple(double x, double y, double z)
+        {
+            return StrF3(x) + "," + StrF3(y) + "," + StrF3(z);
+        }
+
+        // "x,y,z" を 3 要素の配列に（要素数・数値が不正なら FormatException）
+        public static double[] ParseTriple(string s)
+        {
+            var parts = (s ?? "").Split(',');
+            if (parts.Length != 3) throw new FormatException("x,y,z の形式で入力してください: " + s);
+            return Array.ConvertAll(parts, p => ToValue(p.Trim()));
+        }
+
         public static string HeadString(string str, int length)
         {
             return str.Substring(0, Math.Min(length, str.Length));

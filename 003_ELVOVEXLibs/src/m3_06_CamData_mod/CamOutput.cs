@@ -302,7 +302,7 @@ namespace ELVOVEX.Libs {
 
                 // ツールの切替えをPost.xmlのStartCodeに記載
                 string toolstartcode = tool.StartCode.Trim();
-                var prevTool   = ToolPathIndex > 0 ? ToolPaths[ToolPathIndex - 1].Tool : null;
+                var prevTool   = ToolPaths.Take(ToolPathIndex).LastOrDefault(t => t.OutputEnabled)?.Tool;  // 出力しないパスは前後の工具に数えない
                 bool toolStartSkipped = tool.OmitCodeOnSameTool
                     && prevTool != null && prevTool.Name == tool.Name;
                 if (!string.IsNullOrEmpty(toolstartcode) && !toolStartSkipped) {
@@ -582,7 +582,7 @@ namespace ELVOVEX.Libs {
                 {
                     // ツールの停止コードの出力
                     string toolstopcode = tool.StopCode.Trim();
-                    var nextTool = ToolPathIndex + 1 < ToolPaths.Count ? ToolPaths[ToolPathIndex + 1].Tool : null;
+                    var nextTool = ToolPaths.Skip(ToolPathIndex + 1).FirstOrDefault(t => t.OutputEnabled)?.Tool;
                     bool toolStopSkipped = tool.OmitCodeOnSameTool
                         && nextTool != null && nextTool.Name == tool.Name;
                     if (!string.IsNullOrEmpty(toolstopcode) && !toolStopSkipped) {

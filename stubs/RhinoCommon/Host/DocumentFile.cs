@@ -14,16 +14,22 @@ namespace Rhino
         public static RhinoDoc Open(string filePath, out bool wasAlreadyOpen)
         {
             wasAlreadyOpen = false;
-            XElement root;
-            try { root = XDocument.Load(filePath).Root; }
-            catch (Exception ex) { RhinoApp.WriteLine($"Cannot open {filePath}: {ex.Message}"); return null; }
-            if (root?.Name != DocumentFile.RootName) { RhinoApp.WriteLine($"{filePath} is not a model file of the Rhino stand-in."); return null; }
+            var root = DocumentFile.Load(filePath, "open");
+            if (root == null) return null;
             var doc = Replace();
             doc.Path = System.IO.Path.GetFullPath(filePath);
             BeginOpenDocument?.Invoke(null, new DocumentOpenEventArgs(doc, doc.Path));
             DocumentFile.Read(doc, root);
             EndOpenDocument?.Invoke(null, new DocumentOpenEventArgs(doc, doc.Path));
             return doc;
+        }
+
+        /// <summary>Adds the file's layers (merged by full path), groups, blocks (kept when the name exists) and objects (new ids).</summary>
+        public bool Import(string filePath)
+        {
+            var root = DocumentFile.Load(filePath, "import");
+            if (root != null) DocumentFile.Import(this, root);
+            return root != null;
         }
 
         public bool Save() => !string.IsNullOrEmpty(Path) && SaveAs(Path);
@@ -67,6 +73,16 @@ namespace Rhino
     {
         internal static readonly XName RootName = "rhino-standin-model";
         private static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+
+        internal static XElement Load(string filePath, string verb)
+        {
+            XElement root;
+            try { root = XDocument.Load(filePath).Root; }
+            catch (Exception ex) { RhinoApp.WriteLine($"Cannot {verb} {filePath}: {ex.Message}"); return null; }
+            if (root?.Name == RootName) return root;
+            RhinoApp.WriteLine($"{filePath} is not a model file of the Rhino stand-in.");
+            return null;
+        }
 
         internal static XElement Write(RhinoDoc doc, FileWriteOptions options)
         {
@@ -144,6 +160,52 @@ namespace Rhino
             }
         }
 
+        internal static void Import(RhinoDoc doc, XElement root)
+        {
+            var layers = root.Elements("layer").ToList();
+            var layerMap = new int[layers.Count];
+            var layerIds = new Dictionary<Guid, int>();
+            for (int i = 0; i < layers.Count; i++)
+            {
+                var e = layers[i];
+                layerMap[i] = doc.Layers.CurrentLayerIndex;
+                if ((bool)e.Attribute("deleted")) continue;
+                var parent = layerIds.TryGetValue((Guid)e.Attribute("parent"), out int p) ? doc.Layers[p] : null;
+                string name = (string)e.Attribute("name");
+                int idx = doc.Layers.FindByFullPath(parent == null ? name : parent.FullPath + "::" + name, -1);
+                if (idx < 0) idx = doc.Layers.Add(new Layer { Name = name, ParentLayerId = parent?.Id ?? Guid.Empty, Color = Color.FromArgb((int)e.Attribute("color")), IsVisible = (bool)e.Attribute("visible") });
+                if (idx >= 0) layerIds[(Guid)e.Attribute("id")] = layerMap[i] = idx;
+            }
+            var groupMap = root.Elements("group").Select(e => doc.Groups.Add((string)e.Attribute("name")) is int g && g >= 0 ? g : doc.Groups.Add((string)null)).ToArray();
+            RhinoObject Remap(RhinoObject o)
+            {
+                if (o == null) return null;
+                var a = o.Attributes;
+                a.LayerIndex = a.LayerIndex >= 0 && a.LayerIndex < layerMap.Length ? layerMap[a.LayerIndex] : doc.Layers.CurrentLayerIndex;
+                var groups = a.GetGroupList() ?? new int[0];
+                foreach (var g in groups) a.RemoveFromGroup(g);
+                foreach (var g in groups) if (g < groupMap.Length) a.AddToGroup(groupMap[g]);
+                return o;
+            }
+            var blocks = new List<InstanceDefinition>();
+            foreach (var e in root.Elements("block"))
+            {
+                var def = (bool)e.Attribute("deleted") ? null : doc.InstanceDefinitions.Find((string)e.Attribute("name"));
+                if (def == null && !(bool)e.Attribute("deleted"))
+                {
+                    def = new InstanceDefinition { Name = (string)e.Attribute("name"), Id = Guid.NewGuid(), Description = (string)e.Attribute("description") };
+                    def.Objects = e.Elements("object").Select(x => Remap(ReadObject(doc, x, blocks))).Where(o => o != null).ToList();
+                    doc.InstanceDefinitions.AddRestored(def);
+                }
+                blocks.Add(def);
+            }
+            foreach (var e in root.Elements("object"))
+            {
+                var obj = Remap(ReadObject(doc, e, blocks));
+                if (obj != null) doc.Objects.AddObject(obj, obj.Attributes, Guid.Empty);
+            }
+        }
+
         private static XElement WriteObject(RhinoObject o)
         {
             var a = o.Attributes;
@@ -164,7 +226,8 @@ namespace Rhino
             return e;
         }
 
-        private static RhinoObject ReadObject(RhinoDoc doc, XElement e)
+        /// <summary>blocks: the file's block definitions by file index (import); null = the document's own.</summary>
+        private static RhinoObject ReadObject(RhinoDoc doc, XElement e, IList<InstanceDefinition> blocks = null)
         {
             var a = new ObjectAttributes
             {
@@ -183,7 +246,10 @@ namespace Rhino
                     M00 = m[0], M01 = m[1], M02 = m[2], M03 = m[3], M10 = m[4], M11 = m[5], M12 = m[6], M13 = m[7],
                     M20 = m[8], M21 = m[9], M22 = m[10], M23 = m[11], M30 = m[12], M31 = m[13], M32 = m[14], M33 = m[15],
                 };
-                obj = new InstanceObject(doc.InstanceDefinitions[(int)e.Attribute("block")], x);
+                int b = (int)e.Attribute("block");
+                var def = blocks == null ? doc.InstanceDefinitions[b] : b < blocks.Count ? blocks[b] : null;
+                if (def == null) return null;
+                obj = new InstanceObject(def, x);
             }
             else
             {

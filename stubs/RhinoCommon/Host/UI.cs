@@ -61,6 +61,31 @@ namespace Rhino.UI
             return w != null;
         }
 
+        /// <summary>The message goes to the command line; with more than an OK button the answer is typed (Enter = first button, cancel = last).</summary>
+        public static DialogResult ShowMessageBox(string message, string title, MessageBoxButtons buttons, MessageBoxIcon icon)
+        {
+            RhinoApp.WriteLine($"[{title}] {message}");
+            var answers = buttons switch
+            {
+                MessageBoxButtons.OKCancel => new[] { DialogResult.OK, DialogResult.Cancel },
+                MessageBoxButtons.YesNo => new[] { DialogResult.Yes, DialogResult.No },
+                MessageBoxButtons.YesNoCancel => new[] { DialogResult.Yes, DialogResult.No, DialogResult.Cancel },
+                MessageBoxButtons.RetryCancel => new[] { DialogResult.Retry, DialogResult.Cancel },
+                MessageBoxButtons.AbortRetryIgnore => new[] { DialogResult.Abort, DialogResult.Retry, DialogResult.Ignore },
+                _ => new[] { DialogResult.OK },
+            };
+            if (answers.Length == 1) return answers[0];
+            while (true)
+            {
+                string w = CommandLine.Next(string.Join("/", answers));
+                if (w == null) return answers[answers.Length - 1];
+                if (w.Length == 0) return answers[0];
+                foreach (var a in answers)
+                    if (string.Equals(a.ToString(), w.TrimStart('_'), StringComparison.OrdinalIgnoreCase)) return a;
+                RhinoApp.WriteLine("Unknown input: " + w);
+            }
+        }
+
         /// <summary>Asks a file name (Enter keeps the default); relative names are taken in initialDirectory.</summary>
         internal static bool AskFileName(string title, string initialDirectory, ref string fileName, bool mustExist)
         {

@@ -16,8 +16,9 @@ namespace IxneRa
         /// <returns>起動に成功した場合はtrue</returns>
         public static bool LaunchAndImportPackage(string packageFilePath)
         {
-            // 0. 現在のプロセス実行ファイルのパスを取得 (dotnet host や Rhino.exe)
-            string? rhinoExePath = Process.GetCurrentProcess().MainModule?.FileName;
+            // 0. 現在のプロセス実行ファイルのパスを取得 (dotnet host や Rhino.exe)。設定 RHINO_STANDIN_EXE があれば Rhino の代役ホスト（プラグインは引数で渡す）
+            string? hostExe = Environment.GetEnvironmentVariable("RHINO_STANDIN_EXE");
+            string? rhinoExePath = string.IsNullOrEmpty(hostExe) ? Process.GetCurrentProcess().MainModule?.FileName : hostExe;
             if (string.IsNullOrEmpty(rhinoExePath))
             {
                 Log.Error("RhinoInstanceLauncher: Rhino実行ファイルのパスを取得できませんでした。");
@@ -30,6 +31,7 @@ namespace IxneRa
                 FileName = rhinoExePath,
                 UseShellExecute = true
             };
+            if (!string.IsNullOrEmpty(hostExe)) startInfo.ArgumentList.Add(typeof(RhinoInstanceLauncher).Assembly.Location);
             startInfo.ArgumentList.Add("/nosplash");
 
             // 2. 自動インポート用の引数を明示的に組み立てる

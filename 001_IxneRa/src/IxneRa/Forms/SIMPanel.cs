@@ -636,7 +636,7 @@ namespace IxneRa
                 }
                 else
                 {
-                    var ask = MessageBox.Show(
+                    var ask = Rhino.UI.Dialogs.ShowMessageBox(
                         "シミュレーションに使う機械設定を選んでください。\n\n" +
                         "[はい]  … パッケージ付随の機械（" + pkg.Machine.Name + "）を使う（推奨・Gコードと整合）\n" +
                         "[いいえ] … このインスタンスの機械を使う\n" +
@@ -739,7 +739,7 @@ namespace IxneRa
                 if (File.Exists(full)) return;   // 既に解決済み（実在）
             }
 
-            var ans = MessageBox.Show(
+            var ans = Rhino.UI.Dialogs.ShowMessageBox(
                 "機械（" + mc.Name + "）の3Dモデルファイルが見つかりません。\n" +
                 "再リンクしますか？",
                 "SIMパッケージ取込：機械モデルの再リンク",
@@ -969,11 +969,11 @@ namespace IxneRa
                 print_items(bm.Move);
                 print_items(bm.Atc);
                 print_items(bm.Apc);
-                void print_items(BlockNameGuidCollection items)
+                void print_items(BlockNameGuidArray items)
                 {
                     foreach (var item in items.Items)
                     {
-                        RhUtils.DebugStr($"{items.Group}: {item.BlockName} : {item.Guid}");
+                        RhUtils.DebugStr($"{items.BlockHeader}: {item.BlockName} : {item.BlockGuid}");
                     }
                 }
 

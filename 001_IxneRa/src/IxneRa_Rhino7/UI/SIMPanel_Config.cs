@@ -88,7 +88,7 @@ namespace IxneRa
             if (e.ColumnIndex == 1) // オフセットコード
             {
                 string newCode = (cell.Value?.ToString() ?? "").Trim();
-                woTable.GetOffsetSystem(wkNo).OffsetCode = newCode;
+                _editingWorkOffsetTable.GetOffsetSystem(wkNo).OffsetCode = newCode;
                 cell.Value = newCode;
             }
             else if (e.ColumnIndex > 1) // X〜W
@@ -96,7 +96,7 @@ namespace IxneRa
                 int axisIndex = e.ColumnIndex - 2; // 0:X, 1:Y, ...
                 if (double.TryParse(cell.Value?.ToString(), out double val))
                 {
-                    woTable.SetOffset(wkNo, axisIndex, val);
+                    _editingWorkOffsetTable.SetOffset(wkNo, axisIndex, val);
                     cell.Value = val.ToString("F3");
                 }
                 else
@@ -106,7 +106,7 @@ namespace IxneRa
                         "エラー",
                         MessageBoxButtons.OK,
                         MessageBoxIcon.Error);
-                    cell.Value = woTable.GetOffsetSystem(wkNo)?.GetOffset(axisIndex).ToString("F3");
+                    cell.Value = _editingWorkOffsetTable.GetOffsetSystem(wkNo)?.GetOffset(axisIndex).ToString("F3");
                     return;
                 }
             }

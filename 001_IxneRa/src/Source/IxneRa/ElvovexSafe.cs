@@ -20,5 +20,12 @@ namespace IxneRa
                 return Result.Failure;
             }
         }
+
+        /// <summary>コマンドの失敗をログに残し、利用者に知らせる（例外にはしない）。</summary>
+        public static void NotifyFailure(string message, string title)
+        {
+            Log.Warning("{Title}: {Message}", title, message);
+            ElvovexRhinoWinForms.MessageOK(message, title);
+        }
     }
 }

@@ -120,7 +120,9 @@ public class ConfigForm : System.Windows.Forms.Form
         if (selected == ElvovexDataStore.PropertyProfile) return;
 
         ElvovexDataStore.PropertyProfile = selected;
-        _camProperty.LoadFromLocalFile();
+        // 無いファイルは標準のものを読み込み済み。その通知（例外）はメッセージで示す
+        try { _camProperty.LoadFromLocalFile(); }
+        catch (ElvovexException ex) { System.Windows.Forms.MessageBox.Show(ex.Message); }
         PropertyDataChanged = true;
     }
 

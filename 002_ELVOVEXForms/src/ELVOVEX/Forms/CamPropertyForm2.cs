@@ -191,8 +191,7 @@ namespace ELVOVEX.Forms
             PropertyData2.Machines.Items = UC_Machine.DataList.ToList();
             PropertyData2.Tools.Items = UC_Tool.DataList.ToList();
 
-            BeforeSave?.Invoke(PropertyData2);
-            PropertyData2.SaveToLocalFile();
+            SaveToLocal(PropertyData2);
 
             LastSaveMessage = $"新スキーマプレビューを保存しました。" +
                               $"Paths={ElvovexDataStore.PreviewFilePath("paths")} " +
@@ -202,6 +201,13 @@ namespace ELVOVEX.Forms
 
             //  ファイルに保存したとき保存完了イベントを発行する.
             OnSave?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>保存フック（BeforeSave）を呼んでローカルファイルへ保存する（旧形式の CamPropertyForm が差し替える）。</summary>
+        protected virtual void SaveToLocal(CamPropertyData2 data)
+        {
+            BeforeSave?.Invoke(data);
+            data.SaveToLocalFile();
         }
 
         /// <summary>

@@ -294,7 +294,7 @@ namespace ELVOVEX.Forms {
 			this.ChkSemicolonToNewline.Checked = data.SemicolonToNewline;
 			switch (data.OutputCharSet) {
 				case GCodeCharSet.Classic: this.RbtnCharSetClassic.Checked = true; break;
-				case GCodeCharSet.Sjis:    this.RbtnCharSetSjis.Checked = true;    break;
+				case GCodeCharSet.ShiftJis:    this.RbtnCharSetSjis.Checked = true;    break;
 				default:                  this.RbtnCharSetUtf8.Checked = true;    break;
 			}
 			InitSimTable(data.SimTable);
@@ -343,7 +343,7 @@ namespace ELVOVEX.Forms {
 				data.APCCode = BaseUtils.NormalizeEol(this.TxtAPCCode.Text);
 				data.SemicolonToNewline = ChkSemicolonToNewline.Checked;
 				data.OutputCharSet = RbtnCharSetClassic.Checked ? GCodeCharSet.Classic
-					: RbtnCharSetSjis.Checked ? GCodeCharSet.Sjis : GCodeCharSet.Utf8;
+					: RbtnCharSetSjis.Checked ? GCodeCharSet.ShiftJis : GCodeCharSet.Utf8;
 
 				if (this.RbXYZ.Checked) data.MachineAxis = MachineAxis.XYZ;
 				else if (this.RbXYZA.Checked) data.MachineAxis = MachineAxis.XYZA;

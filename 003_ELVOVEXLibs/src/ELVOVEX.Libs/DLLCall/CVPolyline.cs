@@ -1,3 +1,4 @@
+// Managed wrapper over the native cavalier_contours_ffi polyline library (CallNormalFFI), written from its callers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -49,12 +50,10 @@ namespace ELVOVEX.Libs
         IntPtr _pline;
 
         public List<CVPoint> Points { get; }
-        public bool IsClosed { get; }
 
         public CVPolyline(List<CVPoint> points, bool closed)
         {
             Points = new List<CVPoint>(points);
-            IsClosed = closed;
             var v = Points.Select(p => new CavcVertex { X = p.X, Y = p.Y, Bulge = p.Bg }).ToArray();
             Check(CallNormalFFI.cavc_pline_create(v, (uint)v.Length, (byte)(closed ? 1 : 0), out _pline));
         }
@@ -67,8 +66,6 @@ namespace ELVOVEX.Libs
             var v = new CavcVertex[n];
             if (n > 0) Check(CallNormalFFI.cavc_pline_get_vertex_data(pline, v));
             Points = v.Select(x => new CVPoint(x.X, x.Y, x.Bulge)).ToList();
-            Check(CallNormalFFI.cavc_pline_get_is_closed(pline, out byte c));
-            IsClosed = c != 0;
         }
 
         public double Area
@@ -88,7 +85,11 @@ namespace ELVOVEX.Libs
             GC.SuppressFinalize(this);
         }
 
-        ~CVPolyline() => CallNormalFFI.cavc_pline_f(_pline);
+        ~CVPolyline()
+        {
+            if (_pline != IntPtr.Zero)
+                CallNormalFFI.cavc_pline_f(_pline);
+        }
 
         /// <summary>
         /// 外形（CCW）と島（CW）をまとめて 1 回オフセットする。Item1 = CCW の輪郭、Item2 = CW の輪郭（残った島）。

@@ -16,6 +16,7 @@ using System.Xml.Serialization;
 using static ELVOVEX.Libs.GCodeBlockSim;
 using static ELVOVEX.Libs.RhUtils;
 using Point = System.Drawing.Point;
+using Timer = System.Windows.Forms.Timer;
 
 
 namespace IxneRa
@@ -35,7 +36,6 @@ namespace IxneRa
         bool TrackBarDurationCallbackEnable = true;
         double _totalDurationSec = -0.01;
         const int TrackBarDurationTicksPerSec = 10;
-        public enum PlayState { Disable, Play, Pause, Stop }
         public PlayState CurrentPlayState = PlayState.Disable;
         DateTime _PrevSimTime = DateTime.MinValue;
         DateTime _PrevBlockTime = DateTime.MinValue;

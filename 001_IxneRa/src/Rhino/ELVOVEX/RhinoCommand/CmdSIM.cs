@@ -8,15 +8,8 @@ using Rhino.Geometry;
 using Rhino.Input;
 using Rhino.Input.Custom;
 using Rhino.Runtime;
-using ELVOVEX.CAMBase;
-using ELVOVEX.CNC.Gcodes;
 using ELVOVEX.Forms;
-using ELVOVEX.Gemo;
 using ELVOVEX.Libs;
-using ELVOVEX.Libs.Uis;
-using ELVOVEX.Machines;
-using ELVOVEX.Machines.Sim;
-using ELVOVEX.MotionXYZ;
 
 namespace IxneRa
 {

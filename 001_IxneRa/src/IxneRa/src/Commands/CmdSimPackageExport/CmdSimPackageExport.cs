@@ -5,6 +5,7 @@ using Rhino.Input.Custom;
 using Rhino.UI;
 using ELVOVEX.Forms;
 using ELVOVEX.Libs;
+using OpenFileDialog = Rhino.UI.OpenFileDialog;
 
 namespace IxneRa
 {
