@@ -151,7 +151,7 @@ public class CmdAxisRefProject : Command {
             Vector3d normalCrossTangent = Vector3d.CrossProduct(curveTangent, normal);
             normalCrossTangent.Unitize();
             var pv = new PV3(p, curveTangent, normal, normalCrossTangent, "") {
-                ToolLoc =m?.ToolLoc ?? ToolLocation.Center,
+                ToolLoc =m?.ToolLoc ?? ToolLocation.Center_G40,
             };
             pvLine.Points.Add(pv);
         }

@@ -50,7 +50,7 @@ public class CmdAxisSrfNormal : Command {
         if (!AxisNormalHelper.TryGetProjectionParams(doc, out MachineAxis? projAxis
                                                           , out Plane projBasePlane, out double projMaxCrossingDeg)) return Result.Cancel;
         // バフ接触角度の指定が必要か
-        var JustUseToolAsAngle = projAxis == MachineAxis.FourFiveAxes;
+        var JustUseToolAsAngle = projAxis == MachineAxis.BF6Ax;
         RhUtils.DebugStr($"機械の軸構成: {projAxis} から、バフの接触角の指定が必要か判定");
 
         // 曲線を選択してもらう
@@ -157,7 +157,7 @@ public class CmdAxisSrfNormal : Command {
             }
 
             var m = IxneRaPlugin.Instance.CamProperty.Paths.GetCurrentItem();
-            Polyline polyline = CurveConvert.ToPolyline(curve, precision: m?.PathPrec ?? default, doc);
+            Polyline polyline = CurveConvert.ToPolyline(curve, p: m?.PathPrec ?? default, doc);
             double rotateLength = 0,rotateStart=0,rotateEnd=0;
             if (DM != DirMethod.CurveTangent) {
                 Point3d pS = polyline[0], pE = polyline[polyline.Count - 1];
@@ -232,7 +232,7 @@ public class CmdAxisSrfNormal : Command {
 
                 Vector3d third = Vector3d.CrossProduct(parallel, deviation);
                 var pv=new PV3(closestPoint, parallel, deviation, third, "") {
-                    ToolLoc =m?.ToolLoc ?? ToolLocation.Center,
+                    ToolLoc =m?.ToolLoc ?? ToolLocation.Center_G40,
                 };
                 pvLine.Points.Add(pv);
             }
@@ -263,8 +263,8 @@ public class CmdAxisSrfNormal : Command {
     protected bool UserInputRotateInDeg(string prompt, double defaultAngle, out double rotate) {
         var gn = new GetNumber();
         gn.SetCommandPrompt(prompt);
-        gn.SetLowerLimit(-3600, allowEquality: false);
-        gn.SetUpperLimit(3600, allowEquality: false);
+        gn.SetLowerLimit(-3600, strictlyGreaterThan: true);
+        gn.SetUpperLimit(3600, strictlyLessThan: true);
         gn.AcceptNothing(true);
         gn.SetDefaultNumber(defaultAngle);
 
@@ -292,7 +292,7 @@ public class CmdAxisSrfNormal : Command {
         var gp = new GetPoint();
         gp.SetCommandPrompt("Specify vector by picking two points or entering x,y,z");
         gp.AcceptString(true);
-        gp.AcceptNumber(true, acceptUndefined: false);
+        gp.AcceptNumber(true, acceptZero: false);
         gp.EnableTransparentCommands(true);
 
         // ダイナミック描画を有効化

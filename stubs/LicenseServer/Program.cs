@@ -17,14 +17,18 @@ static class Program
         while (true)
         {
             var ctx = listener.GetContext();
-            var (status, body) = Answer(ctx.Request.HttpMethod, ctx.Request.Url.AbsolutePath);
-            Console.WriteLine($"{ctx.Request.HttpMethod} {ctx.Request.Url.AbsolutePath} -> {status}");
-            var bytes = Encoding.UTF8.GetBytes(body);
-            ctx.Response.StatusCode = status;
-            ctx.Response.ContentType = "application/json";
-            ctx.Response.ContentLength64 = bytes.Length;
-            ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            ctx.Response.Close();
+            try
+            {
+                var (status, body) = Answer(ctx.Request.HttpMethod, ctx.Request.Url.AbsolutePath);
+                Console.WriteLine($"{ctx.Request.HttpMethod} {ctx.Request.Url.AbsolutePath} -> {status}");
+                var bytes = Encoding.UTF8.GetBytes(body);
+                ctx.Response.StatusCode = status;
+                ctx.Response.ContentType = "application/json";
+                ctx.Response.ContentLength64 = bytes.Length;
+                ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                ctx.Response.Close();
+            }
+            catch (Exception ex) { Console.WriteLine("request failed: " + ex.Message); }   // a client that went away
         }
     }
 

@@ -10,7 +10,7 @@ using Rhino.Runtime;
 namespace RhinoHost
 {
     /// <summary>
-    /// Usage: RhinoHost.exe plugin.dll… [/rhino-switch…]. Lines read from stdin on a background thread are run
+    /// Usage: RhinoHost.exe plugin.dll|.rhp… [/rhino-switch…]. Lines read from stdin on a background thread are run
     /// one after another on the UI thread; a command's prompts take the following lines. Exit or end of input quits.
     /// </summary>
     public static class Program
@@ -29,9 +29,14 @@ namespace RhinoHost
             _ = s_ui.Handle;   // hidden window: typed lines reach the UI thread through it
             StandInHost.ReadLine = ReadLineWhilePumping;
             RegisterCommands();
-            // Rhino's own switches (/nosplash, /smpautoimport=…) stay for the plug-in to read
-            foreach (string path in args.Where(a => !a.StartsWith("/")))
+            // as Rhino does: a plug-in's own dependencies are found beside it (also those named by the framework, e.g. resource readers)
+            var dirs = new List<string>();
+            AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
+                dirs.Select(d => Path.Combine(d, new AssemblyName(e.Name).Name + ".dll")).Where(File.Exists).Select(Assembly.LoadFrom).FirstOrDefault();
+            // plug-ins are the .dll / .rhp arguments; Rhino's own switches (/nosplash, /smpautoimport=…) stay for the plug-in to read
+            foreach (string path in args.Where(a => a.EndsWith(".dll", StringComparison.OrdinalIgnoreCase) || a.EndsWith(".rhp", StringComparison.OrdinalIgnoreCase)))
             {
+                dirs.Add(Path.GetDirectoryName(Path.GetFullPath(path)));
                 var plugIn = StandInHost.LoadPlugIn(Assembly.LoadFrom(Path.GetFullPath(path)), out string error);
                 if (plugIn == null)
                 {

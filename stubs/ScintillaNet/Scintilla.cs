@@ -1,6 +1,6 @@
 // Stand-in for the ScintillaNet.WinForms editor control (not served): not its code, written from the SIM panel's calls.
-// A RichTextBox keeps the text; styles and indicators are kept per character as data, and the full-box indicators
-// are shown as a background colour.
+// A RichTextBox keeps the text; styles and indicators are kept per character as data, and the indicators of the
+// executing line are shown on the text.
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
@@ -122,11 +122,27 @@ namespace ScintillaNet.WinForms
             uint bit = 1u << IndicatorCurrent;
             int end = System.Math.Min(position + length, m_indicatorsAt.Length);
             for (int i = System.Math.Max(position, 0); i < end; i++) m_indicatorsAt[i] = on ? m_indicatorsAt[i] | bit : m_indicatorsAt[i] & ~bit;
-            var ind = m_indicators[IndicatorCurrent];
-            if (ind.Style != IndicatorStyle.FullBox || end <= position) return;
+            if (end > position) Show(position, end - position);
+        }
+
+        // Shown on the text (Mono's RichTextBox paints no background): a full box as bold text in its colour darkened, a composition line as underline.
+        private void Show(int position, int length)
+        {
+            Color? box = null;
+            bool line = false;
+            for (int i = 0; i < m_indicators.Length; i++)
+            {
+                if ((m_indicatorsAt[position] & (1u << i)) == 0) continue;
+                var c = m_indicators[i].ForeColor;
+                if (m_indicators[i].Style == IndicatorStyle.FullBox) box = Color.FromArgb(c.R / 2, c.G / 2, c.B / 2);
+                if (m_indicators[i].Style == IndicatorStyle.CompositionThick) line = true;
+            }
             int s = SelectionStart, l = SelectionLength;
-            Select(position, end - position);
-            SelectionBackColor = on ? ind.ForeColor : BackColor;
+            string text = Text;
+            while (length > 0 && (text[position + length - 1] == '\n' || text[position + length - 1] == '\r')) length--;
+            Select(position, length);
+            SelectionFont = new Font(Font, (box != null ? FontStyle.Bold : FontStyle.Regular) | (line ? FontStyle.Underline : FontStyle.Regular));
+            SelectionColor = box ?? ForeColor;
             Select(s, l);
         }
 

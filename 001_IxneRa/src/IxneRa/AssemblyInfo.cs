@@ -1,4 +1,5 @@
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 // プラグインのアセンブリ情報。Rhino はアセンブリの Guid をプラグイン ID として使う（変更しないこと）
@@ -11,3 +12,4 @@ using System.Runtime.InteropServices;
 [assembly: AssemblyVersion("1.0.0.0")]
 [assembly: AssemblyFileVersion("1.0.0.0")]
 [assembly: AssemblyInformationalVersion("1.0.0")]
+[assembly: InternalsVisibleTo("IxneRa.Tests")]   // テストはプラグインの内部状態（CamProperty など）を読む

@@ -18,6 +18,8 @@ using Rhino.UI;
 using ELVOVEX.Libs;
 using ELVOVEX.Forms;
 using System.IO;
+using OpenFileDialog = System.Windows.Forms.OpenFileDialog;
+using SaveFileDialog = System.Windows.Forms.SaveFileDialog;
 
 namespace IxneRa
 {

@@ -362,6 +362,7 @@ namespace IxneRa
             if (processCurves.Count > 0)
             {
                 int groupIndex = doc.Groups.Add("ElvovexPocket");
+                if (groupIndex < 0) groupIndex = doc.Groups.Add(new List<Guid>());   // 同名のグループが既にあると -1 になるため名前なしで作る
                 List<System.Guid> outputIds = new List<System.Guid>();
                 foreach (var (localCurve, isRamp, applyRamp) in processCurves)
                 {

@@ -21,13 +21,10 @@ using static IxneRa.SIMPanel;
 using System.Diagnostics.Tracing;
 using System.Runtime;
 using System.Threading.Tasks;
-using System.Transactions;
 using System.Windows.Forms;
-using static System.Runtime.InteropServices.JavaScript.JSType;
 using Rhino.Render;
 using Version = System.Version;
 using Rhino.Render.ChangeQueue;
-using System.Runtime.Intrinsics.Arm;
 namespace IxneRa
 {
 	/// <summary>
@@ -49,6 +46,11 @@ namespace IxneRa
 		internal List_PVLine CamPathResult_PV_Continuous = new List_PVLine();
 		internal List<(Guid, Rhino.Geometry.Vector3d)>? CamPathResult_DrillHoles = null;
 		internal (bool, bool)? PresetSimPackageExportFromCAMPanel = null;
+		internal bool? PresetCncSimExportRunAfterFromCAMPanel = null;      // CNCシミュレーター出力後に起動するか（CAMパネルからの一度きりの指定）
+		internal double? CamPathResult_ZStartOverride = null;              // 画面で指定された加工開始Z（使ったら null に戻す）
+		internal double? CamPathResult_ZEndOverride = null;                // 画面で指定された加工終了Z（同上）
+		internal List<(double z, List<Guid> ids)>? CamPathResult_LayeredIds_AtOwnZ = null;  // 荒加工：層ごとの曲線 ID
+		internal CncSimStockMesh? StockMesh = null;                        // AlbenoCNCSim 用の素材（mm）
 		internal BlockNameManager BlockManager = new BlockNameManager();
 		internal string GCodeText = "";
 		internal bool GCodeSimUpdated = false;
@@ -157,7 +159,7 @@ namespace IxneRa
 				Rhino.UI.Panels.OpenPanel(SIMPanel.PanelId);
 
 				// showSummary: false（モーダル Summary ダイアログはスキップ）
-				bool ok = panel.ImportSimPackage(importPath, showSummary: false, loadOps: true);
+				bool ok = panel.ImportSimPackage(importPath, mergeLayers: false, autoEnable: true);
 				Log.Information("OnFirstIdle_AutoImportSimPackage: 完了 ok={Ok}", ok);
 			}
 			catch (Exception ex)
@@ -305,7 +307,8 @@ namespace IxneRa
 			ElvovexConfig.ApplyLang(Config.EffectiveLang());
 
 			CamProperty = new CamPropertyData();
-			CamProperty.LoadFromLocalFile(); // LoadFile
+			try { CamProperty.LoadFromLocalFile(); } // LoadFile
+			catch (ElvovexException ex) { Rhino.RhinoApp.WriteLine(ex.Message); } // 無いファイルは標準データで補った通知
 			TrimMachinesToLimit(CamProperty);
 			CamProperty.Machines.CurrentItemChanged += CurrentMachineChanged;
 			CamOutputData = new CamOutput();

@@ -22,7 +22,5 @@ namespace IxneRa
         }
 
         public void AddLine(string line) => _text.AppendText(line + Environment.NewLine);
-
-        public string Lines => _text.Text;
     }
 }

@@ -183,7 +183,7 @@ namespace IxneRa
 				var w = Vector3d.CrossProduct(tangent, n);
 				var pv = new PV3(X, tangent, n, w, "")
 				{
-					ToolLoc = path != null ? (ToolLocation)(int)path.ToolLoc.ToolLoc : ToolLocation.Left
+					ToolLoc = path != null ? (ToolLocation)(int)path.ToolLoc.ToolLoc : ToolLocation.Left_G41
 				};
 				pvLine.Points.Add(pv);
 			}
@@ -271,8 +271,8 @@ namespace IxneRa
 			IxneRaPlugin.Instance.CamPathResult_PV_Continuous.Add(pvLine);
 
 			// 6自由度の機械でボールエンド工具を使う場合は、引出線による回転指示を適用する
-			if (MachineAxisKindExtensions.Is6DoF(machineAxis)
-				&& IxneRaPlugin.Instance.CamProperty.Tools.GetCurrentItem()?.Shape.ToolShape == ToolShape.BallNose)
+			if (MachineAxisKindExtensions.Is6DoF(machineAxis.GetValueOrDefault())
+				&& IxneRaPlugin.Instance.CamProperty.Tools.GetCurrentItem()?.Shape.ToolShape == ToolShape.Ball)
 			{
 				var leaderResult = AxisLeaderRotationHelper.PromptAndApply(doc, new List<PVLine> { pvLine });
 				if (leaderResult != Result.Success) return leaderResult;

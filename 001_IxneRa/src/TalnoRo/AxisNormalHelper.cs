@@ -19,7 +19,7 @@ namespace IxneRa
         internal static Vector3d ProjectNormal(Vector3d worldNormal, MachineAxis? machineAxis, Plane refPlane, out double deviationDeg)
         {
             deviationDeg = 0;
-            if (!machineAxis.HasValue || machineAxis == MachineAxis.XYZ || machineAxis == MachineAxis.Extrude)
+            if (!machineAxis.HasValue || machineAxis == MachineAxis.XYZ || machineAxis == MachineAxis.None)
                 return worldNormal; // 他マシン(押し出し・全方向等): 射影なし
 
             var worldToLocal = CPlaneTransform.GetWorldToLocalTransform(refPlane);
@@ -29,14 +29,14 @@ namespace IxneRa
             bool wasDegenerate = false;
             switch (machineAxis)
             {
-                case MachineAxis.A: // ローカルZ軸に固定
+                case MachineAxis.XYZ: // ローカルZ軸に固定
                     localNormal = new Vector3d(0, 0, 1);
                     wasDegenerate = true;
                     break;
-                case MachineAxis.B: // ZX平面への射影（Y=0）
+                case MachineAxis.XYZB: // ZX平面への射影（Y=0）
                     localNormal.Y = 0;
                     break;
-                case MachineAxis.C: // YZ平面への射影（X=0）
+                case MachineAxis.XYZA: // YZ平面への射影（X=0）
                     localNormal.X = 0;
                     break;
             }

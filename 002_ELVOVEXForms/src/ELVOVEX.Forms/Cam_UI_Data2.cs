@@ -11,7 +11,7 @@ namespace ELVOVEX.Forms;
 /// </summary>
 public abstract class Cam_UI_Data2<T> : UserControl where T : class
 {
-    public enum EnumFormMode { None, Browse, Edit, Add }
+    public enum EnumFormMode { None, Browse, Edit }
 
     /// <summary>コントロールマップへの登録（プロパティ、入力、見出し、値の読み書き、値の型）</summary>
     protected delegate void RegisterEntry(PropertyInfo property, Control input, Label caption,
@@ -107,8 +107,8 @@ public abstract class Cam_UI_Data2<T> : UserControl where T : class
                 AddField(PnlTop, p.Name, p, p.PropertyType, d => p.GetValue(d), (d, v) => p.SetValue(d, v), register);
                 continue;
             }
-            var table = new TableLayoutPanel { Dock = DockStyle.Fill, AutoScroll = true, ColumnCount = 2 };
-            var page = new TabPage(CamPropRes.ResourceManager.GetString("Tab" + p.Name, CamPropRes.Culture) ?? p.Name) { Name = "Tp" + p.Name };
+            var table = new TableLayoutPanel { Dock = DockStyle.Top, AutoSize = true, ColumnCount = 2 };
+            var page = new TabPage(CamPropRes.ResourceManager.GetString("Tab" + p.Name, CamPropRes.Culture) ?? p.Name) { Name = "Tp" + p.Name, AutoScroll = true };
             page.Controls.Add(table);
             EditTabCtrl.TabPages.Add(page);
             AddGroup(table, p.Name, p.PropertyType, d => p.GetValue(d)!, register);
@@ -199,7 +199,7 @@ public abstract class Cam_UI_Data2<T> : UserControl where T : class
     /// <summary>一覧の現在アイテム（一覧が無ければ表示中のアイテム）</summary>
     protected T? CurrentItem => _getCurrent != null ? _getCurrent() : _editTarget;
 
-    public void DataToForm(T data)
+    private void DataToForm(T data)
     {
         _editTarget = data;
         CbxName.Text = _getName(data);
@@ -216,7 +216,7 @@ public abstract class Cam_UI_Data2<T> : UserControl where T : class
         SaveControls(data);
     }
 
-    public void RefreshNames()
+    private void RefreshNames()
     {
         while (CbxName.Items.Count > _dataList!.Count) CbxName.Items.RemoveAt(_dataList.Count);
         while (CbxName.Items.Count < _dataList.Count) CbxName.Items.Add("");

@@ -12,6 +12,14 @@ public static class PVLeadArc
 
     public static void AddLeads(PVLine pv, double radius, double angleDeg,
         PrecisionParams prec, RhinoDoc doc)
+        => AddLeads(pv, radius, angleDeg, prec, doc, 1.0, false, null, null, 0.0, null);
+
+    // arcDensity: 円弧の点密度の倍率。followPV（通過曲線 curve があるとき）: 円弧上の工具軸を
+    // leadInNormal / leadOutNormal（円弧の点 → 法線）へ coef[%] だけ端点の工具軸から寄せる。
+    // 先頭に足した点の数だけ pv.FeedChanges の index をずらす。
+    public static void AddLeads(PVLine pv, double radius, double angleDeg,
+        PrecisionParams prec, RhinoDoc doc, double arcDensity, bool followPV, Curve curve,
+        Func<Point3d, Vector3d> leadInNormal, double coef, Func<Point3d, Vector3d> leadOutNormal)
     {
         if (pv == null || pv.Points == null || doc == null) return;
         if (radius <= Eps || angleDeg <= Eps || pv.Points.Count < 2) return;
@@ -19,14 +27,36 @@ public static class PVLeadArc
         var sweep = RhinoMath.ToRadians(angleDeg);
         var (tolLen, tolAng, _, maxLen) = CurveConvert.Resolve(prec, doc);
         var nSeg = ComputeArcSegments(radius, sweep, tolLen, tolAng, maxLen);
+        if (arcDensity > Eps) nSeg = Math.Max(2, (int)Math.Ceiling(nSeg * arcDensity));
+        bool follow = followPV && curve != null;
 
         var start = pv.Points[0];
         if (TryBuildArcSamples(start, radius, sweep, nSeg, forward: false, out var beginArc))
+        {
+            if (follow) FollowNormals(beginArc, start.ToolAxis, leadInNormal, coef);
             pv.Points.InsertRange(0, beginArc);
+            for (int i = 0; i < pv.FeedChanges.Count; i++)
+                pv.FeedChanges[i] = new FeedPercentChange(pv.FeedChanges[i].Index + beginArc.Count, pv.FeedChanges[i].Percent);
+        }
 
         var end = pv.Points[^1];
         if (TryBuildArcSamples(end, radius, sweep, nSeg, forward: true, out var endArc))
+        {
+            if (follow) FollowNormals(endArc, end.ToolAxis, leadOutNormal, coef);
             pv.Points.AddRange(endArc);
+        }
+    }
+
+    // 円弧点の工具軸 = 端点の工具軸と法線関数の値を coef[%]（0..100）で混ぜたもの
+    private static void FollowNormals(List<PV3> arc, Vector3d anchorAxis, Func<Point3d, Vector3d> normalAt, double coef)
+    {
+        if (normalAt == null) return;
+        double w = Math.Max(0.0, Math.Min(1.0, coef / 100.0));
+        foreach (var p in arc)
+        {
+            var a = anchorAxis * (1.0 - w) + normalAt(p.Pt) * w;
+            if (a.IsValid && a.Unitize()) p.ToolAxis = a;
+        }
     }
 
     // 角度公差・位置公差（弦高）・最大長から円弧の分割数を求める（最低 2）

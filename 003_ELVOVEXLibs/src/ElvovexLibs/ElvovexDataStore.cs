@@ -19,7 +19,7 @@ namespace ELVOVEX.Libs
         {
             string documentsPath =
                 System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments);
-            return documentsPath + @"\SakiMotionPath";
+            return System.IO.Path.Combine(documentsPath, "SakiMotionPath");
         }
 
         /// <summary>
@@ -28,7 +28,7 @@ namespace ELVOVEX.Libs
         /// </summary>
         public static string PropertyFolder()
         {
-            string folder = DocumentAppFolder() + @"\property";
+            string folder = System.IO.Path.Combine(DocumentAppFolder(), "property");
             return folder;
         }
 
@@ -37,7 +37,7 @@ namespace ELVOVEX.Libs
         /// </summary>
         public static string MachinesFolder()
         {
-            string folder = DocumentAppFolder() + @"\machines";
+            string folder = System.IO.Path.Combine(DocumentAppFolder(), "machines");
             return folder;
         }
         /// <summary>
@@ -49,7 +49,7 @@ namespace ELVOVEX.Libs
         }
         public static string SamplesFolder()
         {
-            string folder = DocumentAppFolder() + @"\samples";
+            string folder = System.IO.Path.Combine(DocumentAppFolder(), "samples");
             return folder;
         }
 
@@ -59,7 +59,7 @@ namespace ELVOVEX.Libs
         /// </summary>
         public static string SimWorkFolder()
         {
-            string folder = DocumentAppFolder() + @"\SimWork";
+            string folder = System.IO.Path.Combine(DocumentAppFolder(), "SimWork");
             return folder;
         }
         /// <summary>

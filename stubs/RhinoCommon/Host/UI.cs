@@ -13,6 +13,7 @@ namespace Rhino.UI
     {
         private sealed class Entry { public Type Type; public string Caption; public Icon Icon; public object Instance; public Form Window; }
         private static readonly Dictionary<Guid, Entry> s_panels = new Dictionary<Guid, Entry>();
+        private static int s_nextX = 10;   // panel windows open side by side
 
         public static void RegisterPanel(PlugIn plugin, Type type, string caption, Icon icon, PanelType panelType) =>
             s_panels[type.GUID] = new Entry { Type = type, Caption = caption, Icon = icon };
@@ -25,7 +26,8 @@ namespace Rhino.UI
             {
                 if (e.Instance is not Control control) return;
                 var size = control.Size.IsEmpty ? new Size(420, 720) : control.Size;
-                var form = new Form { Text = e.Caption, ClientSize = size };
+                var form = new Form { Text = e.Caption, ClientSize = size, StartPosition = FormStartPosition.Manual, Location = new System.Drawing.Point(s_nextX, 10) };
+                s_nextX += form.Width + 10;
                 if (e.Icon != null) form.Icon = e.Icon;
                 control.Dock = DockStyle.Fill;
                 form.Controls.Add(control);

@@ -146,7 +146,7 @@ namespace IxneRa {
                 xbar = Vector3d.CrossProduct(tangent, zbar);
                 xbar.Unitize();
 
-                PV3 pv = new PV3(srfPt, tangent, zbar, xbar, "") { ToolLoc = tool?.ToolLoc ?? ToolLocation.Upper };
+                PV3 pv = new PV3(srfPt, tangent, zbar, xbar, "") { ToolLoc = tool?.ToolLoc ?? ToolLocation.Center_G40 };
 
                 pvLine.Points.Add(pv);
             }

@@ -139,7 +139,7 @@ namespace IxneRa {
                     Vector3d xbar = Vector3d.CrossProduct(tangent, zbar);
 
                     // PVを生成して登録
-                    PV3 pv = new PV3(pos, tangent, zbar, xbar, "") { ToolLoc = tool?.ToolLoc ?? ToolLocation.Upper };
+                    PV3 pv = new PV3(pos, tangent, zbar, xbar, "") { ToolLoc = tool?.ToolLoc ?? ToolLocation.Center_G40 };
 
                     pvLine.Points.Add(pv);
                 }

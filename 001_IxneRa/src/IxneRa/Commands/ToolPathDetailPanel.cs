@@ -123,7 +123,7 @@ namespace IxneRa
             ToolXRefMode fallbackMode = ToolPoseHintResolver.ToToolXRefMode(
                 (currentTool != null && currentTool.Tcp.UseCustomTcp)
                     ? currentTool.Tcp.TcpXMode
-                    : TcpXMode.Forward);
+                    : TcpXMode.Tangent);
 
             foreach (var pvLine in builtPvLists)
             {
@@ -139,7 +139,7 @@ namespace IxneRa
             xMode = null; xAngleDeg = null; rAngleDeg = null; error = null;
             if (string.IsNullOrWhiteSpace(text)) return true;
 
-            string[] tokens = text.Split('&', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            string[] tokens = text.Split('&').Select(t => t.Trim()).Where(t => t.Length > 0).ToArray();
             if (tokens.Length == 0)
             {
                 error = "有効なトークンがありません";
@@ -166,9 +166,9 @@ namespace IxneRa
                     string code = tok.Substring(0, 2).ToUpperInvariant();
                     ToolXRefMode mode = code switch
                     {
-                        "XW" => ToolXRefMode.WorldFixed,
+                        "XW" => ToolXRefMode.World,
                         "XF" => ToolXRefMode.FixedTangent,
-                        _ => ToolXRefMode.StandardX,
+                        _ => ToolXRefMode.Tangent,
                     };
                     xMode = mode;
                     xAngleDeg = ang;

@@ -40,7 +40,9 @@ namespace ELVOVEX.Forms
 
         private static void CopyBack<T, T2>(NamedDataList<T> list, List<T2> items, int current, Func<T2, T> toLegacy) where T : class
         {
-            list.Items = items.ConvertAll(i => (object)i as T ?? toLegacy(i));
+            var edited = items.ConvertAll(i => (object)i as T ?? toLegacy(i));
+            list.Items.Clear();   // 同じリストのまま入れ替える（CAM パネルのツリーが参照している）
+            list.Items.AddRange(edited);
             list.SetCurrentItem(current >= 0 && current < list.Items.Count ? list.Items[current] : null);
         }
     }

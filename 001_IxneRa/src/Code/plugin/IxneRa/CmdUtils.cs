@@ -44,7 +44,7 @@ namespace IxneRa
             int skippedNonPoint = 0;
             foreach (var obj in RhUtils.CollectWithGroupMembers(aDoc, go.Objects()))
             {
-                var pt = obj.Geometry as Point;
+                var pt = obj.Geometry as Rhino.Geometry.Point;
                 if (pt != null)
                     points.Add(pt.Location);
                 else
@@ -88,7 +88,7 @@ namespace IxneRa
             //　Contour のみ複数選択できる
             while (true)
             {
-                if (pm == ProcessMethod.Contour)
+                if (pm == ProcessMethod.DirectMultiCurves)
                 {
                     getObject.GroupSelect = true;
                     getObject.GetMultiple(1, 0);
@@ -103,7 +103,7 @@ namespace IxneRa
                     break;
             }
 
-            if (pm == ProcessMethod.Contour)
+            if (pm == ProcessMethod.DirectMultiCurves)
             {
                 var aOrigin = new Rhino.Geometry.Point3d(0, 0, 0);
                 int skippedSmall = 0;
@@ -139,7 +139,7 @@ namespace IxneRa
                 // { 出力ツールパスに沿ってオフセットし追加の入力を求める }
 
                 GetPoint_CurveSide getPoint_CurveSide = new();
-                if (pm == ProcessMethod.ProfileIn || pm == ProcessMethod.ProfileOut)
+                if (pm == ProcessMethod.OffsetDir || pm == ProcessMethod.OffsetDirWithArc)
                 {
                     double maxSideOffset = 0.5 * aTool.Dia + aPath.ROffsetStart;
                     double minSideOffset = 0.5 * aTool.Dia + aPath.ROffsetEnd;
@@ -204,9 +204,9 @@ namespace IxneRa
                                     if (LeadArcGeom.BuildRadiusAngleLeadArc(
                                             it.PointAtStart, tanSt, topVecIn,
                                             aPath.PVLeadArcRadius, aPath.PVLeadArcAngleDeg, true,
-                                            ref getCrv1))
+                                            out getCrv1))
                                         tmpToolPath.Append(getCrv1);
-                                    tmpToolPath.Append(it);
+                                    foreach (var seg in it.Explode()) tmpToolPath.Append(seg);   // 閉じたカーブは PolyCurve へ丸ごと追加できないため区間ごとに追加する
 
                                     var tanEnd = it.TangentAtEnd;
                                     var topVecOut = CreateToolPath.OffsetOutward(tanEnd, planeZAxis, aPath.EdgeUpcut);
@@ -214,7 +214,7 @@ namespace IxneRa
                                     if (LeadArcGeom.BuildRadiusAngleLeadArc(
                                             it.PointAtEnd, tanEnd, topVecOut,
                                             aPath.PVLeadArcRadius, aPath.PVLeadArcAngleDeg, false,
-                                            ref getCrv2))
+                                            out getCrv2))
                                         tmpToolPath.Append(getCrv2);
 
                                     resultToolPaths.Add(tmpToolPath);
@@ -254,6 +254,37 @@ namespace IxneRa
         #endregion //カーブ
 
 
+        #region Z位置ピック
+
+        /// <summary>
+        /// 開始Z / 終了Z を参照平面のローカルZ（baseLocalZ からの差）としてピックし、
+        /// IxneRaPlugin の CamPathResult_ZStartOverride / ZEndOverride に入れる。キャンセル時は false（上書き値は null）。
+        /// </summary>
+        public static bool TryPickZStartEnd(Plane refPlane, double baseLocalZ, bool needStart, bool needEnd, string promptStart, string promptEnd)
+        {
+            var plugin = IxneRaPlugin.Instance;
+            plugin.CamPathResult_ZStartOverride = plugin.CamPathResult_ZEndOverride = null;
+            var gp = new GetPoint_ZStartEndPick(refPlane, baseLocalZ, needStart, needEnd);
+            double? zStart = null, zEnd = null;
+            if (needStart)
+            {
+                gp.SetCommandPrompt(promptStart);
+                if (gp.Get() != GetResult.Point) return false;
+                zStart = gp.ComputeDelta(gp.Point());
+                gp.ConfirmStart(zStart.Value);
+            }
+            if (needEnd)
+            {
+                gp.SetCommandPrompt(promptEnd);
+                if (gp.Get() != GetResult.Point) return false;
+                zEnd = gp.ComputeDelta(gp.Point());
+            }
+            plugin.CamPathResult_ZStartOverride = zStart;
+            plugin.CamPathResult_ZEndOverride = zEnd;
+            return true;
+        }
+        #endregion
+
         #region ベクトル
 
         public static bool TryParseVector(string input, out Vector3d vector)
@@ -285,7 +316,8 @@ namespace IxneRa
             var go = new GetOption();
             go.SetCommandPrompt("作成するツールパスの種類を選択してください。 (Enterで決定)");
             go.AcceptNothing(true);
-            var iNdxMethod = go.AddOptionList("Method", System.Enum.GetNames(typeof(ProcessMethod)), (int)current);
+            var names = System.Enum.GetNames(typeof(ProcessMethod));   // 別名（p 等）を含むため、添字は値ではなく名前で対応付ける
+            var iNdxMethod = go.AddOptionList("Method", names, System.Array.IndexOf(names, current.ToString()));
 
             selected = current; // デフォルトは現在値
             while (true)
@@ -294,7 +326,7 @@ namespace IxneRa
                 if(result == GetResult.Option)
                 {
                     if(go.OptionIndex() == iNdxMethod)
-                        selected = (ProcessMethod)go.Option().CurrentListOptionIndex;
+                        selected = (ProcessMethod)System.Enum.Parse(typeof(ProcessMethod), names[go.Option().CurrentListOptionIndex]);
                     continue;
                 }
                 // ESCでキャンセル

@@ -53,7 +53,7 @@ namespace IxneRa
             // 加工方法を選択
             ProcessMethod method;
             if (presetMethod.HasValue) method = presetMethod.Value;
-            else if (!CmdUtils.GetOption_ToolPath_ProcessMethod(ProcessMethod.プロファイル, out method)) return false;
+            else if (!CmdUtils.GetOption_ToolPath_ProcessMethod(ProcessMethod.OffsetDir, out method)) return false;
 
             // プロファイル系のコマンドでない場合はエラー処理
             if (!PathData.IsProcessMethod2DCurve(method))

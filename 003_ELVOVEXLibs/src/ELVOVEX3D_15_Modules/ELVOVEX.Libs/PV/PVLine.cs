@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 using System.Text;
 using System.Xml;
@@ -33,6 +34,8 @@ namespace ELVOVEX.Libs
         ///    リンク先の PVLine 参照を表す GUID。
         /// </summary>
         public Guid LinkLineId { get; set; } = Guid.Empty;
+        /// <summary>送り倍率の変化点（点 Index 以降の送り %）。</summary>
+        public List<FeedPercentChange> FeedChanges { get; set; } = new List<FeedPercentChange>();
 
         //コンストラクタ
         public PVLine()
@@ -312,6 +315,51 @@ namespace ELVOVEX.Libs
 
             rh_.Attributes.LayerIndex = layerId;
             rh_.CommitChanges();
+        }
+
+        /// <summary>
+        /// ヒント点ごとにヒント内容（XW30&amp;R10 の書式、BF6x は R 角）の TextDot を描く。
+        /// </summary>
+        public List<Guid> DrawHintTextDotsInDocument(RhinoDoc doc, int layerId)
+        {
+            var ids = new List<Guid>();
+            foreach (var h in Hints)
+            {
+                if (h.IndexForPV3 < 0 || h.IndexForPV3 >= Points.Count) continue;
+                string text = h switch
+                {
+                    RedundantHint_ToolPose tp => string.Join("&", new[]
+                    {
+                        tp.XMode == null ? null : (tp.XMode == ToolXRefMode.World || tp.XMode == ToolXRefMode.Fixed ? "XW" : tp.XMode == ToolXRefMode.FixedTangent ? "XF" : "XT") + $"{tp.XAngleDeg ?? 0:0.###}",
+                        tp.RAngleDeg == null ? null : $"R{tp.RAngleDeg:0.###}",
+                    }.Where(t => t != null)),
+                    RedundantHint_BF6x bf => $"R{bf.BuffRAngle_deg:0.###}",
+                    _ => h.GetType().Name,
+                };
+                var id = doc.Objects.Add(new TextDot(text, Points[h.IndexForPV3].Pt), new ObjectAttributes { LayerIndex = Math.Max(0, layerId) });
+                if (id != Guid.Empty) ids.Add(id);
+            }
+            return ids;
+        }
+
+        /// <summary>
+        /// 姿勢ヒント点ごとに、ヒントから解決した工具 X 基準方向を長さ vLength の線で描く。
+        /// </summary>
+        public List<Guid> DrawHintedXDirInDocument(RhinoDoc doc, double vLength, int layerId, Vector3d stdXDir, ToolXRefMode fallbackMode)
+        {
+            var ids = new List<Guid>();
+            var cum = ToolPoseHintResolver.BuildCumulativeLengths(this);
+            var attr = new ObjectAttributes { LayerIndex = Math.Max(0, layerId), ColorSource = ObjectColorSource.ColorFromObject, ObjectColor = Color.Magenta };
+            foreach (var h in Hints.OfType<RedundantHint_ToolPose>())
+            {
+                int i = h.IndexForPV3;
+                if (i < 0 || i >= Points.Count) continue;
+                var (x, _) = ToolPoseHintResolver.Resolve(this, cum, i, stdXDir, Points[0].Tangent, fallbackMode, 0, 0);
+                if (!x.Unitize()) continue;
+                var id = doc.Objects.AddLine(Points[i].Pt, Points[i].Pt + x * vLength, attr);
+                if (id != Guid.Empty) ids.Add(id);
+            }
+            return ids;
         }
 
         /// <summary>

@@ -13,8 +13,8 @@ namespace IxneRa
     public static class SimPackageOps
     {
         /// <summary> Gコードファイルを機械の出力文字コードで読む </summary>
-        public static string ReadGCodeFile(string path, MachineData machine)
-            => File.ReadAllText(path, GCodePostFormatter.GetEncoding(machine?.OutputCharSet ?? GCodeCharSet.Utf8));
+        public static string ReadGCodeFile(string path, MachineData2 machine)
+            => File.ReadAllText(path, GCodePostFormatter.GetEncoding(machine?.GCodeOutput?.OutputCharSet ?? GCodeCharSet.Utf8));
 
         /// <summary>
         /// 保存先を尋ねて SIMパッケージを書き出す。zip=true は作業フォルダ（USER/work/sim/&lt;stem&gt;）を .smpsim_z に固め、

@@ -1,0 +1,379 @@
+using System.Reflection;
+using System.Windows.Forms;
+using Rhino.Geometry;
+using ELVOVEX.Forms;
+using ELVOVEX.Libs;
+using Microsoft.Win32;
+using Rhino.Commands;
+using Rhino.Runtime;
+using Rhino.UI;
+
+namespace IxneRa.Tests;
+
+/// <summary>
+/// The plug-in loaded once for the whole test run the way the host program (stubs/RhinoHost) loads it: first run
+/// (no configuration in the registry), one machine / tool / path in the local data files, the host's own commands.
+/// </summary>
+public static class TestHost
+{
+    static IxneRaPlugin? s_plugIn;
+
+    public static IxneRaPlugin PlugIn => s_plugIn ??= Load();
+
+    static IxneRaPlugin Load()
+    {
+        using (var key = Registry.CurrentUser.CreateSubKey(BaseUtils.RegKeyPath())) key.DeleteValue("Initialized", false);
+        Directory.CreateDirectory(ElvovexDataStore.PropertyFolder());
+        var data = new CamPropertyData();
+        var m = MachineData.GetDefault();
+        m.Name = "StartMill";
+        data.Machines.Items.Add(m);
+        data.Machines.SetCurrentItem(m);
+        data.Tools.Items.Add(Named(ToolData.GetDefault(), "Flat6"));
+        data.Paths.Items.Add(Named(PathData.GetDefault(), "Rough"));
+        data.SaveToLocalFile();
+        StandInHost.ReadLine = () => null;   // nothing typed: a prompt without script words cancels
+        RhinoHost.Program.RegisterCommands();
+        var p = StandInHost.LoadPlugIn(typeof(IxneRaPlugin).Assembly, out string error);
+        Assert.True(p != null, error);
+        return (IxneRaPlugin)p!;
+    }
+
+    static T Named<T>(T item, string name) where T : class
+    {
+        item.GetType().GetProperty("Name")!.SetValue(item, name);
+        return item;
+    }
+
+    /// <summary>Runs a command line as typed and returns what it wrote on the command line.</summary>
+    public static string Run(string script)
+    {
+        _ = PlugIn;
+        var old = Console.Out;
+        var sw = new StringWriter();
+        Console.SetOut(sw);
+        bool ok;
+        try { ok = RhinoApp.RunScript(script, true); }
+        finally { Console.SetOut(old); }
+        Assert.True(ok, script + "\n" + sw);
+        return sw.ToString();
+    }
+
+    /// <summary>Shows the panels (ElvovexPanels) and lets the CAM panel's timer take up data read from a document.</summary>
+    public static CAMPanel ShowCamPanel()
+    {
+        Run("ElvovexPanels Show_AllPanels _Enter");
+        for (int i = 0; i < 100 && Get<bool>("CAMDataUpdated"); i++)
+        {
+            Application.DoEvents();
+            Thread.Sleep(10);
+        }
+        return (CAMPanel)Panels.GetPanel(CAMPanel.PanelId)!;
+    }
+
+    public static T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true).Single();
+
+    // the plug-in's state that its own files share (internal members), read and set by name
+    public static T Get<T>(string name) => (T)Member(name, null, false)!;
+    public static void Set(string name, object value) => Member(name, value, true);
+
+    static object? Member(string name, object? value, bool set)
+    {
+        const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        if (typeof(IxneRaPlugin).GetField(name, all) is FieldInfo f)
+        {
+            if (set) f.SetValue(PlugIn, value);
+            return f.GetValue(PlugIn);
+        }
+        var p = typeof(IxneRaPlugin).GetProperty(name, all)!;
+        if (set) p.SetValue(PlugIn, value);
+        return p.GetValue(PlugIn);
+    }
+
+    public static CamPropertyData Prop => Get<CamPropertyData>("CamProperty");
+    public static CamOutput Cam => Get<CamOutput>("CamOutputData");
+    public static ElvovexConfig Config => Get<ElvovexConfig>("Config");
+}
+
+/// <summary>The start: the plug-in loaded by the host, its panels, its commands, its document data.</summary>
+public class StartTests
+{
+    static IxneRaPlugin P => TestHost.PlugIn;
+
+    [Fact]
+    public void Start_LoadsConfigDataAndCommands()
+    {
+        var p = P;
+        using (var key = Registry.CurrentUser.OpenSubKey(BaseUtils.RegKeyPath()))
+            Assert.Equal(1, key!.GetValue("Initialized"));                       // first run: defaults written back
+        Assert.Equal(InitialLicense.MaxMachineCount, TestHost.Config.MaxMachineCount);
+        Assert.Equal("StartMill", TestHost.Prop.Machines.GetCurrentItem()!.Name);
+        Assert.Contains("Flat6", TestHost.Prop.Tools.Items.Select(t => t.Name));
+        Assert.NotNull(TestHost.Cam);
+        Assert.Same(p, IxneRaPlugin.Instance);
+
+        // every command of the plug-in is listed and runs by name (scripted, nothing typed)
+        var names = typeof(IxneRaPlugin).Assembly.GetTypes()
+            .Where(t => typeof(Command).IsAssignableFrom(t) && !t.IsAbstract)
+            .Select(t => ((Command)Activator.CreateInstance(t)!).EnglishName).ToList();
+        Assert.Contains("ElvovexPanels", names);
+        Assert.Contains("ElvovexVersion", names);
+        Assert.Empty(names.Except(StandInHost.CommandNames));
+        var ran = new List<string>();
+        EventHandler<CommandEventArgs> h = (_, e) => ran.Add(e.CommandEnglishName);
+        Command.EndCommand += h;
+        try { foreach (var n in names) TestHost.Run("_-" + n); }
+        finally { Command.EndCommand -= h; }
+        Assert.Equal(names, ran);
+    }
+
+    [Fact]
+    public void ElvovexPanels_ShowHideToggle_CamPanelShowsTreeAndButtons()
+    {
+        var cam = TestHost.ShowCamPanel();
+        Assert.True(Panels.IsPanelVisible(CAMPanel.PanelId));
+        Assert.True(Panels.IsPanelVisible(SIMPanel.PanelId));
+        var tree = TestHost.Find<TreeView>(cam, "TreeView");
+        Assert.Equal(new[] { "CAM出力", "プロパティ" }, tree.Nodes.Cast<TreeNode>().Select(n => n.Text));
+        var machines = tree.Nodes[1].Nodes[0];
+        Assert.Contains("* " + TestHost.Prop.Machines.GetCurrentItem()!.Name, machines.Nodes.Cast<TreeNode>().Select(n => n.Text));
+        Assert.Contains(TestHost.Find<Button>(cam, "BtnGeneratePath").Text, new[] { "加工曲線 生成", "Generate Path", "Bahn erzeugen" });
+
+        TestHost.Run("ElvovexPanels Toggle_CAMPanel _Enter");
+        Assert.False(Panels.IsPanelVisible(CAMPanel.PanelId));
+        Assert.True(Panels.IsPanelVisible(SIMPanel.PanelId));
+        TestHost.Run("ElvovexPanels Hide_AllPanels _Enter");
+        Assert.False(Panels.IsPanelVisible(SIMPanel.PanelId));
+        TestHost.Run("ElvovexPanels Toggle_CAMPanel _Enter");
+        Assert.True(Panels.IsPanelVisible(CAMPanel.PanelId));
+    }
+
+    [Theory]
+    [InlineData("ja", "追加", "ツールパス全消去")]
+    [InlineData("en", "Add", "Clear Tool Paths")]
+    [InlineData("de", "Hinzufügen", "Werkzeugbahnen löschen")]
+    public void CamPanel_TextsFollowTheLanguage(string lang, string add, string delPath)
+    {
+        var cam = TestHost.ShowCamPanel();
+        var before = Thread.CurrentThread.CurrentUICulture;
+        try
+        {
+            ElvovexConfig.ApplyLang(lang);
+            cam.SetResourceStringToForm();
+            Assert.Equal(add, TestHost.Find<Button>(cam, "BtnAdd").Text);
+            Assert.Equal(delPath, TestHost.Find<Button>(cam, "BtnDelPath").Text);
+        }
+        finally { Thread.CurrentThread.CurrentUICulture = before; }
+    }
+
+    [Fact]
+    public void ElvovexVersion_PrintsVersionAndEnvironment()
+    {
+        string text = TestHost.Run("_-ElvovexVersion");
+        Assert.Contains("=== ALBENO MotionPath ===", text);
+        Assert.Contains("Plugin Id    : 823fbf41-7233-4017-83aa-ca542261709a", text);
+        Assert.Contains("Version      : 1.0.0", text);
+        Assert.Contains("Rhino        : 8.0", text);
+        Assert.Contains(".NET Runtime : ", text);
+    }
+}
+
+/// <summary>The CAM panel's tree: add, move, use, delete and edit entries, change machine; the data files follow.</summary>
+public class CamPanelTreeTests
+{
+    static IxneRaPlugin P => TestHost.PlugIn;
+
+    static (CAMPanel cam, TreeView tree) Panel()
+    {
+        var cam = TestHost.ShowCamPanel();
+        return (cam, TestHost.Find<TreeView>(cam, "TreeView"));
+    }
+
+    static void Click(Control cam, string button) => TestHost.Find<Button>(cam, button).PerformClick();
+    static TreeNode Group(TreeView tree, string name) => tree.Nodes.Find(name, true).First(n => (int)n.Tag == -1);
+
+    static CamPropertyData Saved()
+    {
+        var d = new CamPropertyData();
+        d.LoadFromLocalFile();
+        return d;
+    }
+
+    [Fact]
+    public void Tree_AddMoveUseDelete_DataFilesFollow()
+    {
+        var (cam, tree) = Panel();
+        var tools = TestHost.Prop.Tools.Items;
+        tree.SelectedNode = Group(tree, "tools");
+        Click(cam, "BtnAdd");                                       // appended and selected
+        string added = tools.Last().Name;
+        Assert.StartsWith("New Tool", added);
+        Assert.Equal(tools.Count - 1, (int)tree.SelectedNode.Tag);
+        Assert.Equal(tools.Select(t => t.Name), Saved().Tools.Items.Select(t => t.Name));
+
+        Click(cam, "BtnUp");
+        Assert.Equal(added, tools[tools.Count - 2].Name);
+        Assert.Equal(added, Saved().Tools.Items[tools.Count - 2].Name);
+        tree.SelectedNode = Group(tree, "tools").Nodes[0];
+        var order = tools.Select(t => t.Name).ToList();
+        Click(cam, "BtnUp");                                        // the first one stays first
+        Assert.Equal(order, tools.Select(t => t.Name));
+
+        tree.SelectedNode = Group(tree, "tools").Nodes[tools.Count - 2];
+        Click(cam, "BtnUse");
+        Assert.Equal(added, TestHost.Prop.Tools.GetCurrentItem()!.Name);
+        Assert.Equal(added, Saved().Tools.GetCurrentItem()!.Name);
+        Assert.StartsWith("* " + added, tree.SelectedNode.Text);
+
+        Click(cam, "BtnDel");
+        Assert.DoesNotContain(added, tools.Select(t => t.Name));
+        Assert.Null(TestHost.Prop.Tools.GetCurrentItem());           // the tool in use is gone
+        Assert.DoesNotContain(added, Saved().Tools.Items.Select(t => t.Name));
+    }
+
+    [Fact]
+    public void Tree_Edit_SavesThroughThePropertyEditor()
+    {
+        var (cam, tree) = Panel();
+        tree.SelectedNode = Group(tree, "tools");
+        Click(cam, "BtnAdd");
+        int at = TestHost.Prop.Tools.Items.Count - 1;
+        string? caption = null;
+        var timer = new System.Windows.Forms.Timer { Interval = 50 };
+        timer.Tick += (_, _) =>
+        {
+            var f = Application.OpenForms.OfType<CamPropertyForm>().FirstOrDefault();
+            if (f == null) return;
+            timer.Stop();
+            caption = TestHost.Find<Label>(f, "LblFormMode").Text;
+            Click(f.UC_Tool, "BtnEditStart");
+            TestHost.Find<ComboBox>(f.UC_Tool, "CbxName").Text = "EditedTool";
+            Click(f.UC_Tool, "BtnEditFinish");
+            f.Close();
+        };
+        timer.Start();
+        Click(cam, "BtnEdit");                                       // modal until the timer closes it
+        try
+        {
+            Assert.Contains("[Tool]", caption);
+            Assert.Equal("EditedTool", TestHost.Prop.Tools.Items[at].Name);
+            Assert.Equal("EditedTool", Saved().Tools.Items[at].Name);
+            Assert.StartsWith("EditedTool", Group(tree, "tools").Nodes[at].Text);
+        }
+        finally
+        {
+            tree.SelectedNode = Group(tree, "tools").Nodes[at];
+            Click(cam, "BtnDel");
+        }
+    }
+
+    [Fact]
+    public void Tree_ToolPathOutputCheckAndDelete_FollowItsGeometry()
+    {
+        var (cam, tree) = Panel();
+        var doc = RhinoDoc.ActiveDoc;
+        var tps = TestHost.Cam.ToolPaths;
+        tree.SelectedNode = Group(tree, "toolpaths");
+        Click(cam, "BtnAdd");
+        var tp = tps.Last();
+        var id = doc.Objects.AddLine(new Line(Point3d.Origin, new Point3d(5, 0, 0)));
+        tp.GeometryIds = new List<Guid> { id };
+        var node = Group(tree, "toolpaths").Nodes[tps.Count - 1];
+        node.Checked = false;                                       // out of the output: hidden
+        Assert.False(tp.OutputEnabled);
+        Assert.True(doc.Objects.Find(id).IsHidden);
+        node.Checked = true;
+        Assert.False(doc.Objects.Find(id).IsHidden);
+        Group(tree, "tools").Checked = true;                        // only tool paths have an output check
+        Assert.False(Group(tree, "tools").Checked);
+        tree.SelectedNode = node;
+        Click(cam, "BtnDel");
+        Assert.DoesNotContain(tp, tps);
+        Assert.Null(doc.Objects.Find(id));
+    }
+
+    [Fact]
+    public void ChangeMachine_KeepsTheLicenceAxisGate()
+    {
+        var (cam, tree) = Panel();
+        var m = TestHost.Prop.Machines.GetCurrentItem()!;
+        TestHost.Config.NoServerDebug = true;
+        TestHost.Config.AllowedMachineAxisFlags = (int)MachineAxisAllowFlags.OneAxisMachine;   // the first-run licence: XYZ only
+        var axis = m.MachineAxis;
+        TestHost.Cam.Machine = null;
+        try
+        {
+            m.MachineAxis = MachineAxis.XYZAC;
+            Click(cam, "BtnChangeMachine");
+            Assert.Null(TestHost.Cam.Machine);
+            m.MachineAxis = MachineAxis.XYZ;
+            Click(cam, "BtnChangeMachine");
+            Assert.Same(m, TestHost.Cam.Machine);
+            Assert.Equal("加工機: " + m.Name, Group(tree, "outmachine").Text);
+        }
+        finally
+        {
+            m.MachineAxis = axis;
+            TestHost.Cam.Machine = null;
+        }
+    }
+}
+
+/// <summary>The plug-in's document data written by Save and read back by Open.</summary>
+public class DocumentDataTests
+{
+    static IxneRaPlugin P => TestHost.PlugIn;
+
+    [Fact]
+    public void SaveAndOpen_PlugInDataComesBack()
+    {
+        string file = Path.Combine(Path.GetTempPath(), "ixnera-start-" + Guid.NewGuid().ToString("N") + ".3dm");
+        try
+        {
+            TestHost.Set("GCodeText", "G0 X1\r\nG1 Y2 F100");
+            TestHost.Cam.ToolPaths.Add(new NamedToolPathData("TP1", ToolData.GetDefault(), PathData.GetDefault(), Plane.WorldXY));
+            TestHost.Set("MachineSimEnable", true);
+            TestHost.Run($"SaveAs \"{file}\"");
+            TestHost.Set("GCodeText", "");
+            TestHost.Set("MachineSimEnable", false);
+            TestHost.Run("_-Open \"" + file + "\"");
+            Assert.Equal("G0 X1\r\nG1 Y2 F100", TestHost.Get<string>("GCodeText"));
+            Assert.Equal("TP1", TestHost.Cam.ToolPaths.Single().Name);
+            Assert.True(TestHost.Get<bool>("MachineSimEnable"));
+            Assert.True(TestHost.Get<bool>("CAMDataUpdated"));
+        }
+        finally
+        {
+            TestHost.Set("GCodeText", "");
+            TestHost.Set("MachineSimEnable", false);
+            TestHost.Cam.Clear();
+            File.Delete(file);
+        }
+    }
+
+    [Fact]
+    public void Open_SkipsUnknownBlocks()
+    {
+        string file = Path.Combine(Path.GetTempPath(), "ixnera-start-" + Guid.NewGuid().ToString("N") + ".3dm");
+        try
+        {
+            TestHost.Set("GCodeText", "G0");                                    // something to write
+            TestHost.Run($"SaveAs \"{file}\"");
+            var x = System.Xml.Linq.XDocument.Load(file);
+            var data = x.Root!.Elements("plugin").Single();
+            data.ReplaceNodes(new[] { "IxneRaPlugIn", "BEGIN_Future", "a", "b", "END_Future", "BEGIN_MachineSimEnable", "True", "END_MachineSimEnable" }
+                .Select(s => new System.Xml.Linq.XElement("s", s)));
+            x.Save(file);
+            TestHost.Set("MachineSimEnable", false);
+            TestHost.Run($"Open \"{file}\"");
+            Assert.True(TestHost.Get<bool>("MachineSimEnable"));
+            Assert.Equal("", TestHost.Get<string>("GCodeText"));                           // no G-code block in the file
+        }
+        finally
+        {
+            TestHost.Set("GCodeText", "");
+            TestHost.Set("MachineSimEnable", false);
+            File.Delete(file);
+        }
+    }
+}
