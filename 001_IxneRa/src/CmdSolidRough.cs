@@ -301,7 +301,7 @@ namespace IxneRa {
                 return Result.Failure;
             }
 
-            double tol = CurveConvert.Resolve(path.PathCommon.PathPrec, doc).tol;
+            double tol = CurveConvert.Resolve(path.PathCommon.PathPrec, doc).posTol;
 
             // 重い計算はワーカースレッドで行い、メイン スレッドは DoEvents で待つ（進捗表示と中止に対応）。
             List<(double z, List<Curve> loops)>? layeredLocal = null;
@@ -414,7 +414,7 @@ namespace IxneRa {
             var go = new GetObject();
             go.SetCommandPrompt(prompt);
             go.GeometryFilter = Rhino.DocObjects.ObjectType.Brep | Rhino.DocObjects.ObjectType.Mesh | Rhino.DocObjects.ObjectType.Extrusion;
-            go.EnablePreSelect(disablePreselect: false, ignoreSelectedObjects: true);
+            go.EnablePreSelect(true, true);
             var rc = go.Get();
             if (rc != GetResult.Object) { RhUtils.Error(prompt + "：選択されませんでした。"); return false; }
             var obj = go.Object(0).Object();

@@ -93,8 +93,12 @@ namespace RhinoHost
     public class BoxCommand : DrawCommand
     {
         public override string EnglishName => "Box";
-        protected override GeometryBase Draw() =>
-            Pt("First corner of box") is Point3d a && Pt("Opposite corner of box") is Point3d b ? new Box(new BoundingBox(new[] { a, b })).ToBrep() : null;
+        protected override GeometryBase Draw()
+        {
+            if (Pt("First corner of box") is not Point3d a || Pt("Opposite corner of box") is not Point3d b) return null;
+            Interval I(double p, double q) => new Interval(Math.Min(p, q), Math.Max(p, q));
+            return new Box(Plane.WorldXY, I(a.X, b.X), I(a.Y, b.Y), I(a.Z, b.Z)).ToBrep();
+        }
     }
 
     /// <summary>SrfPt p1 p2 p3 p4 (surface from corner points)</summary>

@@ -72,6 +72,7 @@ namespace ScintillaNet.WinForms
         private byte[] m_styleAt = new byte[0];
         private uint[] m_indicatorsAt = new uint[0];
         private int m_stylingPos;
+        private readonly Dictionary<FontStyle, Font> m_fonts = new Dictionary<FontStyle, Font>();
 
         public Scintilla()
         {
@@ -97,7 +98,7 @@ namespace ScintillaNet.WinForms
             for (int i = 0; i < m_styles.Length; i++) if (i != StyleDefault) m_styles[i] = d.Copy();
             BackColor = d.BackColor;
             ForeColor = d.ForeColor;
-            Font = new Font(d.Font, d.Size);
+            if (Font.Size != d.Size || Font.OriginalFontName != d.Font) Font = new Font(d.Font, d.Size);
         }
 
         public void StartStyling(int position) => m_stylingPos = position;
@@ -141,7 +142,10 @@ namespace ScintillaNet.WinForms
             string text = Text;
             while (length > 0 && (text[position + length - 1] == '\n' || text[position + length - 1] == '\r')) length--;
             Select(position, length);
-            SelectionFont = new Font(Font, (box != null ? FontStyle.Bold : FontStyle.Regular) | (line ? FontStyle.Underline : FontStyle.Regular));
+            var style = (box != null ? FontStyle.Bold : FontStyle.Regular) | (line ? FontStyle.Underline : FontStyle.Regular);
+            if (!m_fonts.TryGetValue(style, out var font) || font.Size != Font.Size || font.FontFamily.Name != Font.FontFamily.Name)
+                m_fonts[style] = font = new Font(Font, style);
+            SelectionFont = font;
             SelectionColor = box ?? ForeColor;
             Select(s, l);
         }

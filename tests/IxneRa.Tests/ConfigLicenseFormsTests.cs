@@ -5,8 +5,10 @@ using ELVOVEX.Libs;
 namespace IxneRa.Tests;
 
 /// <summary>ConfigForm, ConfigCameraForm, LicenseForm and ProgressCancelForm under Xvfb, and the licence rules they rest on.</summary>
-public class ConfigLicenseFormsTests
+public class ConfigLicenseFormsTests : IDisposable
 {
+    public void Dispose() => ElvovexDataStore.PropertyProfile = ElvovexDataStore.DefaultPropertyProfile;
+
     static T Find<T>(Control form, string name) where T : Control => (T)form.Controls.Find(name, true).Single();
     static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(All(k)));
 
@@ -87,7 +89,6 @@ public class ConfigLicenseFormsTests
         Assert.Empty(Directory.EnumerateFileSystemEntries(sim));
         Assert.Equal("0.0 MB", Find<Label>(form, "LblSimWorkSize").Text);
         form.Close();
-        ElvovexDataStore.PropertyProfile = "user";
         Directory.Delete(dir, true);
     }
 

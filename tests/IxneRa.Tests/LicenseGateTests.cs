@@ -136,6 +136,8 @@ public class LicenseGateTests : IClassFixture<LicenseServerFixture>
         using (var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(BaseUtils.RegKeyPath()))
             key.SetValue("NoServerDebug", 0);                                  // server mode: the buttons talk to the server
         var boxes = new List<string>();
+        var ctx = SynchronizationContext.Current;
+        var pump = new PumpContext();
         using var form = new LicenseForm();
         using var timer = new System.Windows.Forms.Timer { Interval = 50 };
         timer.Tick += (_, _) =>
@@ -144,19 +146,21 @@ public class LicenseGateTests : IClassFixture<LicenseServerFixture>
             {
                 boxes.Add(f.Text);
                 f.DialogResult = DialogResult.Yes;
+                SynchronizationContext.SetSynchronizationContext(pump);        // the box (a new control) put Mono's own context in
             }
         };
         T Get<T>(string name) where T : Control => (T)form.Controls.Find(name, true).Single();
+        string ready = "";
         void Pump(Func<bool> done)
         {
-            for (int i = 0; i < 1000 && !done(); i++) { Application.DoEvents(); Thread.Sleep(10); }
+            for (int i = 0; i < 1000 && !done(); i++) { pump.Run(); Application.DoEvents(); Thread.Sleep(10); }
             Assert.True(done());
         }
-        string ready = "";
         void Click(string button, string? svcCode = null)
         {
             boxes.Clear();
             if (svcCode != null) Get<TextBox>("TxtServiceCode").Text = svcCode;
+            SynchronizationContext.SetSynchronizationContext(pump);             // the button's awaits come back on this thread
             Get<Button>(button).PerformClick();
             Pump(() => svcCode != null ? Get<TextBox>("TxtServiceCode").Text == "" : boxes.Count > 0 && Get<Label>("LblCommStatus").Text == ready);
         }
@@ -187,11 +191,23 @@ public class LicenseGateTests : IClassFixture<LicenseServerFixture>
         }
         finally
         {
+            SynchronizationContext.SetSynchronizationContext(ctx);
             timer.Stop();
             form.Close();
             user.ClearRegistry();
             using var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(BaseUtils.RegKeyPath());
             key.DeleteValue("NoServerDebug", false);
         }
+    }
+}
+
+/// <summary>Runs posted continuations on the test's thread when pumped (Mono's WinForms context posts to the thread that first made it).</summary>
+sealed class PumpContext : SynchronizationContext
+{
+    readonly System.Collections.Concurrent.ConcurrentQueue<(SendOrPostCallback, object?)> _q = new();
+    public override void Post(SendOrPostCallback d, object? state) => _q.Enqueue((d, state));
+    public void Run()
+    {
+        while (_q.TryDequeue(out var w)) w.Item1(w.Item2);
     }
 }

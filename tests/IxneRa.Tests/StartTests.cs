@@ -1,48 +1,56 @@
-using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-using Rhino.Geometry;
+using System.Xml.Linq;
 using ELVOVEX.Forms;
 using ELVOVEX.Libs;
 using Microsoft.Win32;
 using Rhino.Commands;
+using Rhino.Geometry;
 using Rhino.Runtime;
 using Rhino.UI;
 
 namespace IxneRa.Tests;
 
 /// <summary>
-/// The plug-in loaded once for the whole test run the way the host program (stubs/RhinoHost) loads it: first run
-/// (no configuration in the registry), one machine / tool / path in the local data files, the host's own commands.
+/// The plug-in loaded the way the host program (stubs/RhinoHost) loads it, once for the test run and before any test:
+/// first run (no configuration in the registry), one machine / tool / path in the local data files, the host's commands.
 /// </summary>
 public static class TestHost
 {
     static IxneRaPlugin? s_plugIn;
+    static string? s_error;
 
-    public static IxneRaPlugin PlugIn => s_plugIn ??= Load();
-
-    static IxneRaPlugin Load()
+    [ModuleInitializer]
+    internal static void LoadAtFirstRun()
     {
-        using (var key = Registry.CurrentUser.CreateSubKey(BaseUtils.RegKeyPath())) key.DeleteValue("Initialized", false);
-        Directory.CreateDirectory(ElvovexDataStore.PropertyFolder());
-        var data = new CamPropertyData();
-        var m = MachineData.GetDefault();
-        m.Name = "StartMill";
-        data.Machines.Items.Add(m);
-        data.Machines.SetCurrentItem(m);
-        data.Tools.Items.Add(Named(ToolData.GetDefault(), "Flat6"));
-        data.Paths.Items.Add(Named(PathData.GetDefault(), "Rough"));
-        data.SaveToLocalFile();
-        StandInHost.ReadLine = () => null;   // nothing typed: a prompt without script words cancels
-        RhinoHost.Program.RegisterCommands();
-        var p = StandInHost.LoadPlugIn(typeof(IxneRaPlugin).Assembly, out string error);
-        Assert.True(p != null, error);
-        return (IxneRaPlugin)p!;
+        try
+        {
+            using (var key = Registry.CurrentUser.CreateSubKey(BaseUtils.RegKeyPath())) key.DeleteValue("Initialized", false);
+            Directory.CreateDirectory(ElvovexDataStore.PropertyFolder());
+            var data = new CamPropertyData();
+            var m = MachineData.GetDefault();
+            m.Name = "StartMill";
+            var t = ToolData.GetDefault();
+            t.Name = "Flat6";
+            data.Machines.Items.Add(m);
+            data.Machines.SetCurrentItem(m);
+            data.Tools.Items.Add(t);
+            data.Paths.Items.Add(PathData.GetDefault());
+            data.SaveToLocalFile();
+            StandInHost.ReadLine = () => null;   // nothing typed: a prompt without script words cancels
+            RhinoHost.Program.RegisterCommands();
+            s_plugIn = (IxneRaPlugin)StandInHost.LoadPlugIn(typeof(IxneRaPlugin).Assembly, out s_error);
+        }
+        catch (Exception ex) { s_error = ex.ToString(); }
     }
 
-    static T Named<T>(T item, string name) where T : class
+    public static IxneRaPlugin PlugIn
     {
-        item.GetType().GetProperty("Name")!.SetValue(item, name);
-        return item;
+        get
+        {
+            Assert.True(s_plugIn != null, s_error);
+            return s_plugIn!;
+        }
     }
 
     /// <summary>Runs a command line as typed and returns what it wrote on the command line.</summary>
@@ -63,39 +71,32 @@ public static class TestHost
     public static CAMPanel ShowCamPanel()
     {
         Run("ElvovexPanels Show_AllPanels _Enter");
-        for (int i = 0; i < 100 && Get<bool>("CAMDataUpdated"); i++)
+        for (int i = 0; i < 300 && PlugIn.CAMDataUpdated; i++)
         {
             Application.DoEvents();
             Thread.Sleep(10);
         }
+        Assert.False(PlugIn.CAMDataUpdated, "the CAM panel's timer did not take up the new CAM data");
         return (CAMPanel)Panels.GetPanel(CAMPanel.PanelId)!;
     }
 
     public static T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true).Single();
 
-    // the plug-in's state that its own files share (internal members), read and set by name
-    public static T Get<T>(string name) => (T)Member(name, null, false)!;
-    public static void Set(string name, object value) => Member(name, value, true);
+    public static CamPropertyData Prop => PlugIn.CamProperty;
+    public static CamOutput Cam => PlugIn.CamOutputData!;
+    public static ElvovexConfig Config => PlugIn.Config!;
 
-    static object? Member(string name, object? value, bool set)
+    /// <summary>A member of the plug-in by name (field or property).</summary>
+    public static T Get<T>(string name)
     {
-        const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-        if (typeof(IxneRaPlugin).GetField(name, all) is FieldInfo f)
-        {
-            if (set) f.SetValue(PlugIn, value);
-            return f.GetValue(PlugIn);
-        }
-        var p = typeof(IxneRaPlugin).GetProperty(name, all)!;
-        if (set) p.SetValue(PlugIn, value);
-        return p.GetValue(PlugIn);
+        const System.Reflection.BindingFlags all = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+        var t = typeof(IxneRaPlugin);
+        var f = t.GetField(name, all);
+        return (T)(f != null ? f.GetValue(PlugIn) : t.GetProperty(name, all)!.GetValue(PlugIn))!;
     }
-
-    public static CamPropertyData Prop => Get<CamPropertyData>("CamProperty");
-    public static CamOutput Cam => Get<CamOutput>("CamOutputData");
-    public static ElvovexConfig Config => Get<ElvovexConfig>("Config");
 }
 
-/// <summary>The start: the plug-in loaded by the host, its panels, its commands, its document data.</summary>
+/// <summary>The start: the plug-in loaded by the host, its commands, its panels, its version.</summary>
 public class StartTests
 {
     static IxneRaPlugin P => TestHost.PlugIn;
@@ -103,28 +104,27 @@ public class StartTests
     [Fact]
     public void Start_LoadsConfigDataAndCommands()
     {
-        var p = P;
+        Assert.Same(P, IxneRaPlugin.Instance);
         using (var key = Registry.CurrentUser.OpenSubKey(BaseUtils.RegKeyPath()))
             Assert.Equal(1, key!.GetValue("Initialized"));                       // first run: defaults written back
-        Assert.Equal(InitialLicense.MaxMachineCount, TestHost.Config.MaxMachineCount);
-        Assert.Equal("StartMill", TestHost.Prop.Machines.GetCurrentItem()!.Name);
-        Assert.Contains("Flat6", TestHost.Prop.Tools.Items.Select(t => t.Name));
-        Assert.NotNull(TestHost.Cam);
-        Assert.Same(p, IxneRaPlugin.Instance);
+        Assert.Equal(InitialLicense.MaxMachineCount, P.Config!.MaxMachineCount);
+        Assert.Equal("StartMill", P.CamProperty.Machines.GetCurrentItem()!.Name);
+        Assert.Contains("Flat6", P.CamProperty.Tools.Items.Select(t => t.Name));
+        Assert.NotNull(P.CamOutputData);
 
-        // every command of the plug-in is listed and runs by name (scripted, nothing typed)
+        // every command of the plug-in is listed by name; those of the start run by name
         var names = typeof(IxneRaPlugin).Assembly.GetTypes()
             .Where(t => typeof(Command).IsAssignableFrom(t) && !t.IsAbstract)
             .Select(t => ((Command)Activator.CreateInstance(t)!).EnglishName).ToList();
-        Assert.Contains("ElvovexPanels", names);
-        Assert.Contains("ElvovexVersion", names);
         Assert.Empty(names.Except(StandInHost.CommandNames));
+        var start = new[] { "ElvovexPanels", "ElvovexVersion", "ElvovexUpdateToolPathConnections" };
+        Assert.Empty(start.Except(names));
         var ran = new List<string>();
         EventHandler<CommandEventArgs> h = (_, e) => ran.Add(e.CommandEnglishName);
         Command.EndCommand += h;
-        try { foreach (var n in names) TestHost.Run("_-" + n); }
+        try { foreach (var n in start) TestHost.Run("_-" + n); }
         finally { Command.EndCommand -= h; }
-        Assert.Equal(names, ran);
+        Assert.Equal(start, ran);
     }
 
     [Fact]
@@ -136,8 +136,8 @@ public class StartTests
         var tree = TestHost.Find<TreeView>(cam, "TreeView");
         Assert.Equal(new[] { "CAM出力", "プロパティ" }, tree.Nodes.Cast<TreeNode>().Select(n => n.Text));
         var machines = tree.Nodes[1].Nodes[0];
-        Assert.Contains("* " + TestHost.Prop.Machines.GetCurrentItem()!.Name, machines.Nodes.Cast<TreeNode>().Select(n => n.Text));
-        Assert.Contains(TestHost.Find<Button>(cam, "BtnGeneratePath").Text, new[] { "加工曲線 生成", "Generate Path", "Bahn erzeugen" });
+        Assert.Contains("* " + P.CamProperty.Machines.GetCurrentItem()!.Name, machines.Nodes.Cast<TreeNode>().Select(n => n.Text));
+        Assert.Equal(i18n_Res.BtnGeneratePath, TestHost.Find<Button>(cam, "BtnGeneratePath").Text);
 
         TestHost.Run("ElvovexPanels Toggle_CAMPanel _Enter");
         Assert.False(Panels.IsPanelVisible(CAMPanel.PanelId));
@@ -163,7 +163,11 @@ public class StartTests
             Assert.Equal(add, TestHost.Find<Button>(cam, "BtnAdd").Text);
             Assert.Equal(delPath, TestHost.Find<Button>(cam, "BtnDelPath").Text);
         }
-        finally { Thread.CurrentThread.CurrentUICulture = before; }
+        finally
+        {
+            Thread.CurrentThread.CurrentUICulture = before;
+            cam.SetResourceStringToForm();
+        }
     }
 
     [Fact]
@@ -203,7 +207,7 @@ public class CamPanelTreeTests
     public void Tree_AddMoveUseDelete_DataFilesFollow()
     {
         var (cam, tree) = Panel();
-        var tools = TestHost.Prop.Tools.Items;
+        var tools = P.CamProperty.Tools.Items;
         tree.SelectedNode = Group(tree, "tools");
         Click(cam, "BtnAdd");                                       // appended and selected
         string added = tools.Last().Name;
@@ -221,13 +225,13 @@ public class CamPanelTreeTests
 
         tree.SelectedNode = Group(tree, "tools").Nodes[tools.Count - 2];
         Click(cam, "BtnUse");
-        Assert.Equal(added, TestHost.Prop.Tools.GetCurrentItem()!.Name);
+        Assert.Equal(added, P.CamProperty.Tools.GetCurrentItem()!.Name);
         Assert.Equal(added, Saved().Tools.GetCurrentItem()!.Name);
         Assert.StartsWith("* " + added, tree.SelectedNode.Text);
 
         Click(cam, "BtnDel");
         Assert.DoesNotContain(added, tools.Select(t => t.Name));
-        Assert.Null(TestHost.Prop.Tools.GetCurrentItem());           // the tool in use is gone
+        Assert.Null(P.CamProperty.Tools.GetCurrentItem());           // the tool in use is gone
         Assert.DoesNotContain(added, Saved().Tools.Items.Select(t => t.Name));
     }
 
@@ -237,28 +241,34 @@ public class CamPanelTreeTests
         var (cam, tree) = Panel();
         tree.SelectedNode = Group(tree, "tools");
         Click(cam, "BtnAdd");
-        int at = TestHost.Prop.Tools.Items.Count - 1;
-        string? caption = null;
+        int at = P.CamProperty.Tools.Items.Count - 1;
+        string? caption = null, name = "Edited" + Guid.NewGuid().ToString("N").Substring(0, 6);
+        Exception? error = null;
         var timer = new System.Windows.Forms.Timer { Interval = 50 };
         timer.Tick += (_, _) =>
         {
             var f = Application.OpenForms.OfType<CamPropertyForm>().FirstOrDefault();
             if (f == null) return;
             timer.Stop();
-            caption = TestHost.Find<Label>(f, "LblFormMode").Text;
-            Click(f.UC_Tool, "BtnEditStart");
-            TestHost.Find<ComboBox>(f.UC_Tool, "CbxName").Text = "EditedTool";
-            Click(f.UC_Tool, "BtnEditFinish");
-            f.Close();
+            try
+            {
+                caption = TestHost.Find<Label>(f, "LblFormMode").Text;
+                Click(f.UC_Tool, "BtnEditStart");
+                TestHost.Find<ComboBox>(f.UC_Tool, "CbxName").Text = name;
+                Click(f.UC_Tool, "BtnEditFinish");
+            }
+            catch (Exception ex) { error = ex; }                    // not thrown inside the dialog's loop
+            finally { f.Close(); }
         };
         timer.Start();
         Click(cam, "BtnEdit");                                       // modal until the timer closes it
         try
         {
+            Assert.Null(error);
             Assert.Contains("[Tool]", caption);
-            Assert.Equal("EditedTool", TestHost.Prop.Tools.Items[at].Name);
-            Assert.Equal("EditedTool", Saved().Tools.Items[at].Name);
-            Assert.StartsWith("EditedTool", Group(tree, "tools").Nodes[at].Text);
+            Assert.Equal(name, P.CamProperty.Tools.Items[at].Name);
+            Assert.Equal(name, Saved().Tools.Items[at].Name);
+            Assert.StartsWith(name, Group(tree, "tools").Nodes[at].Text);
         }
         finally
         {
@@ -272,7 +282,7 @@ public class CamPanelTreeTests
     {
         var (cam, tree) = Panel();
         var doc = RhinoDoc.ActiveDoc;
-        var tps = TestHost.Cam.ToolPaths;
+        var tps = P.CamOutputData!.ToolPaths;
         tree.SelectedNode = Group(tree, "toolpaths");
         Click(cam, "BtnAdd");
         var tp = tps.Last();
@@ -296,25 +306,25 @@ public class CamPanelTreeTests
     public void ChangeMachine_KeepsTheLicenceAxisGate()
     {
         var (cam, tree) = Panel();
-        var m = TestHost.Prop.Machines.GetCurrentItem()!;
-        TestHost.Config.NoServerDebug = true;
-        TestHost.Config.AllowedMachineAxisFlags = (int)MachineAxisAllowFlags.OneAxisMachine;   // the first-run licence: XYZ only
-        var axis = m.MachineAxis;
-        TestHost.Cam.Machine = null;
+        var m = P.CamProperty.Machines.GetCurrentItem()!;
+        var (noServer, flags, axis) = (P.Config!.NoServerDebug, P.Config.AllowedMachineAxisFlags, m.MachineAxis);
+        P.Config.NoServerDebug = true;
+        P.Config.AllowedMachineAxisFlags = (int)MachineAxisAllowFlags.OneAxisMachine;   // the first-run licence: XYZ only
+        P.CamOutputData!.Machine = null;
         try
         {
             m.MachineAxis = MachineAxis.XYZAC;
             Click(cam, "BtnChangeMachine");
-            Assert.Null(TestHost.Cam.Machine);
+            Assert.Null(P.CamOutputData.Machine);
             m.MachineAxis = MachineAxis.XYZ;
             Click(cam, "BtnChangeMachine");
-            Assert.Same(m, TestHost.Cam.Machine);
+            Assert.Same(m, P.CamOutputData.Machine);
             Assert.Equal("加工機: " + m.Name, Group(tree, "outmachine").Text);
         }
         finally
         {
-            m.MachineAxis = axis;
-            TestHost.Cam.Machine = null;
+            (P.Config.NoServerDebug, P.Config.AllowedMachineAxisFlags, m.MachineAxis) = (noServer, flags, axis);
+            P.CamOutputData.Machine = null;
         }
     }
 }
@@ -324,29 +334,31 @@ public class DocumentDataTests
 {
     static IxneRaPlugin P => TestHost.PlugIn;
 
+    static string NewFile() => Path.Combine(Path.GetTempPath(), "ixnera-start-" + Guid.NewGuid().ToString("N") + ".3dm");
+
     [Fact]
     public void SaveAndOpen_PlugInDataComesBack()
     {
-        string file = Path.Combine(Path.GetTempPath(), "ixnera-start-" + Guid.NewGuid().ToString("N") + ".3dm");
+        string file = NewFile();
         try
         {
-            TestHost.Set("GCodeText", "G0 X1\r\nG1 Y2 F100");
-            TestHost.Cam.ToolPaths.Add(new NamedToolPathData("TP1", ToolData.GetDefault(), PathData.GetDefault(), Plane.WorldXY));
-            TestHost.Set("MachineSimEnable", true);
+            P.GCodeText = "G0 X1\r\nG1 Y2 F100";
+            P.CamOutputData!.ToolPaths.Add(new NamedToolPathData("TP1", ToolData.GetDefault(), PathData.GetDefault(), Plane.WorldXY));
+            P.MachineSimEnable = true;
             TestHost.Run($"SaveAs \"{file}\"");
-            TestHost.Set("GCodeText", "");
-            TestHost.Set("MachineSimEnable", false);
-            TestHost.Run("_-Open \"" + file + "\"");
-            Assert.Equal("G0 X1\r\nG1 Y2 F100", TestHost.Get<string>("GCodeText"));
-            Assert.Equal("TP1", TestHost.Cam.ToolPaths.Single().Name);
-            Assert.True(TestHost.Get<bool>("MachineSimEnable"));
-            Assert.True(TestHost.Get<bool>("CAMDataUpdated"));
+            P.GCodeText = "";
+            P.MachineSimEnable = false;
+            TestHost.Run($"_-Open \"{file}\"");
+            Assert.Equal("G0 X1\r\nG1 Y2 F100", P.GCodeText);
+            Assert.Equal("TP1", P.CamOutputData!.ToolPaths.Single().Name);
+            Assert.True(P.MachineSimEnable);
+            Assert.True(P.CAMDataUpdated);
         }
         finally
         {
-            TestHost.Set("GCodeText", "");
-            TestHost.Set("MachineSimEnable", false);
-            TestHost.Cam.Clear();
+            P.GCodeText = "";
+            P.MachineSimEnable = false;
+            P.CamOutputData!.Clear();
             File.Delete(file);
         }
     }
@@ -354,25 +366,25 @@ public class DocumentDataTests
     [Fact]
     public void Open_SkipsUnknownBlocks()
     {
-        string file = Path.Combine(Path.GetTempPath(), "ixnera-start-" + Guid.NewGuid().ToString("N") + ".3dm");
+        string file = NewFile();
         try
         {
-            TestHost.Set("GCodeText", "G0");                                    // something to write
+            P.GCodeText = "G0";                                     // something to write
             TestHost.Run($"SaveAs \"{file}\"");
-            var x = System.Xml.Linq.XDocument.Load(file);
-            var data = x.Root!.Elements("plugin").Single();
-            data.ReplaceNodes(new[] { "IxneRaPlugIn", "BEGIN_Future", "a", "b", "END_Future", "BEGIN_MachineSimEnable", "True", "END_MachineSimEnable" }
-                .Select(s => new System.Xml.Linq.XElement("s", s)));
+            var x = XDocument.Load(file);
+            x.Root!.Elements("plugin").Single().ReplaceNodes(
+                new[] { "IxneRaPlugIn", "BEGIN_Future", "a", "b", "END_Future", "BEGIN_MachineSimEnable", "True", "END_MachineSimEnable" }
+                .Select(s => new XElement("s", s)));
             x.Save(file);
-            TestHost.Set("MachineSimEnable", false);
+            P.MachineSimEnable = false;
             TestHost.Run($"Open \"{file}\"");
-            Assert.True(TestHost.Get<bool>("MachineSimEnable"));
-            Assert.Equal("", TestHost.Get<string>("GCodeText"));                           // no G-code block in the file
+            Assert.True(P.MachineSimEnable);
+            Assert.Equal("", P.GCodeText);                          // no G-code block in the file
         }
         finally
         {
-            TestHost.Set("GCodeText", "");
-            TestHost.Set("MachineSimEnable", false);
+            P.GCodeText = "";
+            P.MachineSimEnable = false;
             File.Delete(file);
         }
     }

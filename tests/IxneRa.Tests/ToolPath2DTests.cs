@@ -100,7 +100,7 @@ public class ToolPath2DTests
         Assert.Equal(200 + 2 * Math.PI * 2.5 + leads, ((Curve)g42.Geometry).GetLength(), 6);
 
         // a method that is no profile, and a tool that cannot offset, end in their messages
-        Assert.Contains("未対応の加工方法", Run($"ElvovexProfile2D Method=AxisDrill _Enter"));
+        Assert.Contains("未対応の加工方法が選択されました。:AxisDrill", Run("ElvovexProfile2D Method=AxisDrill _Enter"));
         TestHost.Prop.Tools.GetCurrentItem()!.Dia = 0;
         Assert.Contains("オフセットできません", Run($"ElvovexProfile2D _Enter {l}"));
         Assert.Equal(n + 1, doc.Objects.Count());
@@ -120,5 +120,45 @@ public class ToolPath2DTests
 
         Assert.Contains("加工点", Run("ElvovexPointDrill2D _Enter"));   // no selection
         Assert.Equal(n + 2, doc.Objects.Count());
+    }
+
+    [Theory]
+    [InlineData(ProcessMethod.Pocket, "{o} {i} _Enter", 3)]
+    [InlineData(ProcessMethod.PointDrill, "{p} _Enter", 3)]
+    [InlineData(ProcessMethod.DirectMultiCurves, "{o},{i} _Enter", 6)]
+    [InlineData(ProcessMethod.OffsetDir, "{o} 30,-5,0", 3)]
+    [InlineData(ProcessMethod.OffsetDirWithArc, "{i} 30,30,0", 3)]
+    public void CreatePathStepsThe2DMethodThroughTheZLayersIntoCamOutput(ProcessMethod method, string picks, int layers)
+    {
+        var (doc, path) = Start(method);
+        path.ROffsetStart = 4; path.ROffsetStep = 2;   // pocket: three rings, 2 apart, from the tool radius in
+        Guid o = Rect(), i = Island(), p = Draw("Point 5,5,0");
+        var cam = TestHost.Cam;
+        int n = cam.ToolPaths.Count;
+        Run("ElvovexCreatePath " + picks.Replace("{o}", o.ToString()).Replace("{i}", i.ToString()).Replace("{p}", p.ToString()) + " Named2D");
+
+        var tp = Assert.Single(cam.ToolPaths.Skip(n));
+        Assert.Equal("Named2D", tp.Name);
+        Assert.Equal(method, tp.Path!.Method);
+        Assert.True(tp.ZLayers.Count >= layers, $"{tp.ZLayers.Count} Z layers");
+        Assert.All(tp.GeometryIds, id => Assert.NotNull(doc.Objects.Find(id)));
+        var loops = tp.ZLayers.SelectMany(l => l).Select(id => doc.Objects.Find(id)?.Geometry).OfType<Curve>().Where(c => c.IsClosed).ToList();
+        if (method != ProcessMethod.PointDrill)
+            Assert.Equal(new[] { 0.0, -2, -4 }, loops.Select(c => Math.Round(c.PointAtStart.Z, 6)).Distinct().OrderByDescending(z => z));
+        if (method == ProcessMethod.Pocket)   // rings at 2.5, 4.5, 6.5 from the walls and the island, each entered on a ramp
+        {
+            Assert.Equal(new[] { 2.5, 4.5, 6.5, 17.5, 19.5, 21.5 },
+                loops.Where(c => c.PointAtStart.Z == 0).Select(c => Math.Round(c.GetBoundingBox(true).Min.X, 6)).OrderBy(x => x));
+            Assert.Contains(tp.GeometryIds, id => CamGeomAttributes.GetTypeValue(doc.Objects.Find(id).Attributes) == "RAMP");
+        }
+        Assert.True(TestHost.Get<bool>("CAMDataUpdated"));
+
+        // the CAM panel's tree lists it under the tool paths
+        var tree = TestHost.Find<System.Windows.Forms.TreeView>(TestHost.ShowCamPanel(), "TreeView");
+        Assert.Contains("Named2D", tree.Nodes.Find("toolpaths", true).SelectMany(g => g.Nodes.Cast<System.Windows.Forms.TreeNode>()).Select(t => t.Text));
+
+        // no selection: nothing is added
+        Run("ElvovexCreatePath _Enter");
+        Assert.Equal(n + 1, cam.ToolPaths.Count);
     }
 }

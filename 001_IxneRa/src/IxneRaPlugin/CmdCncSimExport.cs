@@ -114,7 +114,7 @@ namespace IxneRa
 					return Result.Cancel;
 			}
 
-			var res = CncSimJobBuilder.Export(jobDir, jobName, gcode, machine, instance.CamProperty?.Tools, stock, writeSettings: true);
+			var res = CncSimJobBuilder.Export(jobDir, jobName, gcode, machine, instance.CamProperty?.Tools, stock, stdFrame: true);
 			foreach (var issue in res.Issues)
 				Log.Information("AlbenoCNCSim出力: {Issue}", issue.ToString());
 

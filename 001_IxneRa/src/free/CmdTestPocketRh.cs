@@ -87,9 +87,17 @@ namespace ELVOVEX.Forms
             // Corner style
             var cornerStyle = 0;
             var cornerStyles = new[] { "Sharp", "Round", "Smooth" };
-            go2.AddOptionList("CornerStyle", cornerStyles, cornerStyle);
+            var cornerStyleIndex = go2.AddOptionList("CornerStyle", cornerStyles, cornerStyle);
+            go2.AcceptNothing(true);
 
-            if (go2.Get() != Rhino.Input.GetResult.Option)
+            // Options until Enter; the chosen corner style is read back from the list option
+            Rhino.Input.GetResult getResult;
+            while ((getResult = go2.Get()) == Rhino.Input.GetResult.Option)
+            {
+                if (go2.OptionIndex() == cornerStyleIndex)
+                    cornerStyle = go2.Option().CurrentListOptionIndex;
+            }
+            if (getResult != Rhino.Input.GetResult.Nothing)
                 return Result.Cancel;
 
             // Create settings

@@ -45,7 +45,7 @@ namespace ELVOVEX.Libs
         /// </summary>
         public static string PreviewFilePath(string kind)
         {
-            return PropertyFolder() + @"" + PropertyProfile + ".preview." + kind + ".dat";
+            return System.IO.Path.Combine(PropertyFolder(), PropertyProfile + ".preview." + kind + ".dat");
         }
         public static string SamplesFolder()
         {

@@ -25,7 +25,6 @@ namespace Rhino.Geometry
             AngleDomain = new Interval(0.0, angleRadians);
         }
 
-
         /// <summary>Arc from startPoint through pointOnInterior to endPoint; invalid when the points are collinear.</summary>
         public Arc(Point3d startPoint, Point3d pointOnInterior, Point3d endPoint)
         {
@@ -80,12 +79,8 @@ namespace Rhino.Geometry
         }
 
         public double AngleDegrees { get => RhinoMath.ToDegrees(Angle); set => Angle = RhinoMath.ToRadians(value); }
-        public double StartAngle { get => AngleDomain.T0; set => AngleDomain = new Interval(value, AngleDomain.T1); }
-        public double EndAngle { get => AngleDomain.T1; set => AngleDomain = new Interval(AngleDomain.T0, value); }
-        public double Diameter => 2.0 * Radius;
         public double Length => Math.Abs(Angle * Radius);
         public Point3d StartPoint => PointAt(AngleDomain.T0);
-        public Point3d MidPoint => PointAt(AngleDomain.Mid);
         public Point3d EndPoint => PointAt(AngleDomain.T1);
 
         public Point3d PointAt(double t) => Plane.PointAt(Radius * Math.Cos(t), Radius * Math.Sin(t));
@@ -105,8 +100,6 @@ namespace Rhino.Geometry
             return PointAt(t0).DistanceToSquared(testPoint) <= PointAt(t1).DistanceToSquared(testPoint) ? t0 : t1;
         }
 
-        public Point3d ClosestPoint(Point3d testPoint) => PointAt(ClosestParameter(testPoint));
-
         /// <summary>Reverses direction: the same points, traversed from EndPoint to StartPoint.</summary>
         public void Reverse()
         {
@@ -123,13 +116,6 @@ namespace Rhino.Geometry
             if (!c.Transform(xform)) return false;
             Plane = c.Plane;
             Radius = c.Radius;
-            return true;
-        }
-
-        public bool Trim(Interval domain)
-        {
-            if (!domain.IsIncreasing) return false;
-            AngleDomain = domain;
             return true;
         }
 

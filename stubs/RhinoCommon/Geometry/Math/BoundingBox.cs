@@ -21,11 +21,11 @@ namespace Rhino.Geometry
         }
 
         public static BoundingBox Empty => new BoundingBox(new Point3d(1, 0, 0), new Point3d(-1, 0, 0));
-        public static BoundingBox Unset => new BoundingBox(Point3d.Unset, Point3d.Unset);
 
         public bool IsValid => Min.IsValid && Max.IsValid && Min.X <= Max.X && Min.Y <= Max.Y && Min.Z <= Max.Z;
         public Vector3d Diagonal => Max - Min;
         public Point3d Center => 0.5 * (Min + Max);
+
         /// <summary>The 8 corners: bottom (minZ) counter-clockwise from Min, then top.</summary>
         public Point3d[] GetCorners()
         {
@@ -37,7 +37,6 @@ namespace Rhino.Geometry
             };
         }
 
-        public bool Contains(Point3d point) => Contains(point, false);
         public bool Contains(Point3d point, bool strict) => IsValid && point.IsValid && (strict
             ? Min.X < point.X && point.X < Max.X && Min.Y < point.Y && point.Y < Max.Y && Min.Z < point.Z && point.Z < Max.Z
             : Min.X <= point.X && point.X <= Max.X && Min.Y <= point.Y && point.Y <= Max.Y && Min.Z <= point.Z && point.Z <= Max.Z);
@@ -58,26 +57,11 @@ namespace Rhino.Geometry
             Union(other.Max);
         }
 
-        public static BoundingBox Union(BoundingBox a, BoundingBox b)
-        {
-            a.Union(b);
-            return a;
-        }
-
-        public void Inflate(double amount) => Inflate(amount, amount, amount);
         public void Inflate(double xAmount, double yAmount, double zAmount)
         {
             if (!IsValid) return;
             Min = new Point3d(Min.X - xAmount, Min.Y - yAmount, Min.Z - zAmount);
             Max = new Point3d(Max.X + xAmount, Max.Y + yAmount, Max.Z + zAmount);
-        }
-
-        /// <summary>Replaces the box by the bounding box of its transformed corners.</summary>
-        public bool Transform(Transform xform)
-        {
-            if (!IsValid) return false;
-            this = new BoundingBox(GetCorners(), xform);
-            return IsValid;
         }
 
         public override string ToString() => $"{Min} - {Max}";

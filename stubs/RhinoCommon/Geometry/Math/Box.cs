@@ -18,19 +18,9 @@ namespace Rhino.Geometry
             Z = zSize;
         }
 
-        public Box(BoundingBox bbox)
-        {
-            Plane = Plane.WorldXY;
-            X = new Interval(bbox.Min.X, bbox.Max.X);
-            Y = new Interval(bbox.Min.Y, bbox.Max.Y);
-            Z = new Interval(bbox.Min.Z, bbox.Max.Z);
-        }
-
         public static Box Unset => new Box(Plane.Unset, Interval.Unset, Interval.Unset, Interval.Unset);
 
         public bool IsValid => Plane.IsValid && X.IsValid && Y.IsValid && Z.IsValid && X.T0 <= X.T1 && Y.T0 <= Y.T1 && Z.T0 <= Z.T1;
-        public Point3d Center => Plane.PointAt(X.Mid, Y.Mid, Z.Mid);
-        public double Volume => Math.Abs(X.Length * Y.Length * Z.Length);
 
         /// <summary>The 8 corners: bottom (Z.T0) counter-clockwise from (X.T0, Y.T0), then top.</summary>
         public Point3d[] GetCorners()
@@ -45,7 +35,6 @@ namespace Rhino.Geometry
 
         public BoundingBox BoundingBox => new BoundingBox(GetCorners());
 
-        public bool Contains(Point3d point) => Contains(point, false);
         public bool Contains(Point3d point, bool strict)
         {
             Plane.RemapToPlaneSpace(point, out var l);

@@ -10,55 +10,12 @@ namespace Rhino.Geometry
 
         public Circle(Plane plane, double radius) { Plane = plane; Radius = radius; }
 
-        public Circle(Point3d center, double radius)
-        {
-            var p = Plane.WorldXY;
-            p.Origin = center;
-            Plane = p;
-            Radius = radius;
-        }
-
-        public Circle(Plane plane, Point3d center, double radius)
-        {
-            plane.Origin = center;
-            Plane = plane;
-            Radius = radius;
-        }
-
-        /// <summary>Circle through three points (oriented a -> b -> c); invalid when they are collinear.</summary>
-        public Circle(Point3d point1, Point3d point2, Point3d point3)
-        {
-            this = Unset;
-            if (Arc.TryCircumcircle(point1, point2, point3, out var plane, out double r))
-            {
-                Plane = plane;
-                Radius = r;
-            }
-        }
-
-        public Circle(Arc arc) { Plane = arc.Plane; Radius = arc.Radius; }
-
         public static Circle Unset => new Circle(Plane.Unset, RhinoMath.UnsetValue);
 
         public bool IsValid => Plane.IsValid && RhinoMath.IsValidDouble(Radius) && Radius > 0.0;
-        public Point3d Center
-        {
-            get => Plane.Origin;
-            set
-            {
-                var p = Plane;
-                p.Origin = value;
-                Plane = p;
-            }
-        }
-
-        public Vector3d Normal => Plane.ZAxis;
-        public double Diameter { get => 2.0 * Radius; set => Radius = 0.5 * value; }
-        public double Circumference { get => 2.0 * Math.PI * Math.Abs(Radius); set => Radius = value / (2.0 * Math.PI); }
-        public BoundingBox BoundingBox => ArcBox(Plane, Radius);
 
         public Point3d PointAt(double t) => Plane.PointAt(Radius * Math.Cos(t), Radius * Math.Sin(t));
-        public Vector3d TangentAt(double t) => -Math.Sin(t) * Plane.XAxis + Math.Cos(t) * Plane.YAxis;
+
         /// <summary>Angle parameter in [0, 2pi) of the closest point; false when the point is on the axis.</summary>
         public bool ClosestParameter(Point3d testPoint, out double t)
         {
@@ -70,9 +27,6 @@ namespace Rhino.Geometry
             return true;
         }
 
-        public Point3d ClosestPoint(Point3d testPoint) =>
-            ClosestParameter(testPoint, out double t) ? PointAt(t) : Point3d.Unset;
-
         public bool Transform(Transform xform)
         {
             var p = Plane;
@@ -81,15 +35,6 @@ namespace Rhino.Geometry
             Plane = p;
             Radius = p.Origin.DistanceTo(rim);
             return true;
-        }
-
-        /// <summary>Reverses the direction (flips the plane's y axis and normal).</summary>
-        public void Reverse()
-        {
-            var p = Plane;
-            p.YAxis = -p.YAxis;
-            p.ZAxis = -p.ZAxis;
-            Plane = p;
         }
 
         public static bool operator ==(Circle a, Circle b) => a.Plane == b.Plane && a.Radius == b.Radius;

@@ -10,20 +10,8 @@ namespace Rhino.Geometry
         public double T1 { get; set; }
 
         public Interval(double t0, double t1) { T0 = t0; T1 = t1; }
-        public Interval(Interval other) { T0 = other.T0; T1 = other.T1; }
 
         public static Interval Unset => new Interval(RhinoMath.UnsetValue, RhinoMath.UnsetValue);
-
-        public double this[int index]
-        {
-            get => index == 0 ? T0 : index == 1 ? T1 : throw new IndexOutOfRangeException();
-            set
-            {
-                if (index == 0) T0 = value;
-                else if (index == 1) T1 = value;
-                else throw new IndexOutOfRangeException();
-            }
-        }
 
         public double Min => Math.Min(T0, T1);
         public double Max => Math.Max(T0, T1);
@@ -31,18 +19,14 @@ namespace Rhino.Geometry
         public double Length => T1 - T0;
         public bool IsValid => RhinoMath.IsValidDouble(T0) && RhinoMath.IsValidDouble(T1);
         public bool IsIncreasing => IsValid && T0 < T1;
-        public bool IsDecreasing => IsValid && T0 > T1;
 
         public double ParameterAt(double normalizedParameter) => (1.0 - normalizedParameter) * T0 + normalizedParameter * T1;
         public double NormalizedParameterAt(double intervalParameter) =>
             T0 == T1 ? RhinoMath.UnsetValue : (intervalParameter - T0) / (T1 - T0);
 
-        public bool IncludesParameter(double t) => IncludesParameter(t, false);
         public bool IncludesParameter(double t, bool strict) =>
             IsValid && (strict ? Min < t && t < Max : Min <= t && t <= Max);
 
-        public void Swap() => (T0, T1) = (T1, T0);
-        public void Reverse() { (T0, T1) = (-T1, -T0); }
         public static bool operator ==(Interval a, Interval b) => a.T0 == b.T0 && a.T1 == b.T1;
         public static bool operator !=(Interval a, Interval b) => !(a == b);
         public bool Equals(Interval other) => this == other;

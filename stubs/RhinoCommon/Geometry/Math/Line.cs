@@ -14,18 +14,6 @@ namespace Rhino.Geometry
         public double Length => From.DistanceTo(To);
         public Vector3d Direction => To - From;
 
-        public Vector3d UnitTangent
-        {
-            get
-            {
-                var d = Direction;
-                d.Unitize();
-                return d;
-            }
-        }
-
-        public BoundingBox BoundingBox => new BoundingBox(new[] { From, To });
-
         public Point3d PointAt(double t)
         {
             // exact at the ends
@@ -51,15 +39,6 @@ namespace Rhino.Geometry
 
         public double DistanceTo(Point3d testPoint, bool limitToFiniteSegment) =>
             testPoint.DistanceTo(ClosestPoint(testPoint, limitToFiniteSegment));
-
-        public void Flip() => (From, To) = (To, From);
-
-        public bool Transform(Transform xform)
-        {
-            From = xform * From;
-            To = xform * To;
-            return true;
-        }
 
         public NurbsCurve ToNurbsCurve() => new LineCurve(this).ToNurbsCurve();
 

@@ -46,9 +46,6 @@ namespace Rhino.Geometry
             YAxis = Vector3d.CrossProduct(z, x);
         }
 
-        /// <summary>Plane through three points: origin, a point on the x axis, a point in the plane.</summary>
-        public Plane(Point3d origin, Point3d xPoint, Point3d yPoint) : this(origin, xPoint - origin, yPoint - origin) { }
-
         public static Plane WorldXY => new Plane { Origin = Point3d.Origin, XAxis = Vector3d.XAxis, YAxis = Vector3d.YAxis, ZAxis = Vector3d.ZAxis };
         public static Plane Unset => new Plane { Origin = Point3d.Unset, XAxis = Vector3d.Unset, YAxis = Vector3d.Unset, ZAxis = Vector3d.Unset };
 
@@ -76,12 +73,6 @@ namespace Rhino.Geometry
             return true;
         }
 
-        public Point3d ClosestPoint(Point3d testPoint)
-        {
-            ClosestParameter(testPoint, out double s, out double t);
-            return PointAt(s, t);
-        }
-
         /// <summary>Signed distance from the plane (positive on the normal side).</summary>
         public double DistanceTo(Point3d testPoint) => (testPoint - Origin) * ZAxis;
 
@@ -104,17 +95,6 @@ namespace Rhino.Geometry
             this = p;
             return true;
         }
-
-        /// <summary>Swaps the x and y axes and reverses the normal.</summary>
-        public void Flip()
-        {
-            (XAxis, YAxis) = (YAxis, XAxis);
-            ZAxis = -ZAxis;
-        }
-
-        public bool EpsilonEquals(Plane other, double epsilon) =>
-            Origin.EpsilonEquals(other.Origin, epsilon) && XAxis.EpsilonEquals(other.XAxis, epsilon) &&
-            YAxis.EpsilonEquals(other.YAxis, epsilon) && ZAxis.EpsilonEquals(other.ZAxis, epsilon);
 
         public static bool operator ==(Plane a, Plane b) => a.Origin == b.Origin && a.XAxis == b.XAxis && a.YAxis == b.YAxis && a.ZAxis == b.ZAxis;
         public static bool operator !=(Plane a, Plane b) => !(a == b);

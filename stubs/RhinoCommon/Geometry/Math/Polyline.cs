@@ -9,26 +9,6 @@ namespace Rhino.Geometry
         public Polyline(int initialCapacity) : base(initialCapacity) { }
         public Polyline(IEnumerable<Point3d> collection) : base(collection) { }
 
-        public void Add(double x, double y, double z) => Add(new Point3d(x, y, z));
-
-        public bool IsValid => Count >= 2 && TrueForAll(p => p.IsValid);
-        public int SegmentCount => Math.Max(0, Count - 1);
-        public bool IsClosed => Count >= 4 && this[0].DistanceTo(this[Count - 1]) <= RhinoMath.ZeroTolerance;
-        public Point3d First => Count > 0 ? this[0] : Point3d.Unset;
-        public Point3d Last => Count > 0 ? this[Count - 1] : Point3d.Unset;
-
-        public double Length
-        {
-            get
-            {
-                double len = 0.0;
-                for (int i = 1; i < Count; i++) len += this[i - 1].DistanceTo(this[i]);
-                return len;
-            }
-        }
-
-        public Line SegmentAt(int index) => index >= 0 && index < Count - 1 ? new Line(this[index], this[index + 1]) : Line.Unset;
-
         public Line[] GetSegments()
         {
             if (Count < 2) return null;
@@ -47,15 +27,6 @@ namespace Rhino.Geometry
             return new Line(this[i], this[i + 1]).PointAt(t - i);
         }
 
-        public Vector3d TangentAt(double t)
-        {
-            if (Count < 2) return Vector3d.Zero;
-            int i = Math.Max(0, Math.Min(Count - 2, (int)Math.Floor(t)));
-            var d = this[i + 1] - this[i];
-            d.Unitize();
-            return d;
-        }
-
         /// <summary>Polyline parameter (segment index + fraction) of the closest point.</summary>
         public double ClosestParameter(Point3d testPoint)
         {
@@ -69,17 +40,6 @@ namespace Rhino.Geometry
                 if (d < best) { best = d; bestT = i + s; }
             }
             return bestT;
-        }
-
-        public Point3d ClosestPoint(Point3d testPoint) => Count == 1 ? this[0] : PointAt(ClosestParameter(testPoint));
-
-        public BoundingBox BoundingBox => new BoundingBox(this);
-
-        public Polyline Duplicate() => new Polyline(this);
-
-        public void Transform(Transform xform)
-        {
-            for (int i = 0; i < Count; i++) this[i] = xform * this[i];
         }
 
         public PolylineCurve ToPolylineCurve() => new PolylineCurve(this);

@@ -79,17 +79,12 @@ namespace Rhino.Geometry
             return t;
         }
 
-        public static Transform Scale(Point3d anchor, double scaleFactor) => Scale(new Plane(anchor, Vector3d.ZAxis), scaleFactor, scaleFactor, scaleFactor);
         public static Transform Scale(Plane plane, double xScale, double yScale, double zScale)
         {
             var s = Identity;
             s.M00 = xScale; s.M11 = yScale; s.M22 = zScale;
             return PlaneToPlane(Plane.WorldXY, plane) * s * PlaneToPlane(plane, Plane.WorldXY);
         }
-
-        /// <summary>Rotation by angle (radians) about the Z axis through center.</summary>
-        public static Transform Rotation(double angleRadians, Point3d rotationCenter) =>
-            Rotation(angleRadians, Vector3d.ZAxis, rotationCenter);
 
         /// <summary>Right-hand rotation by angle (radians) about axis through center.</summary>
         public static Transform Rotation(double angleRadians, Vector3d rotationAxis, Point3d rotationCenter) =>
@@ -114,21 +109,6 @@ namespace Rhino.Geometry
             r.M13 = p.Y - (r.M10 * p.X + r.M11 * p.Y + r.M12 * p.Z);
             r.M23 = p.Z - (r.M20 * p.X + r.M21 * p.Y + r.M22 * p.Z);
             return r;
-        }
-
-        /// <summary>Rotation that turns direction startDirection into endDirection about center.</summary>
-        public static Transform Rotation(Vector3d startDirection, Vector3d endDirection, Point3d rotationCenter)
-        {
-            if (!startDirection.Unitize() || !endDirection.Unitize()) return Identity;
-            var axis = Vector3d.CrossProduct(startDirection, endDirection);
-            double s = axis.Length, c = startDirection * endDirection;
-            if (s <= RhinoMath.ZeroTolerance)
-            {
-                if (c > 0) return Translation(0, 0, 0);
-                axis.PerpendicularTo(startDirection);
-                return Rotation(Math.PI, axis, rotationCenter);
-            }
-            return Rotation(s, c, axis, rotationCenter);
         }
 
         /// <summary>Maps plane0 onto plane1 (origin to origin, axes to axes).</summary>

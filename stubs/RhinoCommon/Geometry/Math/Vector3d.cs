@@ -10,7 +10,6 @@ namespace Rhino.Geometry
 
         public Vector3d(double x, double y, double z) { X = x; Y = y; Z = z; }
         public Vector3d(Vector3d v) { X = v.X; Y = v.Y; Z = v.Z; }
-        public Vector3d(Point3d p) { X = p.X; Y = p.Y; Z = p.Z; }
 
         public static Vector3d Zero => new Vector3d(0, 0, 0);
         public static Vector3d XAxis => new Vector3d(1, 0, 0);
@@ -33,7 +32,6 @@ namespace Rhino.Geometry
         public bool IsValid => RhinoMath.IsValidDouble(X) && RhinoMath.IsValidDouble(Y) && RhinoMath.IsValidDouble(Z);
         public bool IsZero => X == 0.0 && Y == 0.0 && Z == 0.0;
         public bool IsTiny(double tolerance) => Math.Abs(X) <= tolerance && Math.Abs(Y) <= tolerance && Math.Abs(Z) <= tolerance;
-        public bool IsTiny() => IsTiny(RhinoMath.ZeroTolerance);
         public bool IsUnitVector => IsValid && Math.Abs(Length - 1.0) <= RhinoMath.SqrtEpsilon;
         public double SquareLength => X * X + Y * Y + Z * Z;
         public double Length => IsValid ? Math.Sqrt(SquareLength) : 0.0;
@@ -79,8 +77,7 @@ namespace Rhino.Geometry
             return other[i] != 0.0;
         }
 
-        /// <summary>1 = parallel, -1 = anti-parallel, 0 = not parallel (default tolerance 1 degree).</summary>
-        public int IsParallelTo(Vector3d other) => IsParallelTo(other, RhinoMath.DefaultAngleTolerance);
+        /// <summary>1 = parallel, -1 = anti-parallel, 0 = not parallel within angleTolerance (radians).</summary>
         public int IsParallelTo(Vector3d other, double angleTolerance)
         {
             double ll = Length * other.Length;
@@ -89,7 +86,6 @@ namespace Rhino.Geometry
             return cos >= c ? 1 : cos <= -c ? -1 : 0;
         }
 
-        public bool IsPerpendicularTo(Vector3d other) => IsPerpendicularTo(other, RhinoMath.DefaultAngleTolerance);
         public bool IsPerpendicularTo(Vector3d other, double angleTolerance)
         {
             double ll = Length * other.Length;
@@ -113,22 +109,8 @@ namespace Rhino.Geometry
             return Math.Atan2(CrossProduct(a, b).Length, d);
         }
 
-        /// <summary>Angle in [0, 2pi) from a to b measured counter-clockwise in the plane.</summary>
-        public static double VectorAngle(Vector3d a, Vector3d b, Plane plane)
-        {
-            Point3d o = plane.Origin;
-            plane.ClosestParameter(o + a, out double ax, out double ay);
-            plane.ClosestParameter(o + b, out double bx, out double by);
-            if ((ax == 0 && ay == 0) || (bx == 0 && by == 0)) return RhinoMath.UnsetValue;
-            double angle = Math.Atan2(by, bx) - Math.Atan2(ay, ax);
-            if (angle < 0) angle += 2.0 * Math.PI;
-            if (angle >= 2.0 * Math.PI) angle -= 2.0 * Math.PI;
-            return angle;
-        }
-
         public static Vector3d Subtract(Vector3d a, Vector3d b) => a - b;
         public static double Multiply(Vector3d a, Vector3d b) => a * b;
-        public static Vector3d Multiply(Vector3d v, double t) => v * t;
         public static Vector3d Multiply(double t, Vector3d v) => v * t;
 
         public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
@@ -140,7 +122,6 @@ namespace Rhino.Geometry
         public static Vector3d operator /(Vector3d v, double t) => new Vector3d(v.X / t, v.Y / t, v.Z / t);
         public static bool operator ==(Vector3d a, Vector3d b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;
         public static bool operator !=(Vector3d a, Vector3d b) => !(a == b);
-        public static implicit operator Vector3d(Vector3f v) => new Vector3d(v.X, v.Y, v.Z);
 
         public bool Equals(Vector3d other) => this == other;
         public override bool Equals(object obj) => obj is Vector3d v && this == v;
@@ -155,7 +136,6 @@ namespace Rhino.Geometry
         public float Y { get; set; }
         public float Z { get; set; }
         public Vector3f(float x, float y, float z) { X = x; Y = y; Z = z; }
-        public static explicit operator Vector3f(Vector3d v) => new Vector3f((float)v.X, (float)v.Y, (float)v.Z);
         public static bool operator ==(Vector3f a, Vector3f b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;
         public static bool operator !=(Vector3f a, Vector3f b) => !(a == b);
         public bool Equals(Vector3f other) => this == other;

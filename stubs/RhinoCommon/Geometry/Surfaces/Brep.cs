@@ -169,8 +169,29 @@ namespace Rhino.Geometry
             return new[] { r };
         }
 
-        /// <summary>General Brep booleans are out of the stand-in's reach: failure as Rhino reports it (null).</summary>
-        public static Brep[] CreateBooleanIntersection(Brep firstBrep, Brep secondBrep, double tolerance) => null;
+        /// <summary>Two boxes with parallel sides: their common box (none when apart). Other booleans are out of the stand-in's reach: null as Rhino reports failure.</summary>
+        public static Brep[] CreateBooleanIntersection(Brep firstBrep, Brep secondBrep, double tolerance)
+        {
+            if (firstBrep == null || firstBrep.faces.Count != 6) return null;
+            var c = Corners(firstBrep.faces[0]);
+            var frame = new Plane(c[0], c[1] - c[0], c[3] - c[0]);
+            if (!firstBrep.IsBoxIn(frame, tolerance, out var a) || secondBrep == null || !secondBrep.IsBoxIn(frame, tolerance, out var b)) return null;
+            Interval Common(double a0, double a1, double b0, double b1) => new Interval(Math.Max(a0, b0), Math.Min(a1, b1));
+            Interval x = Common(a.Min.X, a.Max.X, b.Min.X, b.Max.X), y = Common(a.Min.Y, a.Max.Y, b.Min.Y, b.Max.Y), z = Common(a.Min.Z, a.Max.Z, b.Min.Z, b.Max.Z);
+            if (x.Length <= tolerance || y.Length <= tolerance || z.Length <= tolerance) return new Brep[0];
+            return new[] { new Box(frame, x, y, z).ToBrep() };
+        }
+
+        /// <summary>True when this is a solid of six flat faces whose corners all sit on the corners of its box in frame (local box out).</summary>
+        bool IsBoxIn(Plane frame, double tolerance, out BoundingBox local)
+        {
+            local = GetBoundingBox(frame, out _);
+            if (faces.Count != 6 || !IsSolid || !faces.TrueForAll(f => f.IsFlatQuad())) return false;
+            var bb = local;
+            bool On(double v, double min, double max) => Math.Abs(v - min) <= tolerance || Math.Abs(v - max) <= tolerance;
+            return faces.SelectMany(Corners).All(p => frame.RemapToPlaneSpace(p, out var q)
+                && On(q.X, bb.Min.X, bb.Max.X) && On(q.Y, bb.Min.Y, bb.Max.Y) && On(q.Z, bb.Min.Z, bb.Max.Z));
+        }
 
         /// <summary>Puts faces that share edges (same corner positions) into one brep per connected group.</summary>
         public static Brep[] JoinBreps(IEnumerable<Brep> brepsToJoin, double tolerance)

@@ -180,7 +180,7 @@ namespace IxneRa
                             double totalOfs = aTool.Dia / 2.0 + tmpOffsetInOut;
                             tmp_Crv = new PolyCurve();
                             CreateToolPath.OffsetCrv(crv, getPoint_CurveSide.OffsetPoint(), totalOfs, ref tmp_Crv);
-                            tmpToolPaths.Add(tmp_Crv);
+                            if (tmp_Crv.SegmentCount > 0) tmpToolPaths.Add(tmp_Crv);   // オフセットできない距離（内側に潰れる等）の周回は除く
 
                             tmpOffsetInOut -= step;
                             if (tmpOffsetInOut < aPath.ROffsetEnd)
@@ -253,6 +253,22 @@ namespace IxneRa
 
         #endregion //カーブ
 
+
+        #region 加工基準平面
+
+        /// <summary>現在のパスと機械から加工基準平面（割出加工平面 Pidx / ワーク基準面 Pofs）を求める。パス未選択時は WorldXY。</summary>
+        public static bool TryResolveRefPlaneForCurrentPath(RhinoDoc doc, out Plane refPlane)
+        {
+            refPlane = Plane.WorldXY;
+            var prop = IxneRaPlugin.Instance.CamProperty;
+            PathData path = prop.Paths.GetCurrentItem();
+            if (path == null) return true;
+            MachineAxis ax = prop.Machines.GetCurrentItem()?.MachineAxis ?? MachineAxis.None;
+            if (CPlaneTransform.TryResolveIndexedRefPlane(doc, path, ax, out refPlane, out string err)) return true;
+            RhinoApp.WriteLine(err ?? "割出加工平面(Pidx)の解決に失敗しました。");
+            return false;
+        }
+        #endregion
 
         #region Z位置ピック
 

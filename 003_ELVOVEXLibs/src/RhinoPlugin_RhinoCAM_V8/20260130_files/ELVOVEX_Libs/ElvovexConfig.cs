@@ -181,6 +181,8 @@ namespace ELVOVEX.Libs
         public bool CamTextInfoEnabled { get; set; } = false;
         public int CamTextHeight { get; set; } = 9;
         public int CamTextColorArgb { get; set; } = unchecked((int)0xFFFFFFFF);
+        /// <summary>AlbenoCNCSim 本体（外部の CNC シミュレーター）の実行ファイルのパス</summary>
+        public string CncSimExePath { get; set; } = "";
 
         /// <summary>レジストリに保存するカメラ設定（Cam* と FfmpegPath）</summary>
         private static System.Reflection.PropertyInfo[] CamSettings() => Array.FindAll(
@@ -231,6 +233,7 @@ namespace ELVOVEX.Libs
             key.SetValue("PVListPlotInterval", PVListPlotInterval.ToString("R", CultureInfo.InvariantCulture));
             key.SetValue("PVListVectorLength", PVListVectorLength.ToString("R", CultureInfo.InvariantCulture));
             SaveCamSettings(key);
+            key.SetValue("CncSimExePath", CncSimExePath ?? "");
             return true;
         }
 
@@ -278,6 +281,7 @@ namespace ELVOVEX.Libs
                 && double.TryParse(pvLengthStr, NumberStyles.Float, CultureInfo.InvariantCulture, out double pvLength))
                 PVListVectorLength = pvLength;
             LoadCamSettings(key);
+            if (key.GetValue("CncSimExePath") is string simExe) CncSimExePath = simExe;
 
             return true;
         }
