@@ -209,7 +209,7 @@ public class ConfigLicenseFormsTests : IDisposable
 
         config.AllowedMachineAxisFlags = (int)(MachineAxisAllowFlags.XYZA | MachineAxisAllowFlags.AX6BF);
         Assert.True(ElvovexConfig.IsMachineAxisAllowed(MachineAxis.XYZA));
-        Assert.True(ElvovexConfig.IsMachineAxisAllowed(MachineAxis.AX6BF));
+        Assert.True(ElvovexConfig.IsMachineAxisAllowed(MachineAxis.BF6Ax));
         Assert.False(ElvovexConfig.IsMachineAxisAllowed(MachineAxis.XYZB));
         Assert.False(ElvovexConfig.IsMachineAxisAllowed(MachineAxis.Robo6Ax));   // no bit: never in local mode
     }

@@ -130,7 +130,7 @@ public sealed class PathDataControlMap2
     {
         var current = (comboBox.SelectedItem as EnumComboItem)?.Value;
         comboBox.Items.Clear();
-        foreach (var v in Enum.GetValues(enumType).Cast<object>().Distinct())   // 別名（ProcessMethod.p 等）は 1 つに
+        foreach (var v in Enum.GetValues(enumType))
         {
             var key = $"Enum{enumType.Name}_{v}";
             var text = CamPropRes.ResourceManager.GetString(key, CamPropRes.Culture) ?? v.ToString()!;

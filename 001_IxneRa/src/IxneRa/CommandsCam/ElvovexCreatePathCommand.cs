@@ -152,10 +152,10 @@ namespace IxneRa
                 IxneRaPlugin.Instance.CamPathResult_PV_Continuous.Clear();
                 try
                 {
-                    if      (method == ProcessMethod.pI2) CmdAxisSrfUV.Instance.RunCommandCore(Doc, RunMode.Scripted);
-                    else if (method == ProcessMethod.pI1) CmdAxisSrfNormal.Instance.RunCommandCore(Doc, RunMode.Scripted);
-                    else if (method == ProcessMethod.PpI) CmdAxisRefProject.Instance.RunCommandCore(Doc, RunMode.Scripted);
-                    else if (method == ProcessMethod.PI)  CmdAxisXYNormal.Instance.RunCommandCore(Doc, RunMode.Scripted);
+                    if      (method == ProcessMethod.AxisSrfUV) CmdAxisSrfUV.Instance.RunCommandCore(Doc, RunMode.Scripted);
+                    else if (method == ProcessMethod.AxisSrfNormal) CmdAxisSrfNormal.Instance.RunCommandCore(Doc, RunMode.Scripted);
+                    else if (method == ProcessMethod.AxisRefProject) CmdAxisRefProject.Instance.RunCommandCore(Doc, RunMode.Scripted);
+                    else if (method == ProcessMethod.AxisXYNormal)  CmdAxisXYNormal.Instance.RunCommandCore(Doc, RunMode.Scripted);
                     else throw new Exception("ElvovexCreatePathCommand 加工種別エラー1");
                 }
                 finally { IxneRaPlugin.Instance.ExecutingCreateCamPath = false; }
@@ -209,8 +209,8 @@ namespace IxneRa
                 IxneRaPlugin.Instance.CamPathResult_Ids_AtFixedPlane = null;
                 try
                 {
-                    if      (method == ProcessMethod.p) CmdPocket.Instance.RunCommandCore(Doc, RunMode.Scripted);
-                    else if (method == ProcessMethod.P) CmdPointDrill2D.Instance.RunCommandCore(Doc, RunMode.Scripted);
+                    if      (method == ProcessMethod.Pocket) CmdPocket.Instance.RunCommandCore(Doc, RunMode.Scripted);
+                    else if (method == ProcessMethod.PointDrill) CmdPointDrill2D.Instance.RunCommandCore(Doc, RunMode.Scripted);
                     else CmdProfile2D.Instance.RunCommandCore(Doc, RunMode.Scripted, method);
                 }
                 finally { IxneRaPlugin.Instance.ExecutingCreateCamPath = false; }
@@ -298,7 +298,7 @@ namespace IxneRa
                 try
                 {
                     holePv = temp.ToolPath_AddZ_IntoGroup(
-                        ProcessMethod.P, new List<Guid> { holeId });
+                        ProcessMethod.PointDrill, new List<Guid> { holeId });
                 }
                 catch (ElvovexException ex)
                 {

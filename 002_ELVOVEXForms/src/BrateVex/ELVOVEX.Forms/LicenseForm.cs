@@ -202,7 +202,7 @@ namespace ELVOVEX.Forms
 			CbxXYZA.Checked = IsXyzAllowed(MachineAxis.XYZA);
 			CbxXYZB.Checked = IsXyzAllowed(MachineAxis.XYZB);
 			CbxXYZAC.Checked = IsXyzAllowed(MachineAxis.XYZAC);
-			CbxAX6BF.Checked = IsXyzAllowed(MachineAxis.AX6BF);
+			CbxAX6BF.Checked = IsXyzAllowed(MachineAxis.BF6Ax);
 			// ローカル関数
 			bool IsXyzAllowed(MachineAxis axis) => axis == MachineAxis.XYZ ||
 				allAllowed || (flags & (int)axis.ToAllowFlag()) != 0;

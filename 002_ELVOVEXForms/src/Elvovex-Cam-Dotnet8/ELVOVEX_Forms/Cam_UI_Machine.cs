@@ -285,7 +285,7 @@ namespace ELVOVEX.Forms {
 			this.RbXYZA.Checked = data.MachineAxis == MachineAxis.XYZA;
 			this.RbXYZB.Checked = data.MachineAxis == MachineAxis.XYZB;
 			this.RbXYZAC.Checked = data.MachineAxis == MachineAxis.XYZAC;
-			this.RbBF6Ax.Checked = data.MachineAxis == MachineAxis.BF6Axis;
+			this.RbBF6Ax.Checked = data.MachineAxis == MachineAxis.BF6Ax;
 			this.TxtSimFileName_Machine.Text = data.SimFileName_Machine;
 			this.TxtSimFileName_Tool.Text = data.SimFileName_Tool;
 			this.TxtSimPreModal.Text = data.SimPreModalCode;
@@ -349,7 +349,7 @@ namespace ELVOVEX.Forms {
 				else if (this.RbXYZA.Checked) data.MachineAxis = MachineAxis.XYZA;
 				else if (this.RbXYZB.Checked) data.MachineAxis = MachineAxis.XYZB;
 				else if (this.RbXYZAC.Checked) data.MachineAxis = MachineAxis.XYZAC;
-				else if (this.RbBF6Ax.Checked) data.MachineAxis = MachineAxis.BF6Axis;
+				else if (this.RbBF6Ax.Checked) data.MachineAxis = MachineAxis.BF6Ax;
 
 				return true;
 			}

@@ -324,8 +324,6 @@ public enum MachineAxis
     Robo6AxWork = 6,
     Robo6AxURDF = 7,
     None    = -1,
-    BF6Axis = BF6Ax,
-    AX6BF   = BF6Ax,
 }
 
 /// <summary>
@@ -368,13 +366,6 @@ public enum ProcessMethod
     AxisXYNormal,
     AxisCurveNormal,
     SolidRough,
-
-    p   = Pocket,
-    P   = PointDrill,
-    pI1 = AxisSrfNormal,
-    pI2 = AxisSrfUV,
-    PpI = AxisRefProject,
-    PI  = AxisXYNormal,
 }
 
 /// <summary>
