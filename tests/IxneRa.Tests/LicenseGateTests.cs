@@ -64,8 +64,13 @@ public class LicenseGateTests : IClassFixture<LicenseServerFixture>
         return w.ToString();
     }
 
+    // the tests stay synchronous (blocking on Task.Run): an awaited test would move the runner, and the tests after it, to another thread,
+    // away from the thread Mono's WinForms posts its continuations to
+    static void Wait(Func<Task> f) => Task.Run(f).GetAwaiter().GetResult();
+    static T Wait<T>(Func<Task<T>> f) => Task.Run(f).GetAwaiter().GetResult();
+
     [Fact]
-    public async Task ServerModeIsRefusedByTheStandInServerAndKeepsTheAxisGateShut()
+    public void ServerModeIsRefusedByTheStandInServerAndKeepsTheAxisGateShut()
     {
         var keep = (ElvovexConfig.CurrentNoServerDebug, ElvovexConfig.CurrentAllowedMachineAxisFlags, ElvovexConfig.CurrentFirstLaunchDate);
         Environment.SetEnvironmentVariable("IXNERA_LICENSE_SERVER", _srv.BaseUrl);
@@ -79,7 +84,7 @@ public class LicenseGateTests : IClassFixture<LicenseServerFixture>
         try
         {
             new ElvovexConfig { NoServerDebug = false, AllowedMachineAxisFlags = -1, FirstLaunchDate = DateTime.Now.AddDays(-30) };
-            Assert.False(await LicenseBootstrap.CheckLicenseAsync(user, server, noServerDebug: false, showMessage: false));
+            Assert.False(Wait(() => LicenseBootstrap.CheckLicenseAsync(user, server, noServerDebug: false, showMessage: false)));
             Assert.True(_srv.Saw("POST /get_lic_state -> 404"));
             Assert.Equal((int)ServerResponseStatus.NoLicense, user.ServerStatusValue);
             Assert.Null(user.ServerStatusExpireDate);
@@ -108,10 +113,10 @@ public class LicenseGateTests : IClassFixture<LicenseServerFixture>
     }
 
     [Fact]
-    public async Task EveryLicenceRequestIsRefused()
+    public void EveryLicenceRequestIsRefused()
     {
         using var server = new ServerLic(_srv.BaseUrl, "");
-        var health = await server.CheckHealthAsync();
+        var health = Wait(() => server.CheckHealthAsync());
         Assert.Equal((0, "stand-in"), (health.Code, health.Environment));
         var calls = new Func<Task>[]
         {
@@ -123,7 +128,7 @@ public class LicenseGateTests : IClassFixture<LicenseServerFixture>
         };
         var codes = new List<int>();
         foreach (var call in calls)
-            codes.Add((await Assert.ThrowsAsync<HttpRequestError>(call)).ErrorCode);
+            codes.Add(Assert.Throws<HttpRequestError>(() => Wait(call)).ErrorCode);
         Assert.Equal(new[] { 2010, 4030, 4030, 4030, 4030 }, codes);
     }
 

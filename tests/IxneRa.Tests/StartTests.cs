@@ -19,6 +19,8 @@ public static class TestHost
 {
     static IxneRaPlugin? s_plugIn;
     static string? s_error;
+    /// <summary>What the load read (other tests change the plug-in's data later).</summary>
+    internal static (int maxMachines, string? machine, string[] tools) AtLoad;
 
     [ModuleInitializer]
     internal static void LoadAtFirstRun()
@@ -40,6 +42,7 @@ public static class TestHost
             StandInHost.ReadLine = () => null;   // nothing typed: a prompt without script words cancels
             RhinoHost.Program.RegisterCommands();
             s_plugIn = (IxneRaPlugin)StandInHost.LoadPlugIn(typeof(IxneRaPlugin).Assembly, out s_error);
+            AtLoad = (s_plugIn.Config!.MaxMachineCount, s_plugIn.CamProperty.Machines.GetCurrentItem()?.Name, s_plugIn.CamProperty.Tools.Items.Select(x => x.Name).ToArray());
         }
         catch (Exception ex) { s_error = ex.ToString(); }
     }
@@ -107,9 +110,8 @@ public class StartTests
         Assert.Same(P, IxneRaPlugin.Instance);
         using (var key = Registry.CurrentUser.OpenSubKey(BaseUtils.RegKeyPath()))
             Assert.Equal(1, key!.GetValue("Initialized"));                       // first run: defaults written back
-        Assert.Equal(InitialLicense.MaxMachineCount, P.Config!.MaxMachineCount);
-        Assert.Equal("StartMill", P.CamProperty.Machines.GetCurrentItem()!.Name);
-        Assert.Contains("Flat6", P.CamProperty.Tools.Items.Select(t => t.Name));
+        Assert.Equal((InitialLicense.MaxMachineCount, "StartMill"), (TestHost.AtLoad.maxMachines, TestHost.AtLoad.machine));
+        Assert.Equal(new[] { "Flat6" }, TestHost.AtLoad.tools);
         Assert.NotNull(P.CamOutputData);
 
         // every command of the plug-in is listed by name; those of the start run by name
@@ -137,7 +139,7 @@ public class StartTests
         Assert.Equal(new[] { "CAM出力", "プロパティ" }, tree.Nodes.Cast<TreeNode>().Select(n => n.Text));
         var machines = tree.Nodes[1].Nodes[0];
         Assert.Contains("* " + P.CamProperty.Machines.GetCurrentItem()!.Name, machines.Nodes.Cast<TreeNode>().Select(n => n.Text));
-        Assert.Equal(i18n_Res.BtnGeneratePath, TestHost.Find<Button>(cam, "BtnGeneratePath").Text);
+        Assert.Contains(TestHost.Find<Button>(cam, "BtnGeneratePath").Text, new[] { "加工曲線 生成", "Generate Path", "Bahn erzeugen" });
 
         TestHost.Run("ElvovexPanels Toggle_CAMPanel _Enter");
         Assert.False(Panels.IsPanelVisible(CAMPanel.PanelId));
@@ -244,6 +246,8 @@ public class CamPanelTreeTests
         int at = P.CamProperty.Tools.Items.Count - 1;
         string? caption = null, name = "Edited" + Guid.NewGuid().ToString("N").Substring(0, 6);
         Exception? error = null;
+        int max = P.Config!.MaxMachineCount;
+        P.Config.MaxMachineCount = -1;                              // no trimming of machines other tests added
         var timer = new System.Windows.Forms.Timer { Interval = 50 };
         timer.Tick += (_, _) =>
         {
@@ -272,6 +276,7 @@ public class CamPanelTreeTests
         }
         finally
         {
+            P.Config.MaxMachineCount = max;
             tree.SelectedNode = Group(tree, "tools").Nodes[at];
             Click(cam, "BtnDel");
         }

@@ -70,10 +70,10 @@ public class StockRoughTests
             // the tool centre (φ6) stays inside the stock wall and, below the finished top (15), a radius off the finished box
             var pts = curves.SelectMany(c => Enumerable.Range(0, 100).Select(k => c.PointAt(c.Domain.ParameterAt(k / 100.0)))).ToList();
             Assert.All(pts, p => Assert.True(p.X >= 3 - 1e-6 && p.X <= 97 + 1e-6 && p.Y >= 3 - 1e-6 && p.Y <= 57 + 1e-6 && Math.Abs(p.Z - z) < 1e-9, p.ToString()));
-            Assert.Contains(curves, c => c.GetBoundingBox(true).Min.EpsilonEquals(new Point3d(3, 3, z), 1e-6));
+            Assert.Contains(curves, c => c.GetBoundingBox(true).Min.DistanceTo(new Point3d(3, 3, z)) < 1e-6);
             if (z > 15) { Assert.Contains(pts, p => ToFinished(p) == 0); continue; }   // above the finished top: cut over it
             Assert.All(pts, p => Assert.True(ToFinished(p) >= 3 - 1e-6, p.ToString()));
-            Assert.Contains(curves, c => c.GetBoundingBox(true).Min.EpsilonEquals(new Point3d(27, 17, z), 1e-6));   // the ring hugging the finished box
+            Assert.Contains(curves, c => c.GetBoundingBox(true).Min.DistanceTo(new Point3d(27, 17, z)) < 1e-6);   // the ring hugging the finished box
         }
         Assert.Equal(12, P.StockMesh!.TriangleCount);                                                                 // the stock for the simulator
 
@@ -124,7 +124,7 @@ public class StockRoughTests
         var layers = P.CamPathResult_LayeredIds_AtOwnZ!;
         Assert.Equal(new[] { 12.0, 7, 6 }, layers.Select(l => l.z));
         // the finished top above the range is still kept out: every layer rings the finished box
-        Assert.All(layers, l => Assert.Contains(l.ids, id => ((Curve)doc.Objects.Find(id).Geometry).GetBoundingBox(true).Min.EpsilonEquals(new Point3d(27, 17, l.z), 1e-6)));
+        Assert.All(layers, l => Assert.Contains(l.ids, id => ((Curve)doc.Objects.Find(id).Geometry).GetBoundingBox(true).Min.DistanceTo(new Point3d(27, 17, l.z)) < 1e-6));
         var (min, max) = Bounds(P.StockMesh!);
         Assert.Equal(new[] { 0.0, 0, 6 }, min);
         Assert.Equal(new[] { 100.0, 60, 12 }, max);

@@ -53,8 +53,8 @@ public class ToolPath2DTests
         Assert.Equal(4, loops.Count);
         Assert.All(loops, c => Assert.True(c.IsClosed));
         var boxes = loops.Select(c => c.GetBoundingBox(true)).ToList();
-        Assert.Contains(boxes, b => b.Min.EpsilonEquals(new Point3d(7, 7, 0), 1e-6) && b.Max.EpsilonEquals(new Point3d(53, 33, 0), 1e-6));
-        Assert.Contains(boxes, b => b.Min.EpsilonEquals(new Point3d(17, 7, 0), 1e-6) && b.Max.EpsilonEquals(new Point3d(43, 33, 0), 1e-6));
+        Assert.Contains(boxes, b => b.Min.DistanceTo(new Point3d(7, 7, 0)) < 1e-6 && b.Max.DistanceTo(new Point3d(53, 33, 0)) < 1e-6);
+        Assert.Contains(boxes, b => b.Min.DistanceTo(new Point3d(17, 7, 0)) < 1e-6 && b.Max.DistanceTo(new Point3d(43, 33, 0)) < 1e-6);
         Assert.Equal(2, boxes.Count(b => Math.Abs(b.Min.Y - 11) < 1e-6 && Math.Abs(b.Max.Y - 29) < 1e-6));
         // the split pieces are cut before the ring around them (inside out); up-cut (1) reverses the loops; one group
         Assert.True(boxes.FindIndex(b => Math.Abs(b.Min.X - 7) < 1e-6) > boxes.FindLastIndex(b => Math.Abs(b.Min.Y - 11) < 1e-6));

@@ -37,10 +37,6 @@ namespace Rhino.Geometry
             };
         }
 
-        public bool Contains(Point3d point, bool strict) => IsValid && point.IsValid && (strict
-            ? Min.X < point.X && point.X < Max.X && Min.Y < point.Y && point.Y < Max.Y && Min.Z < point.Z && point.Z < Max.Z
-            : Min.X <= point.X && point.X <= Max.X && Min.Y <= point.Y && point.Y <= Max.Y && Min.Z <= point.Z && point.Z <= Max.Z);
-
         public void Union(Point3d point)
         {
             if (!point.IsValid) return;
@@ -55,13 +51,6 @@ namespace Rhino.Geometry
             if (!IsValid) { this = other; return; }
             Union(other.Min);
             Union(other.Max);
-        }
-
-        public void Inflate(double xAmount, double yAmount, double zAmount)
-        {
-            if (!IsValid) return;
-            Min = new Point3d(Min.X - xAmount, Min.Y - yAmount, Min.Z - zAmount);
-            Max = new Point3d(Max.X + xAmount, Max.Y + yAmount, Max.Z + zAmount);
         }
 
         public override string ToString() => $"{Min} - {Max}";

@@ -35,12 +35,6 @@ namespace Rhino.Geometry
 
         public BoundingBox BoundingBox => new BoundingBox(GetCorners());
 
-        public bool Contains(Point3d point, bool strict)
-        {
-            Plane.RemapToPlaneSpace(point, out var l);
-            return X.IncludesParameter(l.X, strict) && Y.IncludesParameter(l.Y, strict) && Z.IncludesParameter(l.Z, strict);
-        }
-
         /// <summary>Transforms the frame; exact for rigid motions (a scale changes the box only through its frame).</summary>
         public bool Transform(Transform xform)
         {

@@ -16,17 +16,6 @@ namespace Rhino.Geometry
 
         public Point3d PointAt(double t) => Plane.PointAt(Radius * Math.Cos(t), Radius * Math.Sin(t));
 
-        /// <summary>Angle parameter in [0, 2pi) of the closest point; false when the point is on the axis.</summary>
-        public bool ClosestParameter(Point3d testPoint, out double t)
-        {
-            Plane.ClosestParameter(testPoint, out double u, out double v);
-            t = 0.0;
-            if (u == 0.0 && v == 0.0) return false;
-            t = Math.Atan2(v, u);
-            if (t < 0.0) t += 2.0 * Math.PI;
-            return true;
-        }
-
         public bool Transform(Transform xform)
         {
             var p = Plane;

@@ -8,7 +8,6 @@ namespace Rhino.Geometry
         public Point3d To { get; set; }
 
         public Line(Point3d from, Point3d to) { From = from; To = to; }
-        public static Line Unset => new Line(Point3d.Unset, Point3d.Unset);
 
         public bool IsValid => From.IsValid && To.IsValid && From != To;
         public double Length => From.DistanceTo(To);

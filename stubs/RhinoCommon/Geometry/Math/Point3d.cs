@@ -38,8 +38,6 @@ namespace Rhino.Geometry
         }
 
         public void Transform(Transform xform) => this = xform * this;
-        public bool EpsilonEquals(Point3d other, double epsilon) =>
-            Math.Abs(X - other.X) <= epsilon && Math.Abs(Y - other.Y) <= epsilon && Math.Abs(Z - other.Z) <= epsilon;
 
         public static Vector3d Subtract(Point3d a, Point3d b) => a - b;
 

@@ -79,13 +79,6 @@ namespace Rhino.Geometry
             return t;
         }
 
-        public static Transform Scale(Plane plane, double xScale, double yScale, double zScale)
-        {
-            var s = Identity;
-            s.M00 = xScale; s.M11 = yScale; s.M22 = zScale;
-            return PlaneToPlane(Plane.WorldXY, plane) * s * PlaneToPlane(plane, Plane.WorldXY);
-        }
-
         /// <summary>Right-hand rotation by angle (radians) about axis through center.</summary>
         public static Transform Rotation(double angleRadians, Vector3d rotationAxis, Point3d rotationCenter) =>
             Rotation(Math.Sin(angleRadians), Math.Cos(angleRadians), rotationAxis, rotationCenter);

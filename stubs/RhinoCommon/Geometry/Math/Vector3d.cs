@@ -86,15 +86,6 @@ namespace Rhino.Geometry
             return cos >= c ? 1 : cos <= -c ? -1 : 0;
         }
 
-        public bool IsPerpendicularTo(Vector3d other, double angleTolerance)
-        {
-            double ll = Length * other.Length;
-            return ll > 0.0 && Math.Abs((this * other) / ll) <= Math.Sin(angleTolerance);
-        }
-
-        public bool EpsilonEquals(Vector3d other, double epsilon) =>
-            Math.Abs(X - other.X) <= epsilon && Math.Abs(Y - other.Y) <= epsilon && Math.Abs(Z - other.Z) <= epsilon;
-
         public static Vector3d CrossProduct(Vector3d a, Vector3d b) =>
             new Vector3d(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
 
