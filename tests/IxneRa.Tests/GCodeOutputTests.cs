@@ -49,6 +49,7 @@ public class GCodeOutputTests
         m.SaveFileName = file; m.ExecFileName = prog; m.SemicolonToNewline = true; m.OutputCharSet = GCodeCharSet.ShiftJis;
         TestHost.Config.NoServerDebug = true;                                                // the first-run licence: local mode, XYZ
         TestHost.Config.AllowedMachineAxisFlags = (int)MachineAxisAllowFlags.OneAxisMachine;
+        TestHost.Cam.Clear();
         TestHost.Cam.ToolPaths.Add(Path2D(RhinoDoc.ActiveDoc));
         TestHost.Cam.ToolPaths.Add(PathPV());
         try
@@ -56,7 +57,7 @@ public class GCodeOutputTests
             Assert.Contains("ファイル保存正常", TestHost.Run("ElvovexGCodeOutput"));
             var expected = string.Join("\r\n",
                 "( WorkOffset G54<STD+rel> Pofs=*WORLD* = [0.000,0.000,0.000,0.000,0.000,0.000,0.000,0.000,0.000] )",
-                "%", "O0001", "(StartMill 荒加工)", "T3 M06", "S8000 M03",
+                "%", "O0001", $"({m.Name} 荒加工)", "T3 M06", "S8000 M03",
                 "G0 X0.000 Y0.000 Z20.000", " Z5.000", " Z0.000", "G1 Z-1.000 F200", " X30.000 F600", " Z0.000 F200", "G0 Z5.000", " Z20.000", "M05",
                 "T4 M06", "G0 X0.000 Y5.000 Z50.000", " Z22.000", "G1 Z2.000 F500", " X10.000", "G0 Z50.000", "M05",
                 "M30", "%", "");
@@ -97,6 +98,7 @@ public class GCodeOutputTests
         {
             TestHost.Config.NoServerDebug = true;
             TestHost.Config.AllowedMachineAxisFlags = (int)MachineAxisAllowFlags.OneAxisMachine;
+            TestHost.Cam.Clear();
             Assert.Contains("出力するツールパスがありません。", TestHost.Run("ElvovexGCodeOutput"));
 
             TestHost.Cam.ToolPaths.Add(PathPV());

@@ -69,11 +69,8 @@ namespace Rhino.UI
             RhinoApp.WriteLine($"[{title}] {message}");
             var answers = buttons switch
             {
-                MessageBoxButtons.OKCancel => new[] { DialogResult.OK, DialogResult.Cancel },
                 MessageBoxButtons.YesNo => new[] { DialogResult.Yes, DialogResult.No },
                 MessageBoxButtons.YesNoCancel => new[] { DialogResult.Yes, DialogResult.No, DialogResult.Cancel },
-                MessageBoxButtons.RetryCancel => new[] { DialogResult.Retry, DialogResult.Cancel },
-                MessageBoxButtons.AbortRetryIgnore => new[] { DialogResult.Abort, DialogResult.Retry, DialogResult.Ignore },
                 _ => new[] { DialogResult.OK },
             };
             if (answers.Length == 1) return answers[0];
