@@ -1,5 +1,6 @@
 // Stand-in for the licence server that ServerLic (ELVOVEX.Forms) calls, written from the client's requests: it refuses every licence.
-// Usage: mono LicenseServer.exe [port]   (default 8765, the port of AppSecretSettings_LocalServer's BaseUrl; loopback only)
+// Usage: mono LicenseServer.exe [port [parent-pid]]   (port default 8765, the port of AppSecretSettings_LocalServer's BaseUrl;
+// loopback only; with a parent pid it ends when that process is gone, e.g. a test run that crashed)
 using System.Net;
 using System.Text;
 
@@ -10,6 +11,19 @@ static class Program
     static void Main(string[] args)
     {
         int port = args.Length > 0 ? int.Parse(args[0]) : 8765;
+        if (args.Length > 1)
+        {
+            int parent = int.Parse(args[1]);
+            new Thread(() =>
+            {
+                while (true)
+                {
+                    try { System.Diagnostics.Process.GetProcessById(parent).Dispose(); }
+                    catch (ArgumentException) { Environment.Exit(0); }   // no such process any more
+                    Thread.Sleep(1000);
+                }
+            }) { IsBackground = true }.Start();
+        }
         var listener = new HttpListener();
         listener.Prefixes.Add($"http://127.0.0.1:{port}/");
         listener.Start();

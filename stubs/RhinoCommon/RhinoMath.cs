@@ -8,7 +8,6 @@ namespace Rhino
         public const double SqrtEpsilon = 1.490116119385e-8;
         public const int UnsetIntIndex = int.MinValue + 1;
         public const double TwoPI = 2.0 * Math.PI;
-        public const double DefaultAngleTolerance = Math.PI / 180.0;
         public static double ToRadians(double degrees) => degrees * Math.PI / 180.0;
         public static double ToDegrees(double radians) => radians * 180.0 / Math.PI;
         public static bool IsValidDouble(double x) => x != UnsetValue && !double.IsInfinity(x) && !double.IsNaN(x);

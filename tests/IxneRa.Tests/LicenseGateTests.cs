@@ -23,7 +23,7 @@ public sealed class LicenseServerFixture : IDisposable
         var root = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
         while (!File.Exists(Path.Combine(root.FullName, "IxneRa.sln"))) root = root.Parent!;
         string exe = Path.Combine(root.FullName, "stubs", "LicenseServer", "bin", "Debug", "net48", "LicenseServer.exe");
-        _proc = new Process { StartInfo = new ProcessStartInfo("mono", $"\"{exe}\" {port}") { UseShellExecute = false, RedirectStandardOutput = true } };
+        _proc = new Process { StartInfo = new ProcessStartInfo("mono", $"\"{exe}\" {port} {Process.GetCurrentProcess().Id}") { UseShellExecute = false, RedirectStandardOutput = true } };
         _proc.OutputDataReceived += (_, e) => { if (e.Data != null) lock (_log) _log.Add(e.Data); };
         _proc.Start();
         _proc.BeginOutputReadLine();

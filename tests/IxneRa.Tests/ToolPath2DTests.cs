@@ -60,9 +60,14 @@ public class ToolPath2DTests
         Assert.True(boxes.FindIndex(b => Math.Abs(b.Min.X - 7) < 1e-6) > boxes.FindLastIndex(b => Math.Abs(b.Min.Y - 11) < 1e-6));
         Assert.All(loops, c => Assert.Equal(Math.Abs(c.GetBoundingBox(true).Min.X - 17) < 1e-6 ? CurveOrientation.CounterClockwise : CurveOrientation.Clockwise,
             c.ClosedCurveOrientation(Plane.WorldXY)));   // the ring around the island runs the other way
-        Assert.Single(Added(doc, n).SelectMany(r => r.Attributes.GetGroupList()).Distinct());
+        int group = Assert.Single(Added(doc, n).SelectMany(r => r.Attributes.GetGroupList()).Distinct());
         Assert.Equal(3, TestHost.PlugIn.Settings.GetInteger("ElvovexPocket_OffsetCount", 0));
         Assert.Contains("Count=3  Distance=4  Initial_Gap=3  Tolerance=0.01", log);
+
+        // a second pocket in the same document (the options kept from the last run) gets a group of its own
+        n = doc.Objects.Count();
+        Assert.Contains("Count=3  Distance=4", Run($"ElvovexPocket {o} _Enter Count=1 _Enter 0"));
+        Assert.NotEqual(group, Assert.Single(Added(doc, n).SelectMany(r => r.Attributes.GetGroupList()).Distinct()));
 
         // an open curve is no pocket outline: it cannot be picked, nothing is made
         n = doc.Objects.Count();

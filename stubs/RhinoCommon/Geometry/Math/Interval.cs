@@ -24,9 +24,6 @@ namespace Rhino.Geometry
         public double NormalizedParameterAt(double intervalParameter) =>
             T0 == T1 ? RhinoMath.UnsetValue : (intervalParameter - T0) / (T1 - T0);
 
-        public bool IncludesParameter(double t, bool strict) =>
-            IsValid && (strict ? Min < t && t < Max : Min <= t && t <= Max);
-
         public static bool operator ==(Interval a, Interval b) => a.T0 == b.T0 && a.T1 == b.T1;
         public static bool operator !=(Interval a, Interval b) => !(a == b);
         public bool Equals(Interval other) => this == other;

@@ -39,7 +39,7 @@ namespace Rhino.Geometry
         public bool Unitize()
         {
             double len = Length;
-            if (!(len > 0.0) || !IsValid) return false;
+            if (!(len > 0.0)) return false;
             X /= len; Y /= len; Z /= len;
             return true;
         }
@@ -116,21 +116,6 @@ namespace Rhino.Geometry
 
         public bool Equals(Vector3d other) => this == other;
         public override bool Equals(object obj) => obj is Vector3d v && this == v;
-        public override int GetHashCode() => X.GetHashCode() ^ (Y.GetHashCode() * 397) ^ (Z.GetHashCode() * 7919);
-        public override string ToString() => Fmt.Xyz(X, Y, Z);
-    }
-
-    [Serializable]
-    public struct Vector3f : IEquatable<Vector3f>
-    {
-        public float X { get; set; }
-        public float Y { get; set; }
-        public float Z { get; set; }
-        public Vector3f(float x, float y, float z) { X = x; Y = y; Z = z; }
-        public static bool operator ==(Vector3f a, Vector3f b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;
-        public static bool operator !=(Vector3f a, Vector3f b) => !(a == b);
-        public bool Equals(Vector3f other) => this == other;
-        public override bool Equals(object obj) => obj is Vector3f v && this == v;
         public override int GetHashCode() => X.GetHashCode() ^ (Y.GetHashCode() * 397) ^ (Z.GetHashCode() * 7919);
         public override string ToString() => Fmt.Xyz(X, Y, Z);
     }
