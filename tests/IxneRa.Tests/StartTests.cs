@@ -60,6 +60,9 @@ public static class TestHost
     public static string Run(string script)
     {
         _ = PlugIn;
+        // commands run as on the host's UI thread: progress and other posts come back to this thread, not the thread pool
+        if (SynchronizationContext.Current is not WindowsFormsSynchronizationContext)
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
         var old = Console.Out;
         var sw = new StringWriter();
         Console.SetOut(sw);
