@@ -64,6 +64,7 @@ namespace ELVOVEX.Libs
         public void SaveToLocalFile() {
             var dataFolder = ElvovexDataStore.PropertyFolder();
             var profile = ElvovexDataStore.PropertyProfile;
+            Directory.CreateDirectory(dataFolder);   // 初回起動時はフォルダが無い
 
             Machines.Save(Path.Combine(dataFolder, profile + ".machines.dat"));
             Tools.Save(Path.Combine(dataFolder, profile + ".tools.dat"));
