@@ -90,6 +90,62 @@ public class StockRoughTests
         }
     }
 
+    /// <summary>XY length that G-code cuts (G1 / G2 / G3) at each Z it stays on; an arc back to its start is a full circle.</summary>
+    static Dictionary<double, double> CutLengthPerZ(string gcode)
+    {
+        var len = new Dictionary<double, double>();
+        double x = 0, y = 0, z = 0;
+        int g = 0;
+        foreach (var line in gcode.Split('\n'))
+        {
+            var w = System.Text.RegularExpressions.Regex.Matches(line.Split(';')[0], @"([GXYZIJ])(-?[\d.]+)").Cast<System.Text.RegularExpressions.Match>()
+                .ToLookup(m => m.Groups[1].Value[0], m => double.Parse(m.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture));
+            foreach (var v in w['G'].Where(v => v <= 3)) g = (int)v;
+            double nx = w['X'].DefaultIfEmpty(x).Last(), ny = w['Y'].DefaultIfEmpty(y).Last(), nz = w['Z'].DefaultIfEmpty(z).Last();
+            if (g > 0 && nz == z)
+            {
+                double d = Math.Sqrt((nx - x) * (nx - x) + (ny - y) * (ny - y));
+                if (g > 1)
+                {
+                    double cx = x + w['I'].Single(), cy = y + w['J'].Single();
+                    double a = (Math.Atan2(ny - cy, nx - cx) - Math.Atan2(y - cy, x - cx)) * (g == 2 ? -1 : 1);
+                    d = (a > 1e-9 ? a : a + 2 * Math.PI) * Math.Sqrt((x - cx) * (x - cx) + (y - cy) * (y - cy));
+                }
+                len[z] = (len.TryGetValue(z, out double l) ? l : 0) + d;
+            }
+            (x, y, z) = (nx, ny, nz);
+        }
+        return len;
+    }
+
+    [Fact]
+    public void CreatePath_SolidRoughMakesOneZLayerPerRoughLevelAndTheGCodeCutsEachWholeLoop()
+    {
+        var (doc, _, stock, fin) = Start();
+        TestHost.Config.ConfirmCAMPropertyBeforeGenerate = false;
+        var cam = TestHost.Cam;
+        int n = cam.ToolPaths.Count;
+        TestHost.Run($"ElvovexCreatePath {stock} {fin} Rough");
+        var tp = Assert.Single(cam.ToolPaths.Skip(n));
+        Assert.Equal(("Rough", ProcessMethod.SolidRough), (tp.Name, tp.Path!.Method));
+        Assert.Null(P.CamPathResult_LayeredIds_AtOwnZ);
+
+        // the layers with cut loops: one per rough level, each at its own Z, approached by a ramp
+        var cuts = tp.ZLayers.Select(l => l.Where(id => Type(doc, id) == "CUT").Select(id => (Curve)doc.Objects.Find(id).Geometry).ToList()).Where(c => c.Count > 0).ToList();
+        Assert.Equal(new[] { 20.0, 15, 10, 5 }, cuts.Select(c => Assert.Single(c.Select(l => Math.Round(l.PointAtStart.Z, 9)).Distinct())));
+        Assert.All(cuts.SelectMany(c => c), c => Assert.True(c.IsClosed));
+        Assert.Contains(tp.GeometryIds, id => Type(doc, id) == "RAMP");
+
+        // the G-code cuts every loop of every level in full, rounded corners included
+        var m = MachineData.GetDefault();
+        m.MachineAxis = MachineAxis.XYZ; m.StartCode = m.EndCode = "";
+        var g = new StringWriter();
+        Assert.True(new CamOutput(m, new List<NamedToolPathData> { tp }).OutputToolPath(doc, false, g, new StringWriter()));
+        var cut = CutLengthPerZ(g.ToString());
+        foreach (var level in cuts)
+            Assert.Equal(level.Sum(c => c.GetLength()), cut[level[0].PointAtStart.Z], 0);
+    }
+
     [Fact]
     public void SolidRough_CancelInTheProgressFormStopsCleanly()
     {

@@ -91,6 +91,7 @@ public class ToolPath2DTests
         var g41 = Assert.Single(Added(doc, n));
         var c41 = (Curve)g41.Geometry;
         Assert.Equal("41", CamGeomAttributes.GetRadiusCompSide(g41.Attributes));
+        Assert.Equal("ELVOVEX_TP_CALC", doc.Layers[g41.Attributes.LayerIndex].Name);
         Assert.Equal(37.5 + 27.5 + leads, c41.GetLength(), 6);
         Assert.True(c41.ClosestPoint(new Point3d(20, 2.5, 0), out double t) && c41.PointAt(t).DistanceTo(new Point3d(20, 2.5, 0)) < 1e-6);
         Assert.True(c41.PointAtStart.DistanceTo(new Point3d(0, 2.5, 0)) > 1);   // starts on the lead-in arc
@@ -136,7 +137,8 @@ public class ToolPath2DTests
     public void CreatePathStepsThe2DMethodThroughTheZLayersIntoCamOutput(ProcessMethod method, string picks, int layers)
     {
         var (doc, path) = Start(method);
-        path.ROffsetStart = 4; path.ROffsetStep = 2;   // pocket: three rings, 2 apart, from the tool radius in
+        path.ROffsetStart = 4; path.ROffsetStep = 2;   // profiles: three offsets, 2 apart
+        path.PocketInnerGap = 1; path.PocketOuterGap = 4; path.PocketRough.PocketOffsetStep = 3;   // pocket tab: rings 3 apart, radius + 1 to radius + 4
         Guid o = Rect(), i = Island(), p = Draw("Point 5,5,0");
         var cam = TestHost.Cam;
         int n = cam.ToolPaths.Count;
@@ -150,9 +152,9 @@ public class ToolPath2DTests
         var loops = tp.ZLayers.SelectMany(l => l).Select(id => doc.Objects.Find(id)?.Geometry).OfType<Curve>().Where(c => c.IsClosed).ToList();
         if (method != ProcessMethod.PointDrill)
             Assert.Equal(new[] { 0.0, -2, -4 }, loops.Select(c => Math.Round(c.PointAtStart.Z, 6)).Distinct().OrderByDescending(z => z));
-        if (method == ProcessMethod.Pocket)   // rings at 2.5, 4.5, 6.5 from the walls and the island, each entered on a ramp
+        if (method == ProcessMethod.Pocket)   // two rings, at 3.5 and 6.5 from the walls and the island, each entered on a ramp
         {
-            Assert.Equal(new[] { 2.5, 4.5, 6.5, 17.5, 19.5, 21.5 },
+            Assert.Equal(new[] { 3.5, 6.5, 17.5, 20.5 },
                 loops.Where(c => c.PointAtStart.Z == 0).Select(c => Math.Round(c.GetBoundingBox(true).Min.X, 6)).OrderBy(x => x));
             Assert.Contains(tp.GeometryIds, id => CamGeomAttributes.GetTypeValue(doc.Objects.Find(id).Attributes) == "RAMP");
         }

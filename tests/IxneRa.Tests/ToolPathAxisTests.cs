@@ -200,6 +200,28 @@ public class ToolPathAxisTests
     }
 
     [Fact]
+    public void CreatePathWithTheCurveNormalMethodMakesAPVToolPath()
+    {
+        var (doc, path) = Start(ProcessMethod.AxisCurveNormal);
+        path.ZStart = 1; path.ZEnd = 0; path.ZStep = 1; path.ZApr = 1; path.ZInnerRapid = 5; path.ZOuterRapid = 20;
+        Line(doc, 0, 0, 0, 20, 0, 0);
+        Line(doc, 0, 0, 0, 0, 0, 1);
+        Line(doc, 20, 0, 0, 20, -1, 1);
+        int before = Plugin.CamOutputData.ToolPaths.Count;
+        Run("ElvovexCreatePath #1 _Enter #2,#3 _Enter CurvePV");
+
+        var tp = Plugin.CamOutputData.ToolPaths.Last();
+        Assert.Equal((before + 1, "CurvePV", ProcessMethod.AxisCurveNormal), (Plugin.CamOutputData.ToolPaths.Count, tp.Name, tp.Path!.Method));
+        var src = tp.SourcePVLines!.Single();                                   // along the curve, the axis turning from Z to the end normal
+        Assert.Equal((new Point3d(0, 0, 0), new Point3d(20, 0, 0)), (src.Points[0].Pt, src.Points[^1].Pt));
+        Near(Vector3d.ZAxis, src.Points[0].ToolAxis);
+        Near(U(0, -1, 1), src.Points[^1].ToolAxis);
+        Assert.Equal(4, tp.ZLayerPVLines!.Count);                               // entry retract, two Z layers, exit retract
+        Assert.IsType<InstanceObject>(doc.Objects.Find(tp.PvBlockInstanceId));
+        Assert.Empty(Plugin.CamPathResult_PV_Continuous);
+    }
+
+    [Fact]
     public void CreatePathWithTheAxisDrillMethodIndexesEachHoleToItsNormal()
     {
         var (doc, path) = Start(ProcessMethod.AxisDrill, MachineAxis.XYZA);

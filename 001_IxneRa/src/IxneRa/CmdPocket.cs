@@ -148,27 +148,11 @@ namespace IxneRa
                 ToolData currentTool_ = IxneRaPlugin.Instance.CamProperty.Tools.GetCurrentItem();
                 PathData currentPath = IxneRaPlugin.Instance.CamProperty.Paths.GetCurrentItem();
 
-                // ResolveROffsetStep で実効ピッチを求める。
-                double stepdown2 = currentPath.ResolveROffsetStep(currentTool_.Dia);
-                if (ElvovexConfig.IsCamDebugInfoEnabled)
-                    RhUtils.DebugStr($"ROffsetStep={currentPath.ROffsetStep} → 実効ピッチ {stepdown2} を使用します。");
-
-                distance = stepdown2;
-                double r = currentTool_.Dia / 2;
-
-                // 初回ギャップ
-                initial_gap = (r + currentPath.ROffsetEnd - distance);
-                if (stepdown2 > 0.001 && currentPath.ROffsetStart - currentPath.ROffsetEnd > 0)
-                {
-                    count = (int)Math.Round(Math.Ceiling((currentPath.ROffsetStart - currentPath.ROffsetEnd) / stepdown2)) + 1;
-                }
-                else
-                {
-                    if (ElvovexConfig.IsCamDebugInfoEnabled)
-                        RhUtils.DebugStr($"ROffsetStart={currentPath.ROffsetStart}, ROffsetEnd={currentPath.ROffsetEnd}, effectiveStep={stepdown2} なので、周回数を１にします。");
-
-                    count = 1;
-                }
+                // ポケット荒取りタブの設定（外周/内周ギャップ・刻み幅・最大回数）から求める。
+                var offsetParams = currentPath.PocketRough.ComputePocketOffsetParams(currentTool_.Dia);
+                distance = offsetParams.OffsetDistance;
+                initial_gap = offsetParams.InitialGap;
+                count = offsetParams.OffsetCount;
                 var resolvedTol = CurveConvert.Resolve(currentPath.PathPrec, doc);
                 weldTol = resolvedTol.Item1;
             }

@@ -81,6 +81,9 @@ namespace IxneRa
                 dlg.SetFormMode(FormMode.ButtonEnable | FormMode.EnableMachineSubDivide, null);
                 dlg.OnSave += (s, e) => IxneRaPlugin.Instance.CAMDataUpdated = true;
                 dlg.ShowDialog(ElvovexRhinoWinForms.GetRhinoAppMainWindow());
+                // ダイアログで選択・編集されたパス・工具を読み直す
+                if (!Prepare(doc))
+                    return Result.Cancel;
             }
 
             // ② パラメータ確定後①で選択された機械データを反映する
@@ -156,6 +159,7 @@ namespace IxneRa
                     else if (method == ProcessMethod.AxisSrfNormal) CmdAxisSrfNormal.Instance.RunCommandCore(Doc, RunMode.Scripted);
                     else if (method == ProcessMethod.AxisRefProject) CmdAxisRefProject.Instance.RunCommandCore(Doc, RunMode.Scripted);
                     else if (method == ProcessMethod.AxisXYNormal)  CmdAxisXYNormal.Instance.RunCommandCore(Doc, RunMode.Scripted);
+                    else if (method == ProcessMethod.AxisCurveNormal) CmdAxisCurveNormal.Instance.RunCommandCore(Doc, RunMode.Scripted);
                     else throw new Exception("ElvovexCreatePathCommand 加工種別エラー1");
                 }
                 finally { IxneRaPlugin.Instance.ExecutingCreateCamPath = false; }
@@ -207,13 +211,21 @@ namespace IxneRa
             {
                 IxneRaPlugin.Instance.ExecutingCreateCamPath = true;
                 IxneRaPlugin.Instance.CamPathResult_Ids_AtFixedPlane = null;
+                IxneRaPlugin.Instance.CamPathResult_LayeredIds_AtOwnZ = null;
                 try
                 {
                     if      (method == ProcessMethod.Pocket) CmdPocket.Instance.RunCommandCore(Doc, RunMode.Scripted);
                     else if (method == ProcessMethod.PointDrill) CmdPointDrill2D.Instance.RunCommandCore(Doc, RunMode.Scripted);
+                    else if (PathData.IsProcessMethodSolidRough(method)) CmdSolidRough.Instance.RunCommandCore(Doc, RunMode.Scripted);
                     else CmdProfile2D.Instance.RunCommandCore(Doc, RunMode.Scripted, method);
                 }
                 finally { IxneRaPlugin.Instance.ExecutingCreateCamPath = false; }
+
+                // ソリッド荒取りは層ごとの曲線 ID（各層自身の Z）を受け取る
+                var layeredIds = IxneRaPlugin.Instance.CamPathResult_LayeredIds_AtOwnZ?.ConvertAll(l => l.ids);
+                IxneRaPlugin.Instance.CamPathResult_LayeredIds_AtOwnZ = null;
+                if (layeredIds != null)
+                    IxneRaPlugin.Instance.CamPathResult_Ids_AtFixedPlane = layeredIds.SelectMany(ids => ids).ToList();
 
                 if (IxneRaPlugin.Instance.CamPathResult_Ids_AtFixedPlane == null)
                 {
@@ -227,7 +239,7 @@ namespace IxneRa
                 NamedToolPathData namedData;
                 try
                 {
-                    namedData = temp.ToolPath_AddZ_IntoGroup(method, cutBlockIds);
+                    namedData = temp.ToolPath_AddZ_IntoGroup(method, cutBlockIds, layeredIds);
                 }
                 catch (ElvovexException ex)
                 {

@@ -40,7 +40,7 @@ public class ZLayerToolPath
     /// <summary>
     /// VB/Ruby の generateZLayerToolPath に対応。
     /// </summary>
-    public NamedToolPathData? ToolPath_AddZ_IntoGroup(ProcessMethod pm, List<Guid> idGeomList)
+    public NamedToolPathData? ToolPath_AddZ_IntoGroup(ProcessMethod pm, List<Guid> idGeomList, List<List<Guid>>? layeredIds = null)
     {
         if (idGeomList.Count == 0) return null;
 
@@ -89,6 +89,12 @@ public class ZLayerToolPath
                 for (int i = 0; i < _path.GetZStepCount(); i++)
                     AddGenerated(GenerateCAMGeom_FromCAM_WithZOffset(pm, individualList, _path.GetZAtStep(i)));
             }
+        }
+        else if (pm == ProcessMethod.SolidRough)
+        {
+            // ソリッド荒取り：各層の曲線は自身の Z にあるため、Z ち込みなしで層ごとに生成する
+            foreach (var layerIds in layeredIds!)
+                AddGenerated(GenerateCAMGeom_FromCAM_WithZOffset(pm, layerIds, 0));
         }
         else if (pm == ProcessMethod.PointDrill)
         {

@@ -361,6 +361,8 @@ namespace Rhino.Geometry
         {
             if (!IsClosed) return false;
             var d = Domain;
+            // as Rhino: a seam within a hair of a joint moves onto the joint, leaving no zero-length segment
+            foreach (double tk in _t) if (Math.Abs(tk - t) <= RhinoMath.SqrtEpsilon * d.Length) t = tk;
             if (t <= d.T0 || t >= d.T1) return true;
             var b = (PolyCurve)Sub(t, d.T1);
             var a = (PolyCurve)Sub(d.T0, t);

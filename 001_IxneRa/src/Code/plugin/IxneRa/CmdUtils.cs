@@ -186,7 +186,6 @@ namespace IxneRa
                             if (tmpOffsetInOut < aPath.ROffsetEnd)
                                 tmpOffsetInOut = aPath.ROffsetEnd;
                         }
-                        CreateToolPath.ObjectsToLayer(aDoc, PathIDs, "ELVOVEX_TP_CALC");
                         //*********************************リードアーク*************************************************************************
                         if (tmpToolPaths.Count > 0)
                         {
@@ -236,6 +235,7 @@ namespace IxneRa
                                     toolPathObj.CommitChanges();
                                 }
                             }
+                            CreateToolPath.ObjectsToLayer(aDoc, PathIDs, "ELVOVEX_TP_CALC");
 
                             //**********************************************************************************************************
                             return true;
