@@ -1141,7 +1141,7 @@ namespace IxneRa
             BtnSimChangeMachine.TabIndex = 12;
             BtnSimChangeMachine.Text = "加工機変更";
             BtnSimChangeMachine.UseVisualStyleBackColor = true;
-            BtnSimChangeMachine.Click += BtnImportFile_Click;
+            BtnSimChangeMachine.Click += BtnSimChangeMachine_Click;
             // 
             // BtnDelMachineLayer
             // 
@@ -1213,6 +1213,7 @@ namespace IxneRa
             BtnHideMachine.TabIndex = 19;
             BtnHideMachine.Text = "機械を非表示";
             BtnHideMachine.UseVisualStyleBackColor = true;
+            BtnHideMachine.Click += BtnHideMachine_Click;
             // 
             // BtnShowMachine
             // 
@@ -1224,6 +1225,7 @@ namespace IxneRa
             BtnShowMachine.TabIndex = 18;
             BtnShowMachine.Text = "機械を表示";
             BtnShowMachine.UseVisualStyleBackColor = true;
+            BtnShowMachine.Click += BtnShowMachine_Click;
             // 
             // BtnWork
             // 
