@@ -285,6 +285,16 @@ public class SimPanelTests : IDisposable
     }
 
     [Fact]
+    public void CrlfProgramMarksTheLineBeingRun()
+    {
+        var p = Enabled(Machine(), Program.Replace("\n", "\r\n"));        // line ends as the post processor writes them
+        Get<TrackBar>(p, "TrackBarDuration").Value = 40;                   // 4.0 s: along line 3
+        var editor = Get<Scintilla>(p, "TxtGCode");
+        Assert.Equal("N3", Label(p, "LblLineNo"));
+        Assert.Equal(1u << 8, editor.IndicatorAllOnFor(editor.Lines[2].Position) & (1u << 8));
+    }
+
+    [Fact]
     public void PanelChecksEndInTheirMessages()
     {
         var m = Machine();

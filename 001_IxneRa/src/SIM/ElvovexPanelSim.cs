@@ -578,7 +578,7 @@ namespace IxneRa
 
             // Gコードの解析用文字列リストを作る
             GLines = new System.Collections.Generic.List<string>(
-                PlugIn.GCodeText.Replace(Environment.NewLine, "\n").Replace("\r", "\n").Split(new[] { "\n" }, StringSplitOptions.None));
+                PlugIn.GCodeText.Replace("\r\n", "\n").Replace("\r", "\n").Split(new[] { "\n" }, StringSplitOptions.None));
 
             try
             {
