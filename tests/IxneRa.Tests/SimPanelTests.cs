@@ -277,7 +277,7 @@ public class SimPanelTests : IDisposable
         Assert.EndsWith("machine.3dm", ((SIMPanelIntf)p).GetSimMachine().SimFileName_Machine);
         var geometry = doc.InstanceDefinitions.Find("ElvovexSimImportTP").GetObjects();
         Assert.Contains(geometry, o => o.Geometry is Curve c && Math.Abs(c.GetLength() - 50) < 1e-9);
-        Assert.DoesNotContain(geometry, o => o.Geometry is Brep);          // the machine is not in the geometry
+        Assert.Single(geometry, o => o.Geometry is Brep);                  // the work box; the machine's boxes are not in the geometry
         Assert.True(SimEnabled && p.IsMachineLinked(doc));
 
         Play(p);
@@ -292,6 +292,16 @@ public class SimPanelTests : IDisposable
         var editor = Get<Scintilla>(p, "TxtGCode");
         Assert.Equal("N3", Label(p, "LblLineNo"));
         Assert.Equal(1u << 8, editor.IndicatorAllOnFor(editor.Lines[2].Position) & (1u << 8));
+    }
+
+    [Fact]
+    public void SimPackageExportedWhileEnabledHoldsTheWork()
+    {
+        Enabled(Machine());                                                // the work is in the SIM work block, the box hidden
+        string manifest = Path.Combine(Dir, "enabled", "job.smpsim");
+        Assert.True(RhinoApp.RunScript($"_-ElvovexSimPackageExport Zip=No SIMEditor {manifest}", false));
+        Assert.True(File.Exists(Path.Combine(Dir, "enabled", SimPackage.LoadFromXml(manifest).Import3dmFileName ?? "none")));
+        Assert.True(RhinoDoc.ActiveDoc.Objects.Single(o => o.Geometry is Brep).IsHidden);   // still hidden after the export
     }
 
     [Fact]

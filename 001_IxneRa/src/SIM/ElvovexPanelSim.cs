@@ -170,6 +170,13 @@ namespace IxneRa
         }
 
         /// <summary>
+        /// シミュレーション用自動ブロック定義で非表示にした元図形（ワーク）を返す（なければ空）
+        /// </summary>
+        internal System.Collections.Generic.List<Rhino.DocObjects.RhinoObject> SimAutoSelectObjects()
+            => new System.Collections.Generic.List<Rhino.DocObjects.RhinoObject>(
+                _simAutoSelectGroupIdx < 0 ? new Rhino.DocObjects.RhinoObject[0] : Doc.Groups.GroupMembers(_simAutoSelectGroupIdx));
+
+        /// <summary>
         /// 指定名のＳＩＭブロックから図形選択によってブロック定義する（既存のブロック定義がある場合はそれに追加する）
         /// </summary>
         private void DefineSimBlock(object sender, EventArgs? e)

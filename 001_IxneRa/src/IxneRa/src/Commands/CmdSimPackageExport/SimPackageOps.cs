@@ -73,17 +73,20 @@ namespace IxneRa
             }
         }
 
-        /// <summary> 機械（ELVOVEX_SIM 配下・SIM ブロック）以外の表示中の図形を図形ファイルに書き出す。対象なしは false </summary>
+        /// <summary> 機械（ELVOVEX_SIM 配下・SIM ブロック）以外の表示中の図形を図形ファイルに書き出す。SIM有効中は非表示の元図形（ワーク）も。対象なしは false </summary>
         private static bool ExportGeometry(RhinoDoc doc, string path)
         {
             if (doc == null) return false;
-            var objs = doc.Objects.Where(o => !o.IsHidden && !IsMachineObject(doc, o)).ToList();
+            var simWork = (IxneRaPlugin.Instance?.PanelGSim as SIMPanel)?.SimAutoSelectObjects() ?? new System.Collections.Generic.List<RhinoObject>();
+            var objs = doc.Objects.Where(o => !o.IsHidden && !IsMachineObject(doc, o)).Concat(simWork).ToList();
             if (objs.Count == 0) return false;
 
             var prevSel = doc.Objects.GetSelectedObjects(false, false).ToList();
             doc.Objects.UnselectAll();
+            RhUtils.VisibleObjects(simWork, true);   // 非表示の図形は選択できないので書出しの間だけ表示する
             foreach (var o in objs) o.Select(true);
             bool ok = doc.ExportSelected(path);
+            RhUtils.VisibleObjects(simWork, false);
             doc.Objects.UnselectAll();
             foreach (var o in prevSel) o.Select(true);
             return ok;
