@@ -305,6 +305,18 @@ public class SimPanelTests : IDisposable
     }
 
     [Fact]
+    public void ImportedGeometryBecomesTheWorkOnEnable()
+    {
+        Click(Enabled(Machine()), "BtnEnable");                            // off: the work box is shown again
+        string zip = Path.Combine(Dir, "work.smpsim_z");
+        Assert.True(RhinoApp.RunScript($"_-ElvovexSimPackageExport Zip=Yes SIMEditor {zip}", false));
+        var doc = RhinoDoc.Create(null);
+        Assert.True(RhinoApp.RunScript($"_-ElvovexSimPackageImport {zip} AutoEnable=Yes _Enter Yes", false));
+        var imported = doc.InstanceDefinitions.Find("ElvovexSimImportTP");
+        Assert.Contains(doc.InstanceDefinitions.Find("ElvovexSim_WORK0").GetObjects(), o => o is InstanceObject i && i.InstanceDefinition.Id == imported.Id);
+    }
+
+    [Fact]
     public void PanelChecksEndInTheirMessages()
     {
         var m = Machine();

@@ -21,7 +21,7 @@ namespace ELVOVEX.Forms
         /// </summary>
         public static bool AddObjectsToBlock(RhinoDoc doc, string blockName, ObjRef[] objRefs)
         {
-            var objs = (objRefs ?? new ObjRef[0]).Select(r => r?.Object()).Where(o => o != null && !(o is InstanceObject)).Distinct().ToList();
+            var objs = (objRefs ?? new ObjRef[0]).Select(r => r?.Object()).Where(o => o != null).Distinct().ToList();
             if (doc == null || string.IsNullOrEmpty(blockName) || objs.Count == 0) return false;
 
             var geoms = new List<GeometryBase>();

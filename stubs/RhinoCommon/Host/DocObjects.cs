@@ -92,7 +92,7 @@ namespace Rhino.DocObjects
         public Guid Id { get; internal set; }
         /// <summary>1-based add order in the document (0 for objects inside block definitions).</summary>
         public uint RuntimeSerialNumber { get; internal set; }
-        public GeometryBase Geometry { get; internal set; }
+        public virtual GeometryBase Geometry { get; internal set; }
         public ObjectAttributes Attributes { get; set; } = new ObjectAttributes();
         public string Name { get => Attributes.Name; set => Attributes.Name = value; }
         public ObjectType ObjectType => ObjectTypes.Of(this);
@@ -124,6 +124,7 @@ namespace Rhino.DocObjects
         internal InstanceObject(InstanceDefinition definition, Transform xform) : base(null) { InstanceDefinition = definition; InstanceXform = xform; }
         public InstanceDefinition InstanceDefinition { get; internal set; }
         public Transform InstanceXform { get; internal set; }
+        public override GeometryBase Geometry => new InstanceReferenceGeometry(InstanceDefinition.Id, InstanceXform);
     }
 
     /// <summary>Reference to a document object, or to a sub-object (an edge) of it.</summary>
@@ -191,5 +192,16 @@ namespace Rhino.DocObjects
     {
         public string Name { get; set; } = "";
         public Plane Plane { get; set; } = Plane.WorldXY;
+    }
+}
+
+namespace Rhino.Geometry
+{
+    /// <summary>A block instance's geometry: its definition's id and placing transform; the document adds it as a new instance.</summary>
+    public class InstanceReferenceGeometry : GeometryBase
+    {
+        public InstanceReferenceGeometry(Guid instanceDefinitionId, Transform transform) { ParentIdefId = instanceDefinitionId; Xform = transform; }
+        public Guid ParentIdefId { get; }
+        public Transform Xform { get; }
     }
 }

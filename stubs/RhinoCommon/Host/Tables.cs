@@ -18,6 +18,7 @@ namespace Rhino.DocObjects.Tables
 
         public Guid Add(GeometryBase geometry) => Add(geometry, null);
         public Guid Add(GeometryBase geometry, ObjectAttributes attributes) =>
+            geometry is InstanceReferenceGeometry r ? AddInstanceObject(Document.InstanceDefinitions.FirstOrDefault(d => d.Id == r.ParentIdefId)?.Index ?? -1, r.Xform, attributes) :
             geometry == null || !geometry.IsValid ? Guid.Empty : AddObject(new RhinoObject(geometry.Duplicate()), attributes, Guid.Empty).Id;
 
         public Guid AddPoint(Point3d point) => AddPoint(point, null);
@@ -294,7 +295,11 @@ namespace Rhino.DocObjects.Tables
             {
                 var dup = g.Duplicate();
                 if (basePoint != Point3d.Origin) dup.Transform(move);
-                return new RhinoObject(dup) { Document = def.Doc, Id = Guid.NewGuid(), Attributes = i < attrs.Count && attrs[i] != null ? attrs[i].Duplicate() : new ObjectAttributes() };
+                var obj = dup is InstanceReferenceGeometry r ? new InstanceObject(def.Doc.InstanceDefinitions.FirstOrDefault(d => d.Id == r.ParentIdefId), r.Xform) : new RhinoObject(dup);
+                obj.Document = def.Doc;
+                obj.Id = Guid.NewGuid();
+                obj.Attributes = i < attrs.Count && attrs[i] != null ? attrs[i].Duplicate() : new ObjectAttributes();
+                return obj;
             }).ToList();
             return true;
         }
