@@ -285,6 +285,21 @@ public class SimPanelTests : IDisposable
     }
 
     [Fact]
+    public void ShowAndHideMachinePlaceAndRemoveTheMachineInstances()
+    {
+        var p = Enabled(Machine());
+        Click(p, "BtnEnable");                                             // off
+        var bm = IxneRaPlugin.Instance.BlockManager;                        // as in a new session: no placed instance registered
+        foreach (var a in new[] { bm.Axis, bm.Work }) for (int i = 0; i < a.Count; i++) a.Items[i].BlockGuid = Guid.Empty;
+        var doc = RhinoDoc.ActiveDoc;
+        int Placed() => doc.Objects.OfType<InstanceObject>().Count(o => o.InstanceDefinition.Name.StartsWith("ElvovexSim_AX"));
+        Click(p, "BtnShowMachine");
+        Assert.Equal(3, Placed());
+        Click(p, "BtnHideMachine");
+        Assert.Equal(0, Placed());
+    }
+
+    [Fact]
     public void CrlfProgramMarksTheLineBeingRun()
     {
         var p = Enabled(Machine(), Program.Replace("\n", "\r\n"));        // line ends as the post processor writes them

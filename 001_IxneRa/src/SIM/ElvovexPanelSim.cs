@@ -256,6 +256,7 @@ namespace IxneRa
                     // ブロック配置名設定
                     data.BlockGuid = id;
                 }
+                PlugIn.UpdateBlockManager();   // data は構造体のコピーのため、配置したインスタンスはここで登録する
             }
             Doc.Views.Redraw();
         }
