@@ -305,6 +305,10 @@ public class CamPanelTreeTests
         Group(tree, "tools").Checked = true;                        // only tool paths have an output check
         Assert.False(Group(tree, "tools").Checked);
         tree.SelectedNode = node;
+        doc.Objects.UnselectAll();
+        P.CAMDataUpdated = true;                                    // the panel's refresh puts the node back but selects nothing
+        TestHost.ShowCamPanel();
+        Assert.Empty(doc.Objects.GetSelectedObjects(false, false));
         Click(cam, "BtnDel");
         Assert.DoesNotContain(tp, tps);
         Assert.Null(doc.Objects.Find(id));

@@ -144,7 +144,7 @@ public class ToolPathAxisTests
         Assert.True(Vector3d.VectorAngle(pv.Points[n].ToolAxis, pv.Points[0].ToolAxis) > 1e-6);  // arc axes follow the normals
         // feed % per region (blend ±5 around the normals, transition between), indices after the lead-in arc
         Assert.Equal(new[] { (n + 1, 50), (n + 3, 80), (n + 7, 50), (n + 9, 100) }, pv.FeedChanges.Select(c => (c.Index, c.Percent)));
-        Assert.Equal(5.0, Plugin.CamPathResult_ZStartOverride);
+        Assert.Equal(5.0, path.ZStart);
         // 6-DoF machine and ball tool: the leader's text becomes a pose hint at the nearest point
         var hint = (RedundantHint_ToolPose)pv.Hints.Single();
         Assert.Equal((n + 4, ToolXRefMode.World, 30.0, 10.0), (hint.IndexForPV3, hint.XMode!.Value, hint.XAngleDeg!.Value, hint.RAngleDeg!.Value));
@@ -219,6 +219,33 @@ public class ToolPathAxisTests
         Assert.Equal(4, tp.ZLayerPVLines!.Count);                               // entry retract, two Z layers, exit retract
         Assert.IsType<InstanceObject>(doc.Objects.Find(tp.PvBlockInstanceId));
         Assert.Empty(Plugin.CamPathResult_PV_Continuous);
+
+        // the tool path keeps its own path record: editing the property list's path changes neither its method nor its G-code
+        string GCode()
+        {
+            var g = new StringWriter();
+            Assert.True(new CamOutput(Plugin.CamProperty.Machines.GetCurrentItem()!, new List<NamedToolPathData> { tp }).OutputToolPath(doc, true, g, new StringWriter()));
+            return g.ToString();
+        }
+        string gcode = GCode();
+        path.Method = ProcessMethod.DirectMultiCurves; path.ZStart = 5;
+        Assert.Equal(ProcessMethod.AxisCurveNormal, tp.Path.Method);
+        Assert.Equal(gcode, GCode());
+    }
+
+    [Fact]
+    public void CreatePathWithTheCurveNormalMethodStartsAtThePickedZ()
+    {
+        var (doc, path) = Start(ProcessMethod.AxisCurveNormal);
+        path.ZStart = 10; path.ZEnd = 0; path.ZStep = 2; path.ZApr = 1; path.ZInnerRapid = 15; path.ZOuterRapid = 20;
+        path.ZStartPick = true;
+        Line(doc, 0, 0, 0, 20, 0, 0);
+        Line(doc, 0, 0, 0, 0, 0, 1);
+        Run("ElvovexCreatePath #1 _Enter #2 _Enter 0,0,3 Picked");
+
+        var z = Plugin.CamOutputData.ToolPaths.Last().ZLayerPVLines!;               // picked 3 above the curve: passes at 3, 1, 0
+        Assert.Equal(5, z.Count);
+        Assert.Equal(new[] { 3.0, 1.0, 0.0 }, z.Skip(1).Take(3).Select(l => Math.Round(l.Points[0].Pt.Z, 9)));
     }
 
     [Fact]

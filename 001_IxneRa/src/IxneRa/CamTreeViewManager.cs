@@ -58,6 +58,7 @@ namespace IxneRa
             };
             _tree.AfterSelect += (_, e) =>
             {
+                if (_updating) return;                 // 作り直しで選択を戻すのはクリックではない
                 OnToolPathNodeSelected?.Invoke(this, ToolPathOf(e.Node, true));
                 OnGCodeFileNodeSelected?.Invoke(this, GetDataFromNode(e.Node) as GCodeFileInfo);
             };

@@ -192,7 +192,7 @@ namespace IxneRa
                     groupIndex = Doc.Groups.Add(groupMemberIds);
 
                 // ── NamedToolPathData 生成 ──
-                var namedPv = new NamedToolPathData(method.ToString(), Tool, Path, resolvedRefPlane, null, sourcePVLines[0]);
+                var namedPv = new NamedToolPathData(method.ToString(), Tool.CreateCopy(), Path.CreateCopy(), resolvedRefPlane, null, sourcePVLines[0]);
                 namedPv.ZLayerPVLines = zLayerPVLines;
                 namedPv.SourcePVLines = sourcePVLines.ToList();
                 namedPv.PvBlockInstanceId = cutPvBlockInstanceId;   // カットのみ（リンク除く）
@@ -288,7 +288,7 @@ namespace IxneRa
             if (holes == null || holes.Count == 0) return false;
 
             var namedPv = new NamedToolPathData(ProcessMethod.AxisDrill.ToString(),
-                Tool, Path, plane, null, null)
+                Tool.CreateCopy(), Path.CreateCopy(), plane, null, null)
             {
                 IndexedDrillHoles = new List<IndexedDrillHole>(),
                 GeometryIds = new List<Guid>(),
