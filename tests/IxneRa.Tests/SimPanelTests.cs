@@ -300,6 +300,20 @@ public class SimPanelTests : IDisposable
     }
 
     [Fact]
+    public void ShowMachinePlacesTheBlocksJustDefinedByMachineSim()
+    {
+        var p = Panel();
+        IxneRaPlugin.Instance.CamOutputData.Machine = MachineData.GetDefault();   // as in a new session: no machine model file to import,
+        var bm = IxneRaPlugin.Instance.BlockManager;                        // no machine block known
+        for (int i = 0; i < bm.Axis.Count; i++) bm.Axis.Items[i].BlockIndex = -1;
+        var doc = RhinoDoc.Create(null);
+        for (int i = 0; i < 3; i++)
+            RhinoApp.RunScript($"ElvovexMachineSim SelectObjects ElvovexSim_AX{i} {doc.Objects.Add(new Box(Plane.WorldXY, new Interval(0, 10), new Interval(0, 10), new Interval(10 * i, 10 * i + 10)).ToBrep())} _Enter", false);
+        Click(p, "BtnShowMachine");                                        // the first click places them
+        Assert.Equal(3, doc.Objects.OfType<InstanceObject>().Count(o => o.InstanceDefinition.Name.StartsWith("ElvovexSim_AX")));
+    }
+
+    [Fact]
     public void CrlfProgramMarksTheLineBeingRun()
     {
         var p = Enabled(Machine(), Program.Replace("\n", "\r\n"));        // line ends as the post processor writes them

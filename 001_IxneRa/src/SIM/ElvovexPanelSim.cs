@@ -247,6 +247,7 @@ namespace IxneRa
             // 機械モデル表示（現在位置) 登録されているすべてのブロック名で配した机械インスタンスを配置する
             if (bShow)
             {
+                PlugIn.UpdateBlockManager();   // 直前に定義されたブロックも配置前に登録する
                 var all = BlockManager.GetAllExistBlocks();
                 for (int i = 0; i < all.Count; i++)
                 {
