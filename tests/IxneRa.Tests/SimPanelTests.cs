@@ -279,6 +279,7 @@ public class SimPanelTests : IDisposable
         Assert.Contains(geometry, o => o.Geometry is Curve c && Math.Abs(c.GetLength() - 50) < 1e-9);
         Assert.Single(geometry, o => o.Geometry is Brep);                  // the work box; the machine's boxes are not in the geometry
         Assert.True(SimEnabled && p.IsMachineLinked(doc));
+        Assert.Single(doc.InstanceDefinitions.Find("ElvovexSim_WORK0").GetObjects());   // the imported geometry once: no work block of the exporter unpacked besides
 
         Play(p);
         Assert.Equal(new Vector3d(30, 0, 0), At("ElvovexSim_AX0"));
