@@ -55,15 +55,6 @@ public class LicenseGateTests : IClassFixture<LicenseServerFixture>
     readonly LicenseServerFixture _srv;
     public LicenseGateTests(LicenseServerFixture srv) => _srv = srv;
 
-    static string ConsoleOf(Action a)
-    {
-        var keep = Console.Out;
-        var w = new StringWriter();
-        Console.SetOut(w);
-        try { a(); } finally { Console.SetOut(keep); }
-        return w.ToString();
-    }
-
     // the tests stay synchronous (blocking on Task.Run): an awaited test would move the runner, and the tests after it, to another thread,
     // away from the thread Mono's WinForms posts its continuations to
     static void Wait(Func<Task> f) => Task.Run(f).GetAwaiter().GetResult();
@@ -94,14 +85,14 @@ public class LicenseGateTests : IClassFixture<LicenseServerFixture>
             Assert.True(ElvovexConfig.IsMachineAxisAllowed(MachineAxis.XYZ));
             Assert.False(ElvovexConfig.IsMachineAxisAllowed(MachineAxis.XYZAC));
             bool ok = true;
-            Assert.Contains("XYZAC はライセンスで許可されていません", ConsoleOf(() => ok = ElvovexRhinoWinForms.CheckMachineAxisLicenseOrAbort(MachineAxis.XYZAC)));
+            Assert.Contains("XYZAC はライセンスで許可されていません", TestHost.ConsoleOf(() => ok = ElvovexRhinoWinForms.CheckMachineAxisLicenseOrAbort(MachineAxis.XYZAC)));
             Assert.False(ok);
 
             // local mode with the initial licence: XYZ only
             var local = new ElvovexConfig();
             InitialLicense.ApplyTo(local);
             Assert.True(ElvovexRhinoWinForms.CheckMachineAxisLicenseOrAbort(MachineAxis.XYZ));
-            Assert.Contains("BF6Ax", ConsoleOf(() => ok = ElvovexRhinoWinForms.CheckMachineAxisLicenseOrAbort(MachineAxis.BF6Ax)));
+            Assert.Contains("BF6Ax", TestHost.ConsoleOf(() => ok = ElvovexRhinoWinForms.CheckMachineAxisLicenseOrAbort(MachineAxis.BF6Ax)));
             Assert.False(ok);
         }
         finally

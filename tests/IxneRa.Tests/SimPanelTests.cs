@@ -48,15 +48,6 @@ public class SimPanelTests : IDisposable
         while (!done() && DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(5); }
     }
 
-    static string Capture(Action a)
-    {
-        var old = Console.Out;
-        var sw = new StringWriter();
-        Console.SetOut(sw);
-        try { a(); } finally { Console.SetOut(old); }
-        return sw.ToString();
-    }
-
     /// <summary>Translation of the (single) placed instance of a SIM block.</summary>
     static Vector3d At(string block)
     {
@@ -180,7 +171,7 @@ public class SimPanelTests : IDisposable
         var m = Machine();
         m.LimitPlus = "25,500,500";
         SIMPanel p = null;
-        string said = Capture(() => p = Enabled(m));
+        string said = TestHost.ConsoleOf(() => p = Enabled(m));
         Assert.Contains("2行目: X軸", said);
 
         var x = Get<Label>(p, "LblXPos");
@@ -350,7 +341,7 @@ public class SimPanelTests : IDisposable
     public void PanelChecksEndInTheirMessages()
     {
         var m = Machine();
-        string said = Capture(() => Enabled(m, "G90 G00 X0\nHELLO"));      // an unknown word
+        string said = TestHost.ConsoleOf(() => Enabled(m, "G90 G00 X0\nHELLO"));      // an unknown word
         Assert.Contains("2行目でGコード解析エラー", said);
 
         var p = Panel();
@@ -359,7 +350,7 @@ public class SimPanelTests : IDisposable
         var none = Machine();
         none.SimFileName_Machine = "";
         ((SIMPanelIntf)p).ApplyOutputMachine(none);
-        said = Capture(() => Click(p, "BtnImportFile"));
+        said = TestHost.ConsoleOf(() => Click(p, "BtnImportFile"));
         Assert.Contains("シミュレーションの機械が設定されていません", said);
         Assert.False(p.IsMachineLinked(RhinoDoc.ActiveDoc));
     }

@@ -63,13 +63,19 @@ public static class TestHost
         // commands run as on the host's UI thread: progress and other posts come back to this thread, not the thread pool
         if (SynchronizationContext.Current is not WindowsFormsSynchronizationContext)
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+        bool ok = false;
+        string said = ConsoleOf(() => ok = RhinoApp.RunScript(script, true));
+        Assert.True(ok, script + "\n" + said);
+        return said;
+    }
+
+    /// <summary>What an action wrote on the console (the host's command line).</summary>
+    public static string ConsoleOf(Action a)
+    {
         var old = Console.Out;
         var sw = new StringWriter();
         Console.SetOut(sw);
-        bool ok;
-        try { ok = RhinoApp.RunScript(script, true); }
-        finally { Console.SetOut(old); }
-        Assert.True(ok, script + "\n" + sw);
+        try { a(); } finally { Console.SetOut(old); }
         return sw.ToString();
     }
 

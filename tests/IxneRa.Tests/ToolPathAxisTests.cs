@@ -49,15 +49,7 @@ public class ToolPathAxisTests
     }
 
     /// <summary>Runs a typed command line and returns what it wrote.</summary>
-    static string Run(string script)
-    {
-        var old = Console.Out;
-        var sw = new StringWriter();
-        Console.SetOut(sw);
-        try { RhinoApp.RunScript(script, true); }
-        finally { Console.SetOut(old); }
-        return sw.ToString();
-    }
+    static string Run(string script) => TestHost.ConsoleOf(() => RhinoApp.RunScript(script, true));
 
     static Vector3d U(double x, double y, double z) { var v = new Vector3d(x, y, z); v.Unitize(); return v; }
     static void Near(Vector3d expected, Vector3d actual) => Assert.True((expected - actual).Length < 1e-6, $"{expected} != {actual}");
