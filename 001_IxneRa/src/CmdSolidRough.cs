@@ -279,14 +279,7 @@ namespace IxneRa {
                     Log.WarnRaw("CmdSolidRough: ZStart/ZEnd位置のピックがキャンセルまたは無効です。");
                     return Result.Cancel;
                 }
-                if (IxneRaPlugin.Instance.CamPathResult_ZStartOverride is { } zOv) {
-                    path.ZLayer.ZStart = zOv;
-                    IxneRaPlugin.Instance.CamPathResult_ZStartOverride = null;
-                }
-                if (IxneRaPlugin.Instance.CamPathResult_ZEndOverride is { } zEv) {
-                    path.ZLayer.ZEnd = zEv;
-                    IxneRaPlugin.Instance.CamPathResult_ZEndOverride = null;
-                }
+                CmdUtils.ApplyZStartEndOverride(path);
             }
             if (path.ZLayer.ZInnerRapid <= stockTopLocalZ + 1e-6) {
                 string msg = $"パス内側高速移動Z({BaseUtils.StrF3(path.ZLayer.ZInnerRapid)})はストック上端Z({BaseUtils.StrF3(stockTopLocalZ)})より高く設定してください。";

@@ -106,17 +106,7 @@ namespace IxneRa
 					RhUtils.Error("ZStart/ZEnd位置のピックがキャンセルまたは無効です。");
 					return Result.Cancel;
 				}
-				// ピックした値をパスの ZStart / ZEnd に入れる（CmdSolidRough と同じ）
-				if (IxneRaPlugin.Instance.CamPathResult_ZStartOverride is { } zOv)
-				{
-					path.ZLayer.ZStart = zOv;
-					IxneRaPlugin.Instance.CamPathResult_ZStartOverride = null;
-				}
-				if (IxneRaPlugin.Instance.CamPathResult_ZEndOverride is { } zEv)
-				{
-					path.ZLayer.ZEnd = zEv;
-					IxneRaPlugin.Instance.CamPathResult_ZEndOverride = null;
-				}
+				CmdUtils.ApplyZStartEndOverride(path);
 			}
 
 			var machine = IxneRaPlugin.Instance.CamProperty.Machines.GetCurrentItem();

@@ -299,6 +299,15 @@ namespace IxneRa
             plugin.CamPathResult_ZEndOverride = zEnd;
             return true;
         }
+
+        /// <summary>ピックした開始Z / 終了Z（上書き値）をパスの ZStart / ZEnd に入れ、上書き値を null に戻す。</summary>
+        public static void ApplyZStartEndOverride(PathData2 path)
+        {
+            var plugin = IxneRaPlugin.Instance;
+            if (plugin.CamPathResult_ZStartOverride is { } zStart) path.ZLayer.ZStart = zStart;
+            if (plugin.CamPathResult_ZEndOverride is { } zEnd) path.ZLayer.ZEnd = zEnd;
+            plugin.CamPathResult_ZStartOverride = plugin.CamPathResult_ZEndOverride = null;
+        }
         #endregion
 
         #region ベクトル
