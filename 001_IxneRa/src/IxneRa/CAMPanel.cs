@@ -1007,7 +1007,7 @@ namespace IxneRa
             if (rhobj == null) return null;
 
             List<ObjRef> objrefs = new List<ObjRef>();
-            var selected_idx = rhobj.Attributes.GetGroupList()?.DefaultIfEmpty(-1);
+            var selected_idx = (rhobj.Attributes.GetGroupList() ?? Array.Empty<int>()).DefaultIfEmpty(-1);
 
             var allObjs = Doc.Objects.GetObjectList(ObjectType.AnyObject)
                                      .Where(obj => obj.IsSelectable(true, false, false, false));
