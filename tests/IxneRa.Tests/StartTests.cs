@@ -371,6 +371,13 @@ public class DocumentDataTests
             Assert.Equal("TP1", P.CamOutputData!.ToolPaths.Single().Name);
             Assert.True(P.MachineSimEnable);
             Assert.True(P.CAMDataUpdated);
+
+            P.GCodeText = "";                                       // the SIM flag alone is saved too
+            P.CamOutputData.Clear();
+            TestHost.Run($"SaveAs \"{file}\"");
+            P.MachineSimEnable = false;
+            TestHost.Run($"_-Open \"{file}\"");
+            Assert.True(P.MachineSimEnable);
         }
         finally
         {

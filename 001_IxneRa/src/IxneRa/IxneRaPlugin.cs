@@ -415,7 +415,8 @@ namespace IxneRa
 
 		// -------- シーンの保存・読込
 		protected override bool ShouldCallWriteDocument(FileWriteOptions options) {
-			bool should = GCodeText != "" || CamOutputData.ToolPaths.Count > 0;
+			bool should = GCodeText != "" || CamOutputData.ToolPaths.Count > 0
+				|| CamOutputData.GCodeFiles.Count > 0 || MachineSimEnable;
 			Log.Debug("ShouldCallWriteDocument => {Should} (GCodeLen={GCodeLen}, ToolPaths={ToolPaths})",
 				should, GCodeText?.Length ?? 0, CamOutputData.ToolPaths.Count);
 			return should;
