@@ -144,6 +144,7 @@ namespace IxneRa
                 {
                     foreach (Curve crv in curvesOffset)
                     {
+                        curvesSimplified.Clear();
 
                         if (ComplexCurve_SimplifyToList(curvesSimplified, crv))
                         {
