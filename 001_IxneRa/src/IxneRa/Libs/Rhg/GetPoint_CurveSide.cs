@@ -393,7 +393,7 @@ namespace IxneRa
 
             public Line GetLine()
             {
-                return new Line(StartPt, EndPt);
+                return IsFromStart ? new Line(EndPt, StartPt) : new Line(StartPt, EndPt);
             }
 
 
