@@ -164,6 +164,7 @@ public class CmdAxisSrfNormal : Command {
                 curve.ClosestPoint(pS, out rotateStart);
                 curve.ClosestPoint(pE, out rotateEnd);
                 rotateLength = curve.GetLength(new Interval(rotateStart, rotateEnd));
+                if (curve.IsClosed) { rotateStart = curve.Domain.Min; rotateLength = curve.GetLength(); }
             }
             for (int i = 0; i < polyline.Count; i++) {
                 var p = polyline[i];
@@ -171,6 +172,11 @@ public class CmdAxisSrfNormal : Command {
                 double maxD = 100;
                 // closestPoint関連　近傍点検索
                 var isOK = brep.ClosestPoint(p, out Point3d closestPoint, out ComponentIndex _, out double _, out double _, maxD, out Vector3d deviation);
+                if (!isOK) {
+                    IxneRaPlugin.Instance.CamPathResult_PV_Continuous.Clear();
+                    RhUtils.Error("ElvovexAxisSrfNormal 曲線上の点に対応するサーフェス上の近傍点が見つかりません。");
+                    return Result.Cancel;
+                }
                 // closestPoint関連　法線抽出
                 deviation = AxisNormalHelper.ProjectNormal(deviation, projAxis, projBasePlane, out double deviationAngle);
                 if (AxisNormalHelper.IsDeviationExceeded(deviationAngle, projMaxCrossingDeg)) {
@@ -209,7 +215,7 @@ public class CmdAxisSrfNormal : Command {
                     }
 
                     var subLength = curve.GetLength(new Interval(rotateStart,t));
-                    var r = subLength / rotateLength;
+                    var r = (curve.IsClosed && i == polyline.Count - 1) ? 1 : subLength / rotateLength;
 
                     if (DM == DirMethod.DriftRotation && rotateLength > 0.1) {
                         var rad = Rhino.RhinoMath.ToRadians(dirRotateAngleInDegD * r);
