@@ -149,7 +149,13 @@ namespace IxneRa
                         Machine.G00Feed = v;
                         MarkSimRebuildPending();
                     }
-                    else
+                }
+            };
+            _txtG00Feed.Leave += (a, b) =>
+            {
+                if (!_initTabLoading && Machine != null)
+                {
+                    if (!double.TryParse(_txtG00Feed.Text.Trim(), out double v))
                         _txtG00Feed.Text = Machine.G00Feed.ToString("G");
                 }
             };
