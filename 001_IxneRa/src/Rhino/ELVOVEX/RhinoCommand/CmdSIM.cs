@@ -96,7 +96,7 @@ namespace IxneRa
                                 AddObjectsToBlock(doc);
                                 break;
                         }
-                        break;
+                        continue;
                     }
                 }
                 panel.SimAnimationEnable = aniEnable;
