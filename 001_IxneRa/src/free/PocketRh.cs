@@ -113,7 +113,9 @@ namespace ELVOVEX.Forms.CmdTest
 
                 // Remove curves that intersect with other island curves or each other
                 var validOuterCurves = new List<Curve>();
-                var validInwardCurvesMultiple = nextInwardCurvesMultiple.Select(x => new List<Curve>()).ToList();
+                var validInwardCurvesMultiple = nextInwardCurvesMultiple.Select(x => x.Where(c =>
+                    outerBoundary.Contains(c.PointAtStart, Plane.WorldXY, settings.Tolerance) == PointContainment.Inside
+                    && !(Intersection.CurveCurve(c, outerBoundary, settings.Tolerance, settings.Tolerance)?.Count > 0)).ToList()).ToList();
 
                 foreach (var outerCurve in nextOuterCurves)
                 {
