@@ -283,8 +283,8 @@ namespace ELVOVEX.Forms
             // 値を変更したときの編集イベント
             _workOffsetCellEndEditHandler = (sender, e) =>
             {
-                // 列0番,行0番は編集しない
-                if ((e.ColumnIndex == 0) || (e.RowIndex == 0))
+                // 列0番は編集しない
+                if ((e.ColumnIndex == 0) || (e.RowIndex < 0))
                     return;
 
                 var row = DGV_WorkSystem.Rows[e.RowIndex];
