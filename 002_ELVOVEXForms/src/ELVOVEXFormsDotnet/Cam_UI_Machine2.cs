@@ -322,6 +322,7 @@ namespace ELVOVEX.Forms
         private bool CheckNameIfExist(int exceptIndex = -1)
         {
             string nm = CbxName.Text.Trim();
+            while (nm.StartsWith("*")) nm = nm.Substring(1);
             for (int i = 0; i < _dataList.Count; i++)
             {
                 if (i == exceptIndex) continue;
@@ -565,6 +566,7 @@ namespace ELVOVEX.Forms
                     return;
                 }
                 MachineData2 d = _dataList[target];
+                if (!FormToData(d.CreateCopy())) return;
                 if (FormToData(d))
                 {
                     _cancelDeletesEntry = false;
