@@ -133,6 +133,27 @@ public class CamPropertyEditorTests : IDisposable
     }
 
     [Fact]
+    public void WorkOffsetEditsInTheFirstRowAreSavedAndACancelledEditIsDropped()
+    {
+        var data = Data();
+        using var form = Open(data);
+        var grid = Find<DataGridView>(form.UC_Machine, "DGV_WorkSystem");
+        void EditX(string text)                                                 // X of the first offset system
+        {
+            Find<ComboBox>(form.UC_Machine, "CbxName").SelectedIndex = 0;
+            Click(form.UC_Machine, "BtnEditStart");
+            grid[2, 0].Value = text;
+            typeof(DataGridView).GetMethod("OnCellEndEdit", BindingFlags.NonPublic | BindingFlags.Instance)!
+                .Invoke(grid, new object[] { new DataGridViewCellEventArgs(2, 0) });
+        }
+        Messages(() => { EditX("12.5"); Click(form.UC_Machine, "BtnEditFinish"); EditX("99"); Click(form.UC_Machine, "BtnEditCancel"); });
+
+        Assert.Equal(12.5, MachineDataList.Load(LocalFile("machines")).Items[0].WorkOffsetTable.GetOffsetSystem(1)!.GetOffset(0), 6);
+        Assert.Equal(12.5, data.Machines.Items[0].WorkOffsetTable.GetOffsetSystem(1)!.GetOffset(0), 6);
+        Assert.Equal("12.500", grid[2, 0].Value);
+    }
+
+    [Fact]
     public void InvalidEntriesAreRefusedAndNothingIsWritten()
     {
         var data = Data();

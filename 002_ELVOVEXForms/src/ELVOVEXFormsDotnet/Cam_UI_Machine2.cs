@@ -172,9 +172,10 @@ namespace ELVOVEX.Forms
                 default: RbtnGCodeOutput_CharSetUtf8.Checked = true; break;
             }
 
-            InitSimTable(data.SimTable);
-            InitToolLengthTable(data.ToolHTable);
-            InitWorkOffsetTable(data.WorkOffsetTable);
+            var work = data.CreateCopy();
+            InitSimTable(work.SimTable);
+            InitToolLengthTable(work.ToolHTable);
+            InitWorkOffsetTable(work.WorkOffsetTable);
 
             UpdateRoboInstallEnabled();
             UpdateAttributeDrivenVisibility();
@@ -569,6 +570,9 @@ namespace ELVOVEX.Forms
                 if (!FormToData(d.CreateCopy())) return;
                 if (FormToData(d))
                 {
+                    if (_editingToolHTable != null) d.ToolHTable.CopyFrom(_editingToolHTable);
+                    if (_editingWorkOffsetTable != null) d.WorkOffsetTable.CopyFrom(_editingWorkOffsetTable);
+                    if (_editingSimTable != null) d.SimTable.CopyFrom(_editingSimTable);
                     _cancelDeletesEntry = false;
                     RefreshNames();
                     CbxName.SelectedIndex = target;

@@ -68,9 +68,9 @@ namespace ELVOVEX.Forms
 
             foreach (var dgv in new[] { DGV_SimTable, DGV_ToolLength, DGV_WorkSystem })
                 dgv.ClipboardCopyMode = DataGridViewClipboardCopyMode.EnableWithoutHeaderText;
-            DGV_ToolLength.KeyDown += (s, e) => { if (e.Control && e.KeyCode == Keys.V) PasteToDgvToolLength(); };
-            DGV_WorkSystem.KeyDown += (s, e) => { if (e.Control && e.KeyCode == Keys.V) PasteToDgvWorkSystem(); };
-            DGV_SimTable.KeyDown += (s, e) => { if (e.Control && e.KeyCode == Keys.V) PasteToDgvSimTable(); };
+            DGV_ToolLength.KeyDown += (s, e) => { if (e.Control && e.KeyCode == Keys.V && !DGV_ToolLength.ReadOnly) PasteToDgvToolLength(); };
+            DGV_WorkSystem.KeyDown += (s, e) => { if (e.Control && e.KeyCode == Keys.V && !DGV_WorkSystem.ReadOnly) PasteToDgvWorkSystem(); };
+            DGV_SimTable.KeyDown += (s, e) => { if (e.Control && e.KeyCode == Keys.V && !DGV_SimTable.ReadOnly) PasteToDgvSimTable(); };
 
             this.FormMode = EnumFormMode.Browse;
         }

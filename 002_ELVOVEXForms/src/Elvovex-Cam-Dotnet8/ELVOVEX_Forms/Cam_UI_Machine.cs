@@ -27,9 +27,9 @@ namespace ELVOVEX.Forms {
 			this.DGV_ToolLength.ClipboardCopyMode = DataGridViewClipboardCopyMode.EnableWithoutHeaderText;
 			this.DGV_WorkSystem.ClipboardCopyMode = DataGridViewClipboardCopyMode.EnableWithoutHeaderText;
 			this.DGV_SimTable.ClipboardCopyMode = DataGridViewClipboardCopyMode.EnableWithoutHeaderText;
-			this.DGV_ToolLength.KeyDown += (s, e) => { if (e.Control && e.KeyCode == Keys.V) PasteToDgvToolLength(); };
-			this.DGV_WorkSystem.KeyDown += (s, e) => { if (e.Control && e.KeyCode == Keys.V) PasteToDgvWorkSystem(); };
-			this.DGV_SimTable.KeyDown   += (s, e) => { if (e.Control && e.KeyCode == Keys.V) PasteToDgvSimTable(); };
+			this.DGV_ToolLength.KeyDown += (s, e) => { if (e.Control && e.KeyCode == Keys.V && !this.DGV_ToolLength.ReadOnly) PasteToDgvToolLength(); };
+			this.DGV_WorkSystem.KeyDown += (s, e) => { if (e.Control && e.KeyCode == Keys.V && !this.DGV_WorkSystem.ReadOnly) PasteToDgvWorkSystem(); };
+			this.DGV_SimTable.KeyDown   += (s, e) => { if (e.Control && e.KeyCode == Keys.V && !this.DGV_SimTable.ReadOnly) PasteToDgvSimTable(); };
 		}
 		public void SetResourceStringToForm() {
 			this.BtnCurrent.Text = CamPropRes.BtnCurrent;
@@ -297,9 +297,10 @@ namespace ELVOVEX.Forms {
 				case GCodeCharSet.ShiftJis:    this.RbtnCharSetSjis.Checked = true;    break;
 				default:                  this.RbtnCharSetUtf8.Checked = true;    break;
 			}
-			InitSimTable(data.SimTable);
-			InitToolLengthTable(data.ToolHTable);
-			InitWorkOffsetTable(data.WorkOffsetTable);
+			var work = data.CreateCopy();
+			InitSimTable(work.SimTable);
+			InitToolLengthTable(work.ToolHTable);
+			InitWorkOffsetTable(work.WorkOffsetTable);
 		}
 
 		/// <summary>選択された機械軸が許可されていなければメッセージ表示</summary>
@@ -388,6 +389,7 @@ namespace ELVOVEX.Forms {
 
 		private void BtnEditStart_Click(object sender, EventArgs e) {
 			this._editTarget = this.CbxName.SelectedIndex >= 0 ? this.DataList[this.CbxName.SelectedIndex] : null;
+			this._cancelDeletesEntry = false;
 			this.FormMode = EnumFormMode.Edit;
 		}
 
@@ -519,7 +521,11 @@ namespace ELVOVEX.Forms {
 					return;
 				}
 				var target = this.DataList[editingIndex];
+				if (!FormToData(target.CreateCopy())) return;
 				if (FormToData(target)) {
+					if (this._editingToolHTable != null) target.ToolHTable.CopyFrom(this._editingToolHTable);
+					if (this._editingWorkOffsetTable != null) target.WorkOffsetTable.CopyFrom(this._editingWorkOffsetTable);
+					if (this._editingSimTable != null) target.SimTable.CopyFrom(this._editingSimTable);
 					this._cancelDeletesEntry = false;
 					RefreshNames();
 					this.CbxName.SelectedIndex = editingIndex;
