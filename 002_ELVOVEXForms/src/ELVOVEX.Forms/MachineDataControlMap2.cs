@@ -102,9 +102,9 @@ public sealed class MachineDataControlMap2
                 return new Vector3d(t[0], t[1], t[2]);
             }
             case TextBox tb when propertyType == typeof(double):
-                return double.TryParse(tb.Text, out var dv) ? dv : 0.0;
+                return double.TryParse(tb.Text, out var dv) ? dv : (object?)null;
             case TextBox tb when propertyType == typeof(int):
-                return int.TryParse(tb.Text, out var iv) ? iv : 0;
+                return int.TryParse(tb.Text, out var iv) ? iv : (object?)null;
             case TextBox tb when propertyType == typeof(string):
                 return tb.Text;
             default:

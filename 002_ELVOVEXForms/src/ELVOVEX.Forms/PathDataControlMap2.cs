@@ -112,9 +112,9 @@ public sealed class PathDataControlMap2
             case ComboBox cmb:
                 return cmb.SelectedItem;
             case TextBox tb when propertyType == typeof(double):
-                return double.TryParse(tb.Text, out var dv) ? dv : 0.0;
+                return double.TryParse(tb.Text, out var dv) ? dv : (object?)null;
             case TextBox tb when propertyType == typeof(int):
-                return int.TryParse(tb.Text, out var iv) ? iv : 0;
+                return int.TryParse(tb.Text, out var iv) ? iv : (object?)null;
             case TextBox tb when propertyType == typeof(string):
                 return tb.Text;
             default:

@@ -122,10 +122,10 @@ public sealed class ToolDataControlMap2
                 return new Vector3d(vecParts[0], vecParts[1], vecParts[2]);
 
             case TextBox tb when propertyType == typeof(double):
-                return double.TryParse(tb.Text, out var d) ? d : 0.0;
+                return double.TryParse(tb.Text, out var d) ? d : (object?)null;
 
             case TextBox tb when propertyType == typeof(int):
-                return int.TryParse(tb.Text, out var i) ? i : 0;
+                return int.TryParse(tb.Text, out var i) ? i : (object?)null;
 
             case TextBox tb when propertyType == typeof(string):
                 return tb.Text;
