@@ -242,6 +242,8 @@ public class StockRoughTests
         var machine = TestHost.Prop.Machines.GetCurrentItem()!;
         var axis = machine.MachineAxis;
         machine.MachineAxis = MachineAxis.XYZ;   // the axes the licence allows without a server
+        int std = machine.WorkOffsetTable.DetectSameOffsetCode(WorkOffsetTable.StdCode);
+        double stdX = machine.WorkOffsetTable.GetOffsetSystem(std)!.GetOffset(0);
         try
         {
             P.PresetCncSimExportRunAfterFromCAMPanel = true;   // as the CAM panel asks: start the simulator after the export
@@ -274,6 +276,12 @@ public class StockRoughTests
             Assert.Contains("stock: mesh triangles=12 size=100,60,20", sim);
             Assert.Contains($"nc: {name}.nc lines=6", sim);
 
+            // without a set stock the picked box is the stock: the NC header centres it as the settings do (CAD frame)
+            machine.WorkOffsetTable.SetOffset(std, 0, 100);
+            P.StockMesh = null;
+            TestHost.Run($"ElvovexCncSimExport {gcodeFile} {stock} _Enter");
+            Assert.StartsWith("; SCS STOCK size=100,60,20 center=50,30,10\r\n", File.ReadAllText(nc));
+
             // a G-code file with nothing in it is refused with its message and writes no job
             File.WriteAllText(gcodeFile, " \r\n");
             Directory.Delete(jobDir, true);
@@ -284,6 +292,7 @@ public class StockRoughTests
         {
             timer.Stop();
             machine.MachineAxis = axis;
+            machine.WorkOffsetTable.SetOffset(std, 0, stdX);
             File.Delete(gcodeFile);
             if (Directory.Exists(jobDir)) Directory.Delete(jobDir, true);
         }

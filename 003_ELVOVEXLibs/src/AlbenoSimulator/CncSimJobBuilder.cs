@@ -519,7 +519,7 @@ namespace ELVOVEX.Libs
 
             result.NcPath = Path.Combine(jobDir, safeName + ".nc");
             double[] std = machine.WorkOffsetTable.GetStdBase(machine.AxisCount);
-            File.WriteAllText(result.NcPath, InsertStockHeader(gcode, stock, std), utf8);
+            File.WriteAllText(result.NcPath, InsertStockHeader(gcode, stock, stdFrame ? null : std), utf8);
 
             string stockMeshPath = StockMeshDir + "/" + safeName + ".stl";
             if (stock?.Mesh != null)
