@@ -116,7 +116,7 @@ namespace ELVOVEX.Libs
 
     public static (Point3d workPoint, double axisAngleDegrees) GetWorkOffset(Plane workPlane)
     {
-      var transformToWorld = Transform.PlaneToPlane(workPlane, Plane.WorldXY);
+      var transformToWorld = Transform.PlaneToPlane(Plane.WorldXY, workPlane);
       var workPointInWorldFrame = Point3d.Origin;
       workPointInWorldFrame.Transform(transformToWorld);
 
