@@ -48,9 +48,9 @@ namespace ELVOVEX.Libs
       var sina = Math.Sin(axa);
       var cosa = Math.Cos(axa);
       var po = p.Z + _offsetB;
-      result_axis.Pos[0] = p.X * cosa - p.Z * sina;
+      result_axis.Pos[0] = p.X * cosa - po * sina;
       result_axis.Pos[1] = p.Y;
-      result_axis.Pos[2] = p.X * sina + p.Z * cosa;
+      result_axis.Pos[2] = p.X * sina + po * cosa - _offsetB;
       return true;
 
     }
@@ -63,9 +63,9 @@ namespace ELVOVEX.Libs
 
       var x = axes.Pos[0];
       var y = axes.Pos[1];
-      var z = axes.Pos[2];
+      var z = axes.Pos[2] + _offsetB;
 
-      return new Point3d(x * cosa + z * sina, y, -x * sina + z * cosa);
+      return new Point3d(x * cosa + z * sina, y, -x * sina + z * cosa - _offsetB);
     }
 
     public double OffsetB { get => _offsetB; set => _offsetB = value; }
