@@ -96,7 +96,7 @@ namespace ELVOVEX.Libs
                     Point3d ctr     = srcArc.Center;
                     Vector3d cross = Vector3d.CrossProduct(
                         startPt - ctr,
-                        endPt - ctr);
+                        seg.TangentAtStart);
                     CamGeomAttributes.GCodeType arcType;
                     if (cross.Z > 0.0) arcType = CamGeomAttributes.GCodeType.G03;       // CCW
                     else if (cross.Z < 0.0) arcType = CamGeomAttributes.GCodeType.G02;  // CW
