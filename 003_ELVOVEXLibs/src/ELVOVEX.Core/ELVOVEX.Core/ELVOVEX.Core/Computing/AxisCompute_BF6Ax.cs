@@ -183,6 +183,7 @@ public class AxisCompute_BF6Ax:AxisCompute_XYZ
             if (Math.Abs(currentAngle - baseAngle)<180)
             {
                 // 180度未満の範囲ではチェックしない
+                iLastPoint = i;
                 continue;
             }
 
