@@ -267,7 +267,7 @@ public class MachineData2List
         if (!File.Exists(fileName))
             throw new FileNotFoundException("MachineData2List.Load: ファイルが見つかりません。file=" + fileName, fileName);
         var serializer = new XmlSerializer(typeof(MachineData2List));
-        using (var stream = new FileStream(fileName, FileMode.Open))
+        using (var stream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
         {
             return (MachineData2List)serializer.Deserialize(stream)!;
         }

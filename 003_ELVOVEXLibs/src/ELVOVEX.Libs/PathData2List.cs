@@ -163,7 +163,7 @@ public class PathData2List
         if (!File.Exists(fileName))
             throw new FileNotFoundException($"PathData2List.Load: ファイルが見つかりません。file={fileName}", fileName);
         var xs = new XmlSerializer(typeof(PathData2List));
-        using (var fs = new FileStream(fileName, FileMode.Open))
+        using (var fs = new FileStream(fileName, FileMode.Open, FileAccess.Read))
         {
             return (PathData2List)xs.Deserialize(fs);
         }
