@@ -193,6 +193,8 @@ public class ZLayerToolPath
             toolPathIdList_ZAdded.Insert(i + 1, new ListGuid { idInter_2_Z });
         }
 
+        if (toolPathIdList_ZAdded.Count == 0) return null;
+
         // PZ7: スタート時 Z=ZOuterRapid
         {
             var toolp = toolPathIdList_ZAdded.First();
