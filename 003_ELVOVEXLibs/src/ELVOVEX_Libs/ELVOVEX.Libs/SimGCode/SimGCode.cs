@@ -228,6 +228,16 @@ namespace ELVOVEX.Libs
                 Current.CurrentLineSec = SimBlocks.Last().DurationSec;
                 Current.CurrentPos = (AxisPos)SimBlocks.Last().ToPos.Clone();
                 overflow = true;
+
+                Current.TaskInstances.Clear();
+                for (int i = 0; i < Tasks.Count; i++)
+                {
+                    var task = Tasks[i];
+                    if (task.StartSec <= Current.TotalSec && Current.TotalSec <= task.EndSec)
+                    {
+                        Current.TaskInstances.Add(i);
+                    }
+                }
                 return true;
             }
 
