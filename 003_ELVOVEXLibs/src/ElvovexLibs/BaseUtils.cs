@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace ELVOVEX.Libs
 {
@@ -68,7 +69,7 @@ namespace ELVOVEX.Libs
         // "x,y,z" 形式（各 StrF3）の座標・ベクトル文字列
         public static string StrF3Triple(double x, double y, double z)
         {
-            return StrF3(x) + "," + StrF3(y) + "," + StrF3(z);
+            return String.Format(CultureInfo.InvariantCulture, "{0:0.000},{1:0.000},{2:0.000}", x, y, z);
         }
 
         // "x,y,z" を 3 要素の配列に（要素数・数値が不正なら FormatException）
@@ -76,7 +77,7 @@ namespace ELVOVEX.Libs
         {
             var parts = (s ?? "").Split(',');
             if (parts.Length != 3) throw new FormatException("x,y,z の形式で入力してください: " + s);
-            return Array.ConvertAll(parts, p => ToValue(p.Trim()));
+            return Array.ConvertAll(parts, p => Double.Parse(p.Trim(), CultureInfo.InvariantCulture));
         }
 
         public static string HeadString(string str, int length)
