@@ -120,6 +120,7 @@ namespace ELVOVEX.Libs
 
 
                         RhinoObject tgtObj = aDoc.Objects.Find(objId);
+                        if (tgtObj == null) continue;
 
                         if (ri == 0)
                         {
