@@ -55,7 +55,9 @@ namespace ELVOVEX.Libs
 
         public static bool LayerVisible(RhinoDoc doc, string layerName, bool visible)
         {
-            var layer = doc.Layers[FindLayerIndex(doc, layerName)];
+            int idx = FindLayerIndex(doc, layerName);
+            if (idx < 0) return false;
+            var layer = doc.Layers[idx];
             if (layer == null) return false;
             layer.IsVisible = visible;
             return true;
