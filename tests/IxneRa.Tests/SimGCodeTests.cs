@@ -53,11 +53,22 @@ public class SimGCodeTests
     [Fact]
     public void MotionAndFeedAreModal()
     {
-        var sim = Run(Machine(), "G90 G01 X10 Y10 F1200", "X25", "Y-20");
+        var sim = Run(Machine(), "G90 G01 X10 Y10 F1200", "X25", "Y-20", "G90 X5");
         Assert.Equal(new[] { 25.0, 10.0 }, sim.SimBlocks[1].ToPos.Pos.Take(2));
         Assert.Equal(new[] { 25.0, -20.0 }, sim.SimBlocks[2].ToPos.Pos.Take(2));
         Assert.Equal(15.0 / 1200 * 60, sim.SimBlocks[1].DurationSec, 6);   // G01 and F stay modal
         Assert.Equal(1, sim.SimBlocks[2].G_Move);
+        Assert.Equal(5, sim.SimBlocks[3].ToPos.Pos[0], 6);                  // a mode code beside the axes still moves
+    }
+
+    [Fact]
+    public void ArcsStayModalAndAFullCircleTakesItsCircumference()
+    {
+        var sim = Run(Machine(), "G90 G00 X10 Y0", "G02 X0 Y-10 I-10 J0 F600", "X-10 Y0 I0 J10", "G03 X-10 Y0 I10 J0");
+        Assert.Equal(new[] { -10.0, 0.0 }, sim.SimBlocks[2].ToPos.Pos.Take(2));
+        Assert.Equal(2, sim.SimBlocks[2].G_Move);
+        Assert.Equal(5 * Math.PI / 600 * 60, sim.SimBlocks[2].DurationSec, 6);     // quarter of r10
+        Assert.Equal(20 * Math.PI / 600 * 60, sim.SimBlocks[3].DurationSec, 6);    // end = start: the whole circle
     }
 
     [Fact]
@@ -79,6 +90,9 @@ public class SimGCodeTests
         sim.CreateSimBlocks(new List<string> { "G90 G00 X0", "G01 X600 Y-700 F1000" }, m, continueOnLimitOver: true);
         Assert.True(sim.HasLimitOver);
         Assert.Equal(new[] { 0, 1 }, sim.LimitOverAxes.OrderBy(a => a));
+
+        m.SimBasic.LimitPlus = "500,500,500,";                             // the documented form ends with a comma
+        Assert.Throws<ESimLimitOver>(() => Run(m, "G90 G00 X0", "G01 X600 F1000"));
     }
 
     [Fact]

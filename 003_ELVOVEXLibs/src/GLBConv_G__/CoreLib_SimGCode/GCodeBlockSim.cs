@@ -198,7 +198,7 @@ public class GCodeBlockSim
     private static double[]? ParseLimitStr(string? str)
     {
         if (string.IsNullOrWhiteSpace(str)) return null;
-        var parts = str.Split(',');
+        var parts = str.Trim().TrimEnd(',').Split(',');
         var result = new double[parts.Length];
         for (int i = 0; i < parts.Length; i++)
         {
@@ -329,6 +329,7 @@ public class GCodeBlockSim
         }
 
         CopyModalFrom(prevRef);
+        IJPos = null;
         FromPos = (AxisPos)prevRef.ToPos.Clone();//2.30
         ToPos = (AxisPos)prevRef.ToPos.Clone();
         /////////////////////////////////////////////////////////////////////////////
@@ -413,7 +414,6 @@ public class GCodeBlockSim
                     switch (@char)
                     {
                         case 'G':
-                            exist_GM_Code = true;
                             int g_code = int.Parse(val);
                             ThrowIfUnimplementGCode(g_code);
                             if (0 <= g_code && g_code <= 3) temp_G_Move = g_code;
@@ -427,8 +427,9 @@ public class GCodeBlockSim
                                 exist_G53 = true;
                             }
                             else if (g_code == 90 || g_code == 91) G_ABSINC = g_code;
-                            else if (g_code == 28) exist_G28 = true;
-                            else if (g_code == 4) g_oneshot_code = g_code;
+                            else if (g_code == 28) { exist_G28 = true; exist_GM_Code = true; }
+                            else if (g_code == 4) { g_oneshot_code = g_code; exist_GM_Code = true; }
+                            else exist_GM_Code = true;
                             break;
                         case 'P':
                             PCode_Str = val;
@@ -632,13 +633,14 @@ public class GCodeBlockSim
         }
         // G02 or G03 は Gn[0] に入れる
         bool is_move_G02_G03 = (temp_G_Move == 2 || temp_G_Move == 3) ? true : false;
+        is_move_G02_G03 = is_move_G02_G03 || (!exist_GM_Code && accordance_axis && IJPos != null && (G_Move == 2 || G_Move == 3));
         if (is_move_G02_G03)
         {
             if (IJPos == null)
             {
                 throw new Exception("円弧指令にIJ座標がありません。");
             }
-            G_Move = temp_G_Move;
+            if (temp_G_Move != -1) G_Move = temp_G_Move;
             bool is_nonG53_G2G3 = temp_G_Workspace == 53 ? true : false;
             AddOffset_Worksystem(tempPos, existAxis);
             if (!is_nonG53_G2G3)
@@ -648,8 +650,8 @@ public class GCodeBlockSim
             double centerY = FromPos.Pos[1] + IJPos[1];
             double startAngle = Math.Atan2(FromPos.Pos[1] - centerY, FromPos.Pos[0] - centerX);
             double endAngle = Math.Atan2(ToPos.Pos[1] - centerY, ToPos.Pos[0] - centerX);
-            if (G_Move == 2 && endAngle > startAngle) endAngle -= 2 * Math.PI;
-            else if (G_Move == 3 && endAngle < startAngle) endAngle += 2 * Math.PI;
+            if (G_Move == 2 && endAngle >= startAngle) endAngle -= 2 * Math.PI;
+            else if (G_Move == 3 && endAngle <= startAngle) endAngle += 2 * Math.PI;
 
             double radius = Math.Sqrt(IJPos[0] * IJPos[0] + IJPos[1] * IJPos[1]);
             double arcLength = Math.Abs(endAngle - startAngle) * radius;
@@ -933,7 +935,7 @@ public class GCodeBlockSim
         }
 
         AxisPos tempPos = (AxisPos)FromPos.Clone();
-        double ratio_at_payload = line_time / DurationSec;
+        double ratio_at_payload = DurationSec > 0 ? line_time / DurationSec : 1.0;
 
         if (G_Move == 0 || G_Move == 1)
         {
@@ -960,11 +962,11 @@ public class GCodeBlockSim
 
             if (G_Move == 2) //CW
             {
-                if (endAngle > startAngle) endAngle -= 2 * Math.PI;
+                if (endAngle >= startAngle) endAngle -= 2 * Math.PI;
             }
             else //CCW
             {
-                if (endAngle < startAngle) endAngle += 2 * Math.PI;
+                if (endAngle <= startAngle) endAngle += 2 * Math.PI;
             }
 
             double currentAngle = startAngle + (endAngle - startAngle) * ratio_at_payload;
