@@ -52,6 +52,8 @@ public class GCodeOutputTests
         TestHost.Cam.Clear();
         TestHost.Cam.ToolPaths.Add(Path2D(RhinoDoc.ActiveDoc));
         TestHost.Cam.ToolPaths.Add(PathPV());
+        var culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");  // decimal comma: the file keeps its points
         try
         {
             Assert.Contains("ファイル保存正常", TestHost.Run("ElvovexGCodeOutput"));
@@ -71,6 +73,7 @@ public class GCodeOutputTests
         }
         finally
         {
+            Thread.CurrentThread.CurrentCulture = culture;
             (m.PostCode, m.AxisConfig, m.GCodeOutput) = (keep.PostCode, keep.AxisConfig, keep.GCodeOutput);
             TestHost.Cam.Clear();
             TestHost.Cam.Machine = null;

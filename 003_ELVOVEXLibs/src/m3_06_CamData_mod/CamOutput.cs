@@ -249,7 +249,7 @@ namespace ELVOVEX.Libs {
                     continue;
                 }
                 var values = Machine.WorkOffsetTable.GetAbsoluteOffset(code, 9);
-                string strValues = $"[{values[0]:F3},{values[1]:F3},{values[2]:F3},{values[3]:F3},{values[4]:F3},{values[5]:F3},{values[6]:F3},{values[7]:F3},{values[8]:F3}]";
+                string strValues = FormattableString.Invariant($"[{values[0]:F3},{values[1]:F3},{values[2]:F3},{values[3]:F3},{values[4]:F3},{values[5]:F3},{values[6]:F3},{values[7]:F3},{values[8]:F3}]");
                 string line = $"( WorkOffset {wxOfs}<STD+rel> Pofs={path.OffsetPlaneDisplayName} = {strValues} )";
                 if (!workOffsetValueLines.Contains(line))
                     workOffsetValueLines.Add(line);
@@ -348,7 +348,7 @@ namespace ELVOVEX.Libs {
                             if (li == 0 && indexAxes.Count > 0) {
                                 string indexCmd = "G00";
                                 foreach (var av in indexAxes)
-                                    indexCmd += " " + av.Item1 + Math.Round(av.Item2, 3).ToString("F3");
+                                    indexCmd += " " + av.Item1 + Math.Round(av.Item2, 3).ToString("F3", CultureInfo.InvariantCulture);
                                 posList.Insert(0, new RawCmdPos(indexCmd));
                             }
                             var gCodeModal = new GCodeModalOutput(posList);
@@ -555,7 +555,7 @@ namespace ELVOVEX.Libs {
                             if (i == 0 && indexAxes != null && indexAxes.Count > 0) {
                                 string indexCmd = "G00";
                                 foreach (var av in indexAxes)
-                                    indexCmd += " " + av.AxisLetter + Math.Round(av.Value, 3).ToString("F3");
+                                    indexCmd += " " + av.AxisLetter + Math.Round(av.Value, 3).ToString("F3", CultureInfo.InvariantCulture);
                                 posList.Insert(0, new RawCmdPos(indexCmd));
                             }
                             var gCodeModal = new GCodeModalOutput(posList);
@@ -696,7 +696,7 @@ namespace ELVOVEX.Libs {
 
         // float > str 小数第３位まで
         internal static string DoubleToString(double d) {
-            return d.ToString("F3");
+            return d.ToString("F3", CultureInfo.InvariantCulture);
         }
 
         // 数値文字列を指定桁数にゼロパディングして返す（例: "1" 6桁 → "000001"）

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 
 namespace ELVOVEX.Libs
@@ -88,7 +89,7 @@ namespace ELVOVEX.Libs
                         // 位置（誤差0.001以上）が異なっている場合は再度出力する
                         if (double.IsNaN(_modalOutput.Pos[k]) || Math.Abs(_modalOutput.Pos[k] - ap.Pos[k]) >= 0.001)
                         {
-                            strDataBody += " " + ap.AxisName[k] + Math.Round(ap.Pos[k], 4).ToString("F3");
+                            strDataBody += " " + ap.AxisName[k] + Math.Round(ap.Pos[k], 4).ToString("F3", CultureInfo.InvariantCulture);
                             _modalOutput.Pos[k] = ap.Pos[k];
                         }
                     }
@@ -158,26 +159,26 @@ namespace ELVOVEX.Libs
             int planeCount = Math.Min(3, ap.AxisCount);
             for (int k = 0; k < planeCount; ++k)
             {
-                strOut += $" {ap.AxisName[k]}{Math.Round(ap.Pos[k], 4):F3}";
+                strOut += FormattableString.Invariant($" {ap.AxisName[k]}{Math.Round(ap.Pos[k], 4):F3}");
                 _modalOutput.Pos[k] = ap.Pos[k];
             }
 
             switch (ap.ArcPlane)
             {
                 case ArcPlane.G17:
-                    strOut += $" I{Math.Round(ap.I, 4):F3} J{Math.Round(ap.J, 4):F3}";
+                    strOut += FormattableString.Invariant($" I{Math.Round(ap.I, 4):F3} J{Math.Round(ap.J, 4):F3}");
                     break;
                 case ArcPlane.G18:
-                    strOut += $" I{Math.Round(ap.I, 4):F3} K{Math.Round(ap.K, 4):F3}";
+                    strOut += FormattableString.Invariant($" I{Math.Round(ap.I, 4):F3} K{Math.Round(ap.K, 4):F3}");
                     break;
                 case ArcPlane.G19:
-                    strOut += $" J{Math.Round(ap.J, 4):F3} K{Math.Round(ap.K, 4):F3}";
+                    strOut += FormattableString.Invariant($" J{Math.Round(ap.J, 4):F3} K{Math.Round(ap.K, 4):F3}");
                     break;
             }
 
             _modalOutput.Tag = ap.Tag;
 
-            int feed = ap.CalcOutputFeed();
+            int feed = ap.CalcOutputFeed(ToolTipControl, MaxOutputFeed);
             if (_modalOutput.Feed != feed)
             {
                 strOut += $" F{feed}";
