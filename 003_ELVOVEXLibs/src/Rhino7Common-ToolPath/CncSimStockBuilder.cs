@@ -93,7 +93,13 @@ namespace ELVOVEX.Libs
                     return false;
                 }
 
-                Brep joined = parts.Length == 1 ? parts[0] : Brep.JoinBreps(parts, tol)?[0];
+                Brep[] pieces = parts.Length == 1 ? parts : Brep.JoinBreps(parts, tol);
+                Brep joined = null;
+                if (pieces != null && pieces.Length > 0)
+                {
+                    joined = pieces[0];
+                    for (int i = 1; i < pieces.Length; i++) joined.Append(pieces[i]);
+                }
                 if (joined == null || !joined.IsSolid)
                 {
                     error = "Z範囲で切り出した結果が閉じたソリッドになりませんでした。";

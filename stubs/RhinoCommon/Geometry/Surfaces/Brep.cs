@@ -29,6 +29,12 @@ namespace Rhino.Geometry
             edges = null;
         }
 
+        /// <summary>Adds the other brep's faces to this one (disjoint parts stay apart).</summary>
+        public void Append(Brep other)
+        {
+            foreach (var f in other.faces) AddFace((Surface)f.UnderlyingSurface().Duplicate());
+        }
+
         internal void RemoveCaps()
         {
             faces.RemoveRange(4, faces.Count - 4); // box faces: 4 walls, then bottom and top
