@@ -236,7 +236,7 @@ public static class StockSliceEngine
     }
 
     /// <summary>
-    /// 断面ループ群から、他のいずれかのループの内側にある「島」ループを検出し、
+    /// 断面ループ群から、奇数個の他ループの内側にある「島」ループを検出し、
     /// 外形ループは反時計回り、島ループは時計回りになるように向きを正規化する。
     /// </summary>
     public static void NormalizeOrientation(System.Collections.Generic.List<Curve> loops, double tol)
@@ -251,8 +251,7 @@ public static class StockSliceEngine
                 var rel = Curve.PlanarClosedCurveRelationship(loops[j], loops[i], Plane.WorldXY, tol);
                 if (rel == RegionContainment.BInsideA)
                 {
-                    isIsland = true;
-                    break;
+                    isIsland = !isIsland;
                 }
             }
             var desired = isIsland ? CurveOrientation.Clockwise : CurveOrientation.CounterClockwise;
