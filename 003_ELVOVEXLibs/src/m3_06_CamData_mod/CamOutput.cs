@@ -33,9 +33,7 @@ namespace ELVOVEX.Libs {
         }
         public CamOutput(MachineData machine, List<NamedToolPathData> toolPaths = null) {
             Machine = machine.CreateCopy();
-            if (toolPaths != null) {
-                ToolPaths = toolPaths;
-            }
+            ToolPaths = toolPaths ?? new List<NamedToolPathData>();
         }
 
 
