@@ -164,7 +164,7 @@ namespace IxneRa {
                     Log.DebugRaw(LogCategory.Toolpath, $"CmdSolidRough.BuildLayeredAreaClearPaths: 層z={layerZsTopDown[i]:F3}でグループ数={groups.Count}（複数外形ケース。テスト網羅性が薄い経路のため記録）。");
                 }
 
-                var tool2Layer = new List<Curve>();
+                var layerCurves = new List<Curve>();
                 foreach (var g in groups) {
                     var (tagged, diag) = PocketRegionPipeline.ProcessRegion(
                         g.Outer, g.Islands, Plane.WorldXY,
@@ -172,20 +172,20 @@ namespace IxneRa {
                         pathOuterSetting, pathOuterGapRange, edgeUpcut, linkBottomIfPossible,
                         initialGap, arcLinkingMaxStepDownByZStep,
                         ramp, arcConnectMaxSearchDistance);
-                    foreach (var t in tagged) tool2Layer.Add(t.Curve);
+                    foreach (var t in tagged) layerCurves.Add(t.Curve);
                     if (diag.ReachedRequestedCountLimit) {
                         reachedStepCountLimit = true;
                         if (Log.IsCategoryEnabled(LogCategory.Toolpath))
                             Log.WarnRaw(LogCategory.Toolpath, $"CmdSolidRough.BuildLayeredAreaClearPaths: 層z={layerZsTopDown[i]:F3}で最大ステップ計算数（{maxSteps}）に達しました。内部が削り切れていない可能性があります。");
                     }
                 }
-                if (tool2Layer.Count == 0) {
+                if (layerCurves.Count == 0) {
                     if (Log.IsCategoryEnabled(LogCategory.Toolpath))
                         Log.WarnRaw(LogCategory.Toolpath, $"CmdSolidRough.BuildLayeredAreaClearPaths: 層z={layerZsTopDown[i]:F3}でregionLoops/groupsはあったがオフセット結果が0件でした。");
                     continue;
                 }
 
-                layeredLocal.Add((layerZsTopDown[i], tool2Layer));
+                layeredLocal.Add((layerZsTopDown[i], layerCurves));
             }
             if (Log.IsCategoryEnabled(LogCategory.Toolpath))
                 Log.DebugRaw(LogCategory.Toolpath, $"CmdSolidRough.BuildLayeredAreaClearPaths: 完了。入力層数={layerZsTopDown.Count}, パス生成された層数={layeredLocal.Count}");

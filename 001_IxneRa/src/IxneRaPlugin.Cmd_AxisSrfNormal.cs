@@ -227,8 +227,8 @@ public class CmdAxisSrfNormal : Command {
 
                     if (bfCSARotateAngle[0] != bfCSARotateAngle[1]) {
                         // 冗長度関連のヒントを生成
-                        var aaa = bfCSARotateAngle[0] + (bfCSARotateAngle[1] - bfCSARotateAngle[0]) * r;
-                        pvLine.Hints.Add(new RedundantHint_BF6x(i, aaa));
+                        var buffRAngleDeg = bfCSARotateAngle[0] + (bfCSARotateAngle[1] - bfCSARotateAngle[0]) * r;
+                        pvLine.Hints.Add(new RedundantHint_BF6x(i, buffRAngleDeg));
                     }
                 }
                 else {

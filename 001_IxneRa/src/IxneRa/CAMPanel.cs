@@ -47,7 +47,7 @@ namespace IxneRa
         private readonly ToolTip _toolTip = new ToolTip();
 
         // ノード追加の連番管理
-        private int n = 0;
+        private int _newItemSerial = 0;
 
         public CAMPanel()
         {
@@ -125,10 +125,10 @@ namespace IxneRa
                 if (!PlugIn.UserLic.Initialized)
                 {
                     PlugIn.UserLic.InitialExecCheck_Offline(false);
-                    string folderPath2 = ElvovexDataStore.PropertyFolder();
-                    if (!Directory.Exists(folderPath2))
+                    string propertyFolder = ElvovexDataStore.PropertyFolder();
+                    if (!Directory.Exists(propertyFolder))
                     {
-                        Directory.CreateDirectory(folderPath2);
+                        Directory.CreateDirectory(propertyFolder);
                     }
                 }
                 ShowLicense();
@@ -923,7 +923,7 @@ namespace IxneRa
             if (list == prop.Tools.Items)
             {
                 ToolData adddata = new ToolData();
-                adddata.Name = "New Tool" + n++.ToString();
+                adddata.Name = "New Tool" + _newItemSerial++.ToString();
                 AddOrInsert(adddata);
             }
             else if (list == prop.Machines.Items)
@@ -936,19 +936,19 @@ namespace IxneRa
                     return;
                 }
                 MachineData adddata = new MachineData();
-                adddata.Name = "New Machine" + n++.ToString();
+                adddata.Name = "New Machine" + _newItemSerial++.ToString();
                 AddOrInsert(adddata);
             }
             else if (list == prop.Paths.Items)
             {
                 PathData adddata = new PathData();
-                adddata.Name = "New Path" + n++.ToString();
+                adddata.Name = "New Path" + _newItemSerial++.ToString();
                 AddOrInsert(adddata);
             }
             else if (list == PlugIn.CamOutputData.ToolPaths)
             {
                 NamedToolPathData adddata = new NamedToolPathData();
-                adddata.Name = "New ToolPath" + n++.ToString();
+                adddata.Name = "New ToolPath" + _newItemSerial++.ToString();
                 AddOrInsert(adddata);
             }
 

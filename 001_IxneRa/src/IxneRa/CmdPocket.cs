@@ -668,7 +668,7 @@ namespace IxneRa
         /// </summary>
         private static Curve FindLoopStartingAt(IEnumerable<Curve> loops, Point3d start, double tol)
         {
-            Curve exact = null;
+            Curve nearest = null;
             double best = double.MaxValue;
             foreach (Curve c in loops)
             {
@@ -677,10 +677,10 @@ namespace IxneRa
                 if (d < best)
                 {
                     best = d;
-                    exact = c;
+                    nearest = c;
                 }
             }
-            return best <= Math.Max(tol, 1e-6) ? exact : null;
+            return best <= Math.Max(tol, 1e-6) ? nearest : null;
         }
         #endregion
 

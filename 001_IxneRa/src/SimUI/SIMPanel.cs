@@ -284,10 +284,10 @@ namespace IxneRa
 			layout.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 120));
 			layout.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100));
 
-			_txtInitialPos = ci();
-			_txtSimPreModalCode = ci();
-			_txtG00Feed = ci();
-			_txtATCPos = ci();
+			_txtInitialPos = CreateRowTextBox();
+			_txtSimPreModalCode = CreateRowTextBox();
+			_txtG00Feed = CreateRowTextBox();
+			_txtATCPos = CreateRowTextBox();
 			_chkAcceptUnknownCode = new CheckBox {
 				Text = "未知のコードを許容する",
 				AutoSize = true,

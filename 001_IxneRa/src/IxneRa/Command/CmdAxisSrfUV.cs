@@ -25,7 +25,7 @@ namespace IxneRa {
                 return Result.Cancel;
             }
 
-            var executingFlag = !IxneRaPlugin.Instance.ExecutingCreateCamPath;
+            var justPreview = !IxneRaPlugin.Instance.ExecutingCreateCamPath;
             RhUtils.DebugStr("サーフェスのUVからPVListを生成します。");
 
             // 到達限界ガードのパラメータを取得
@@ -97,9 +97,9 @@ namespace IxneRa {
             RhUtils.DebugStr($"isU={isU} isT0={isT0}");
 
             // 加工パス情報取得
-            var tool = IxneRaPlugin.Instance.CamProperty.Paths.GetCurrentItem();
+            var path = IxneRaPlugin.Instance.CamProperty.Paths.GetCurrentItem();
 
-            Polyline polyline = CurveConvert.ToPolyline(edge, tool?.PathPrec ?? default(PrecisionParams), doc);
+            Polyline polyline = CurveConvert.ToPolyline(edge, path?.PathPrec ?? default(PrecisionParams), doc);
             PVLine pvLine = new PVLine();
             double maxDeviationUsedDeg = 0.0;
 
@@ -146,13 +146,13 @@ namespace IxneRa {
                 xbar = Vector3d.CrossProduct(tangent, zbar);
                 xbar.Unitize();
 
-                PV3 pv = new PV3(srfPt, tangent, zbar, xbar, "") { ToolLoc = tool?.ToolLoc ?? ToolLocation.Center_G40 };
+                PV3 pv = new PV3(srfPt, tangent, zbar, xbar, "") { ToolLoc = path?.ToolLoc ?? ToolLocation.Center_G40 };
 
                 pvLine.Points.Add(pv);
             }
 
             // PV 始端・終端にリードを追加
-            PVLeadArc.AddLeads(pvLine, tool?.PVLeadArcRadius ?? 0, tool?.PVLeadArcAngleDeg ?? 0, tool?.PathPrec ?? default(PrecisionParams), doc);
+            PVLeadArc.AddLeads(pvLine, path?.PVLeadArcRadius ?? 0, path?.PVLeadArcAngleDeg ?? 0, path?.PathPrec ?? default(PrecisionParams), doc);
 
             RhUtils.DebugStr($"PVListが生成されました。 {pvLine.Points.Count} 点");
             AxisNormalHelper.ReportDeviationSummary(EnglishName, maxDeviationUsedDeg, maxDeviationDeg);
@@ -165,7 +165,7 @@ namespace IxneRa {
             }
 
             // 生成した PVList をグローバルに保存（CAMパス作成実行中のみ）
-            if (!executingFlag) IxneRaPlugin.Instance.CamPathResult_PV_Continuous.Add(pvLine);
+            if (!justPreview) IxneRaPlugin.Instance.CamPathResult_PV_Continuous.Add(pvLine);
 
             doc.Views.Redraw();
 

@@ -93,7 +93,7 @@ namespace IxneRa {
             RhUtils.DebugStr($"法線補間基準軸: {(isXInterpolation ? "X" : "Y")}, 法線ベクトル数: {normPairs.Count}");
 
             // 工具情報取得
-            var tool = IxneRaPlugin.Instance.CamProperty.Paths.GetCurrentItem();
+            var path = IxneRaPlugin.Instance.CamProperty.Paths.GetCurrentItem();
 
             // 到達限界ガードのパラメータを取得
             if (!AxisNormalHelper.TryGetProjectionParams(doc,
@@ -109,7 +109,7 @@ namespace IxneRa {
                 PVLine pvLine = new PVLine();
 
                 // 曲線を折れ線に変換
-                Polyline polyline = CurveConvert.ToPolyline(crv, tool?.PathPrec ?? default(PrecisionParams), doc);
+                Polyline polyline = CurveConvert.ToPolyline(crv, path?.PathPrec ?? default(PrecisionParams), doc);
 
                 for (int i = 0; i < polyline.Count; i++) {
                     var pos = polyline[i];
@@ -139,13 +139,13 @@ namespace IxneRa {
                     Vector3d xbar = Vector3d.CrossProduct(tangent, zbar);
 
                     // PVを生成して登録
-                    PV3 pv = new PV3(pos, tangent, zbar, xbar, "") { ToolLoc = tool?.ToolLoc ?? ToolLocation.Center_G40 };
+                    PV3 pv = new PV3(pos, tangent, zbar, xbar, "") { ToolLoc = path?.ToolLoc ?? ToolLocation.Center_G40 };
 
                     pvLine.Points.Add(pv);
                 }
 
                 // PV 始端・終端にリードを追加
-                PVLeadArc.AddLeads(pvLine, tool?.PVLeadArcRadius ?? 0, tool?.PVLeadArcAngleDeg ?? 0, tool?.PathPrec ?? default(PrecisionParams), doc);
+                PVLeadArc.AddLeads(pvLine, path?.PVLeadArcRadius ?? 0, path?.PVLeadArcAngleDeg ?? 0, path?.PathPrec ?? default(PrecisionParams), doc);
                 RhUtils.DebugStr($"PVListが生成されました。 {pvLine.Points.Count} 点");
 
                 if (!IxneRaPlugin.Instance.ExecutingCreateCamPath) {

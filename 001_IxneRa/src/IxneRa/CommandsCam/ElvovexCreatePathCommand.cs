@@ -234,16 +234,16 @@ namespace IxneRa
                     
                 var cutBlockIds = IxneRaPlugin.Instance.CamPathResult_Ids_AtFixedPlane;
 
-                var temp = new ZLayerToolPath(Doc, Tool, Path, resolvedRefPlane);
+                var zLayerPath = new ZLayerToolPath(Doc, Tool, Path, resolvedRefPlane);
 
                 NamedToolPathData namedData;
                 try
                 {
-                    namedData = temp.ToolPath_AddZ_IntoGroup(method, cutBlockIds, layeredIds);
+                    namedData = zLayerPath.ToolPath_AddZ_IntoGroup(method, cutBlockIds, layeredIds);
                 }
                 catch (ElvovexException ex)
                 {
-                    RhUtils.DeleteObjectsByID(Doc, temp.CreatedIdList);
+                    RhUtils.DeleteObjectsByID(Doc, zLayerPath.CreatedIdList);
                     RhUtils.DeleteObjectsByID(Doc, cutBlockIds);
                     IxneRaPlugin.Instance.CamPathResult_Ids_AtFixedPlane = null;
                     Doc.Views.Redraw();
@@ -305,18 +305,18 @@ namespace IxneRa
                         plane, normal, out var holePlane, out var indexResult, out var error))
                     return Abort("面法線ドリル：割り出しできない法線方向があります。" + error, false);
 
-                var temp = new ZLayerToolPath(Doc, Tool, Path, holePlane);
+                var zLayerPath = new ZLayerToolPath(Doc, Tool, Path, holePlane);
                 NamedToolPathData holePv;
                 try
                 {
-                    holePv = temp.ToolPath_AddZ_IntoGroup(
+                    holePv = zLayerPath.ToolPath_AddZ_IntoGroup(
                         ProcessMethod.PointDrill, new List<Guid> { holeId });
                 }
                 catch (ElvovexException ex)
                 {
-                    return Abort(ex.Message, true, temp.CreatedIdList);
+                    return Abort(ex.Message, true, zLayerPath.CreatedIdList);
                 }
-                createdGeom.AddRange(temp.CreatedIdList);
+                createdGeom.AddRange(zLayerPath.CreatedIdList);
                 if (holePv?.ZLayers == null || holePv.ZLayers.Count == 0)
                     return Abort("面法線ドリル：穴のツールパス生成に失敗しました。", false);
 

@@ -488,7 +488,7 @@ namespace IxneRa
                     $"MachineSim={(MachineSim == null ? "null" : "ok")} " +
                     $"Enable={PlugIn.MachineSimEnable} GCodeLen={PlugIn.GCodeText?.Length ?? 0}");
 
-            GetMachineUpdated();           // 機械の更新を反映
+            RefreshMachineDisplay();           // 機械の更新を反映
 
             // 図面内のシミュレーションブロックを検査
             try { CheckSimBlocks_InDocument(); }
@@ -935,14 +935,14 @@ namespace IxneRa
             if (RhUtils.ImportFile(doc, fileName))
             {
                 RhUtils.DebugStr("機械シミュレーションファイル(" + fileName + ")をインポートしました。");
-                Layer layer1 = doc.Layers.FindName("ELVOVEX_G_SIM");
-                if (layer1 != null && !layer1.IsDeleted)
+                Layer legacySimLayer = doc.Layers.FindName("ELVOVEX_G_SIM");
+                if (legacySimLayer != null && !legacySimLayer.IsDeleted)
 
                 {
                     if (doc.Layers.FindName("ELVOVEX_SIM") == null)//Layerがなければ変更
                     {
-                        layer1.Name = "ELVOVEX_SIM";
-                        doc.Layers.Modify(layer1, layer1.Index, false);
+                        legacySimLayer.Name = "ELVOVEX_SIM";
+                        doc.Layers.Modify(legacySimLayer, legacySimLayer.Index, false);
                         RhUtils.DebugStr("レイヤー \"ELVOVEX_G_SIM\" を \"ELVOVEX_SIM\" に改名しました。");
                     }
                 }

@@ -33,7 +33,7 @@ namespace IxneRa
         private static readonly string[] _limitAxisNames = { "X", "Y", "Z", "A", "B", "C", "U", "V", "W" };
         private static readonly Color LimitErrorBgColor = Color.FromArgb(0xE0, 0xB0, 0xFF);
 
-        private void cb(string blockName)
+        private void UpdateBlockButtonColor(string blockName)
         {
             Color bgcolor = Color.White;
             if (ElvovexUtilsBlock.IsBlockDefExists(Rhino.RhinoDoc.ActiveDoc, blockName))
@@ -41,7 +41,7 @@ namespace IxneRa
             this.Button_From_BlockName(blockName).BackColor = bgcolor;
         }
 
-        internal static void cc(BlockNameGuidArray arr)
+        internal static void LogBlockInstanceStates(BlockNameGuidArray arr)
         {
             for (int i = 0; i < arr.Count; i++)
             {
@@ -55,14 +55,14 @@ namespace IxneRa
             }
         }
 
-        internal static Label ch(string text) => new Label
+        internal static Label CreateRowLabel(string text) => new Label
         {
             Text = text,
             AutoSize = true,
             Anchor = AnchorStyles.Left,
             Margin = new Padding(3, 6, 3, 6),
         };
-        internal static TextBox ci() => new TextBox
+        internal static TextBox CreateRowTextBox() => new TextBox
         {
             Anchor = AnchorStyles.Left | AnchorStyles.Right,
             Width = 240,
@@ -73,7 +73,7 @@ namespace IxneRa
         {
             int row = layout.RowCount;
             layout.RowStyles.Add(new RowStyle(SizeType.AutoSize));
-            layout.Controls.Add(ch(label), 0, row);
+            layout.Controls.Add(CreateRowLabel(label), 0, row);
             layout.Controls.Add(ctrl, 1, row);
             layout.RowCount = row + 1;
         }

@@ -159,10 +159,10 @@ namespace IxneRa
                 List<PolyCurve> tmpToolPaths = new();
                 while (true)
                 {
-                    var go_sro_result = getPoint_CurveSide.Get();
+                    var sidePickResult = getPoint_CurveSide.Get();
                     if (getPoint_CurveSide.CommandResult() != Rhino.Commands.Result.Success)
                         return false;
-                    if (go_sro_result == GetResult.Point)
+                    if (sidePickResult == GetResult.Point)
                     {
                         if (getPoint_CurveSide.IsCurveReversed()) crv.Reverse();
                         PolyCurve tmp_Crv = null;

@@ -245,7 +245,7 @@ namespace IxneRa
 
             // ファイルから機械データを読み込む（なければ Default）
             LoadMachineFromFile();
-            GetMachineUpdated();
+            RefreshMachineDisplay();
 
             TabControl.SelectedTab = TabAuto;
             _prevMode = SimMode.Auto;
@@ -494,7 +494,7 @@ namespace IxneRa
         // 
         // 表示切り替え
         // 
-        private void GetMachineUpdated()
+        private void RefreshMachineDisplay()
         {
             if (Machine == null)
             {
@@ -576,11 +576,11 @@ namespace IxneRa
             {
                 for (int i = 0; i < 9; i++)
                 {
-                    cb(BlockManager.Axis.Get(i).BlockName);
+                    UpdateBlockButtonColor(BlockManager.Axis.Get(i).BlockName);
                 }
 
-                cb(BlockManager.Work.Get(0).BlockName);
-                cb(BlockManager.Base.Get(0).BlockName);
+                UpdateBlockButtonColor(BlockManager.Work.Get(0).BlockName);
+                UpdateBlockButtonColor(BlockManager.Base.Get(0).BlockName);
             }
         }
 
@@ -688,11 +688,11 @@ namespace IxneRa
             }
 
             // ボタン表示
-            bool TestMode = PlugIn.MachineSimEnable;
+            bool simEnabled = PlugIn.MachineSimEnable;
 
-            BtnPlay.Enabled = (TestMode && (CurrentPlayState == PlayState.Stop || CurrentPlayState == PlayState.Pause));
-            BtnPause.Enabled = (TestMode && (CurrentPlayState == PlayState.Play || CurrentPlayState == PlayState.Pause));
-            BtnReset.Enabled = (TestMode && (CurrentPlayState == PlayState.Play || CurrentPlayState == PlayState.Pause));
+            BtnPlay.Enabled = (simEnabled && (CurrentPlayState == PlayState.Stop || CurrentPlayState == PlayState.Pause));
+            BtnPause.Enabled = (simEnabled && (CurrentPlayState == PlayState.Play || CurrentPlayState == PlayState.Pause));
+            BtnReset.Enabled = (simEnabled && (CurrentPlayState == PlayState.Play || CurrentPlayState == PlayState.Pause));
             TrackBarDuration.Enabled = (CurrentPlayState != PlayState.Disable);
             ControlPanel.Enabled = (true);
 

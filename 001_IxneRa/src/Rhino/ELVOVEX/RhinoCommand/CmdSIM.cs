@@ -62,8 +62,8 @@ namespace IxneRa
                 {
                     using (var cmd = new GetOption())
                     {
-                        string tasm = (aniEnable) ? "ON" : "OFF";
-                        cmd.SetCommandPrompt("Animation: " + tasm + " (Press Enter to exit)");
+                        string animationState = (aniEnable) ? "ON" : "OFF";
+                        cmd.SetCommandPrompt("Animation: " + animationState + " (Press Enter to exit)");
                         cmd.AddOption("On");
                         cmd.AddOption("Off");
                         cmd.AddOption("SelectObjects");
