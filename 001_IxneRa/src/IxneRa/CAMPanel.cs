@@ -553,7 +553,7 @@ namespace IxneRa
                             }
                             else
                             {
-                                for (int slot = 1; slot < 100; slot++)
+                                for (int slot = 1; slot < WorkOffsetTable.Size; slot++)
                                 {
                                     var slotCode = machineData.WorkOffsetTable.GetOffsetSystem(slot);
                                     if (slotCode != null && string.IsNullOrEmpty(slotCode.OffsetCode))

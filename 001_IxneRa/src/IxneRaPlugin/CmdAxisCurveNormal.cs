@@ -184,7 +184,7 @@ namespace IxneRa
 				var w = Vector3d.CrossProduct(tangent, n);
 				var pv = new PV3(X, tangent, n, w, "")
 				{
-					ToolLoc = path != null ? (ToolLocation)(int)path.ToolLoc.ToolLoc : ToolLocation.Left_G41
+					ToolLoc = path != null ? path.ToolLoc.ToolLoc : ToolLocation.Left_G41
 				};
 				pvLine.Points.Add(pv);
 			}

@@ -349,15 +349,15 @@ namespace IxneRa
             TxtGCode.Leave += (_, __) => ApplyGCodeStylesAll();
 
             // indicator 8 : 現在実行行（黄色）
-            TxtGCode.Indicators[8].Style      = ScintillaNet.Abstractions.Enumerations.IndicatorStyle.FullBox;
-            TxtGCode.Indicators[8].ForeColor  = System.Drawing.Color.FromArgb(0xFF, 0xFF, 0x64);
-            TxtGCode.Indicators[8].Alpha      = 140;
-            TxtGCode.Indicators[8].Under      = true;   // テキストの背面に描画（文字が見えるように）
+            TxtGCode.Indicators[ExecIndicatorBg].Style      = ScintillaNet.Abstractions.Enumerations.IndicatorStyle.FullBox;
+            TxtGCode.Indicators[ExecIndicatorBg].ForeColor  = System.Drawing.Color.FromArgb(0xFF, 0xFF, 0x64);
+            TxtGCode.Indicators[ExecIndicatorBg].Alpha      = 140;
+            TxtGCode.Indicators[ExecIndicatorBg].Under      = true;   // テキストの背面に描画（文字が見えるように）
 
             // indicator 9 : カーソル行（青下線）
-            TxtGCode.Indicators[9].Style    = ScintillaNet.Abstractions.Enumerations.IndicatorStyle.CompositionThick;
-            TxtGCode.Indicators[9].ForeColor = System.Drawing.Color.Blue;
-            TxtGCode.Indicators[9].Alpha    = 255;
+            TxtGCode.Indicators[ExecIndicatorLine].Style    = ScintillaNet.Abstractions.Enumerations.IndicatorStyle.CompositionThick;
+            TxtGCode.Indicators[ExecIndicatorLine].ForeColor = System.Drawing.Color.Blue;
+            TxtGCode.Indicators[ExecIndicatorLine].Alpha    = 255;
 
             // 行番号マージン
             TxtGCode.Margins[0].Width = 44;
@@ -414,7 +414,7 @@ namespace IxneRa
                 // 空白・タブ・CR・LF はそのまま
                 if (c == ' ' || c == '\t' || c == '\r' || c == '\n')
                 {
-                    TxtGCode.SetStyling(1, 0);  // Default
+                    TxtGCode.SetStyling(1, GCodeStyleDefault);  // Default
                     i++;
                     continue;
                 }
@@ -424,7 +424,7 @@ namespace IxneRa
                 {
                     int s = i;
                     while (i < text.Length && text[i] != '\n' && text[i] != '\r') i++;
-                    TxtGCode.SetStyling(i - s, 3);  // Comment
+                    TxtGCode.SetStyling(i - s, GCodeStyleComment);  // Comment
                     continue;
                 }
 
@@ -434,14 +434,14 @@ namespace IxneRa
                     int start = i++;
                     while (i < text.Length && text[i] != ')' && text[i] != '\n') i++;
                     if (i < text.Length && text[i] == ')') i++;
-                    TxtGCode.SetStyling(i - start, 3);  // Comment
+                    TxtGCode.SetStyling(i - start, GCodeStyleComment);  // Comment
                     continue;
                 }
 
                 // %ヘッダー行
                 if (c == '%')
                 {
-                    TxtGCode.SetStyling(1, 3);  // Comment
+                    TxtGCode.SetStyling(1, GCodeStyleComment);  // Comment
                     i++;
                     continue;
                 }
@@ -453,7 +453,7 @@ namespace IxneRa
                 {
                     int s = i++;
                     while (i < text.Length && char.IsDigit(text[i])) i++;
-                    TxtGCode.SetStyling(i - s, 2);  // LineNo
+                    TxtGCode.SetStyling(i - s, GCodeStyleLineNum);  // LineNo
                     continue;
                 }
 
@@ -462,7 +462,7 @@ namespace IxneRa
                 {
                     int s = i++;
                     while (i < text.Length && (char.IsDigit(text[i]) || text[i] == '.')) i++;
-                    TxtGCode.SetStyling(i - s, 1);  // GM
+                    TxtGCode.SetStyling(i - s, GCodeStyleCommand);  // GM
                     continue;
                 }
 
@@ -474,7 +474,7 @@ namespace IxneRa
                     int s = i++;
                     if (i < text.Length && (text[i] == '-' || text[i] == '+')) i++;
                     while (i < text.Length && (char.IsDigit(text[i]) || text[i] == '.')) i++;
-                    TxtGCode.SetStyling(i - s, 4);  // XYZ
+                    TxtGCode.SetStyling(i - s, GCodeStyleAxis);  // XYZ
                     continue;
                 }
 
@@ -485,12 +485,12 @@ namespace IxneRa
                     int s = i++;
                     if (i < text.Length && (text[i] == '-' || text[i] == '+')) i++;
                     while (i < text.Length && (char.IsDigit(text[i]) || text[i] == '.')) i++;
-                    TxtGCode.SetStyling(i - s, 5);  // Param
+                    TxtGCode.SetStyling(i - s, GCodeStyleParam);  // Param
                     continue;
                 }
 
                 // その他
-                TxtGCode.SetStyling(1, 0);  // Default
+                TxtGCode.SetStyling(1, GCodeStyleDefault);  // Default
                 i++;
             }
         }
@@ -516,9 +516,9 @@ namespace IxneRa
         {
             if (_PrevLength > 0)
             {
-                TxtGCode.IndicatorCurrent = 8;
+                TxtGCode.IndicatorCurrent = ExecIndicatorBg;
                 TxtGCode.IndicatorClearRange(_PrevStart, _PrevLength);
-                TxtGCode.IndicatorCurrent = 9;
+                TxtGCode.IndicatorCurrent = ExecIndicatorLine;
                 TxtGCode.IndicatorClearRange(_PrevStart, _PrevLength);
             }
             _PrevUnderline = -1;
@@ -539,9 +539,9 @@ namespace IxneRa
             // 前の実行行のハイライトをクリア
             if (_PrevUnderline >= 0 && _PrevLength > 0)
             {
-                TxtGCode.IndicatorCurrent = 8;
+                TxtGCode.IndicatorCurrent = ExecIndicatorBg;
                 TxtGCode.IndicatorClearRange(_PrevStart, _PrevLength);
-                TxtGCode.IndicatorCurrent = 9;
+                TxtGCode.IndicatorCurrent = ExecIndicatorLine;
                 TxtGCode.IndicatorClearRange(_PrevStart, _PrevLength);
             }
 
@@ -554,11 +554,11 @@ namespace IxneRa
                 _PrevLength    = TxtGCode.Lines[newLine].Length;
 
                 // 黄色ハイライト（indicator 8）
-                TxtGCode.IndicatorCurrent = 8;
+                TxtGCode.IndicatorCurrent = ExecIndicatorBg;
                 TxtGCode.IndicatorFillRange(_PrevStart, _PrevLength);
 
                 // 下線（indicator 9）
-                TxtGCode.IndicatorCurrent = 9;
+                TxtGCode.IndicatorCurrent = ExecIndicatorLine;
                 TxtGCode.IndicatorFillRange(_PrevStart, _PrevLength);
 
                 TxtGCode.GotoPosition(_PrevStart);

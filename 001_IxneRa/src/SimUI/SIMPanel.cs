@@ -108,7 +108,7 @@ namespace IxneRa
 			};
 			DGV_SimTable.CellEndEdit += _simTableCellEndEditHandler;
 
-			for (int i = 0; i < 100; i++)
+			for (int i = 0; i < SimTable.Size; i++)
 				DGV_SimTable.Rows.Add(i, simTable.GetName(i), simTable.GetValue(i).ToString("G"));
 		}
 
@@ -166,7 +166,7 @@ namespace IxneRa
 					DefaultCellStyle = { Alignment = DataGridViewContentAlignment.MiddleRight }
 				});
 
-			for (int i = 1; i < 100; i++) {
+			for (int i = 1; i < WorkOffsetTable.Size; i++) {
 				var offsetSystem = woTable.GetOffsetSystem(i);
 				if (offsetSystem == null) continue;
 				var values = new object[axisNames.Length + 2];

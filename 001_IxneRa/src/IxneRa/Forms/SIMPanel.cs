@@ -429,12 +429,12 @@ namespace IxneRa
         /// <summary> Gコード装飾のスタイル定義（StyleClearAll後に必ず再定義する）</summary>
         private void ApplyGCodeSyntaxStyleDefs()
         {
-            TxtGCode.Styles[1].ForeColor = Color.Blue;     // 実行カーソル行の文字色
-            TxtGCode.Styles[1].Bold = true;
-            TxtGCode.Styles[2].ForeColor = Color.Gray;
-            TxtGCode.Styles[3].ForeColor = Color.Green; TxtGCode.Styles[3].Italic = true;
-            TxtGCode.Styles[4].ForeColor = Color.DarkCyan;
-            TxtGCode.Styles[5].ForeColor = Color.DarkMagenta;
+            TxtGCode.Styles[GCodeStyleCommand].ForeColor = Color.Blue;     // 実行カーソル行の文字色
+            TxtGCode.Styles[GCodeStyleCommand].Bold = true;
+            TxtGCode.Styles[GCodeStyleLineNum].ForeColor = Color.Gray;
+            TxtGCode.Styles[GCodeStyleComment].ForeColor = Color.Green; TxtGCode.Styles[GCodeStyleComment].Italic = true;
+            TxtGCode.Styles[GCodeStyleAxis].ForeColor = Color.DarkCyan;
+            TxtGCode.Styles[GCodeStyleParam].ForeColor = Color.DarkMagenta;
         }
 
         // ---- シミュレーション設定パネル（一部）----
@@ -459,7 +459,7 @@ namespace IxneRa
             RhUtils.DebugStr("e.KeyCode=" + e.KeyCode.ToString());
 
             // Ctrl のシフトキー
-            if ((int)e.Modifiers == (int)Keys.Control)
+            if (e.Modifiers == Keys.Control)
             {
                 // Ctrl+M（改行コードを挿入する）
                 if (e.KeyCode == Keys.M)

@@ -29,8 +29,7 @@ namespace IxneRa
 
             public string VisibleStr()
             {
-                string v = (Visible) ? "visible" : "hidden";
-                return v;
+                return Visible ? "visible" : "hidden";
             }
 
             public string GetPanelStateStr()

@@ -143,7 +143,7 @@ namespace IxneRa
             if (objGetRes != GetResult.Object)
                 return false;
 
-            var ret = ElvovexUtilsBlock.AddObjectsToBlock(doc, blockname, objGet.Objects());
+            ElvovexUtilsBlock.AddObjectsToBlock(doc, blockname, objGet.Objects());
 
             return true;
         }
