@@ -119,7 +119,7 @@ namespace ELVOVEX.Forms
             DGV_SimTable.Columns.Add(col3);
 
             // データ表示
-            for (int i = 0; i < 100; i++)
+            for (int i = 0; i < SimTable.Size; i++)
             {
                 DGV_SimTable.Rows.Add(i, simTable.GetName(i), simTable.GetValue(i).ToString("G"));
             }
@@ -265,7 +265,7 @@ namespace ELVOVEX.Forms
             }
 
             // 行を作る
-            for (int i = 1; i < 100; i++)
+            for (int i = 1; i < WorkOffsetTable.Size; i++)
             {
                 var offsetSystem = woTable.GetOffsetSystem(i);
                 if (offsetSystem is null)
@@ -314,7 +314,7 @@ namespace ELVOVEX.Forms
         }
         #endregion
 
-        #region Clipboard Paste (CHANGE-014)
+        #region Clipboard Paste
         /// <summary>
         /// クリップボードの文字列を解析して二次元リストを返す。
         /// 空の場合は null を返す。

@@ -27,8 +27,8 @@ namespace ELVOVEX.Forms
             foreach (FieldInfo subField in holderProperty.PropertyType.GetFields(BindingFlags.Public | BindingFlags.Instance))
             {
                 string labelControlName = $"Lbl{shortName}_{columnPrefix}_{subField.Name}";
-                string groupBoxControlName = subField.FieldType == typeof(bool) ? "Chk" : "Txt";
-                string controlName = $"{groupBoxControlName}{shortName}_{columnPrefix}_{subField.Name}";
+                string controlPrefix = subField.FieldType == typeof(bool) ? "Chk" : "Txt";
+                string controlName = $"{controlPrefix}{shortName}_{columnPrefix}_{subField.Name}";
                 if (!controlsByName.TryGetValue(controlName, out Control? control)) continue;
                 controlsByName.TryGetValue(labelControlName, out Control? labelControl);
                 _controlMap.Register(new MachineDataControlMap2.Entry(holderProperty, control, labelControl as Label,
@@ -82,7 +82,7 @@ namespace ELVOVEX.Forms
             BtnImportURDF.Enabled = axis == MachineAxis.Robo6AxURDF;
         }
 
-        /// <summary>機械選択変更時の属性駆動表示更新 (Issue-20)。
+        /// <summary>機械選択変更時の属性駆動表示更新。
         /// コントロールマップと GroupBox の表示・有効状態を現在の機械種別に合わせる。</summary>
         private void UpdateAttributeDrivenVisibility()
         {
@@ -143,7 +143,7 @@ namespace ELVOVEX.Forms
                 MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
-        // Issue-20: MachineData ⇔ フォーム値の対応は MachineDataControlMap で一元管理。
+        // MachineData ⇔ フォーム値の対応は MachineDataControlMap2 で一元管理。
         public void DataToForm(MachineData2 data)
         {
             _editTarget = data;
@@ -152,12 +152,12 @@ namespace ELVOVEX.Forms
             foreach (var rb in AxisRadios)
                 rb.Checked = string.Equals(rb.Tag as string, data.AxisConfig.MachineAxis.ToString(), System.StringComparison.Ordinal);
 
-            Point3d originPoint3d_robo6ax = data.RoboInstall.Robo6AxInstallOrigin;
-            Vector3d originVec3d_xdir_robo6ax = data.RoboInstall.Robo6AxInstallXDir;
-            Vector3d originVec3d_zdir_robo6ax = data.RoboInstall.Robo6AxInstallZDir;
-            TxtRoboInstall_Origin.Text = BaseUtils.StrF3Triple(originPoint3d_robo6ax.X, originPoint3d_robo6ax.Y, originPoint3d_robo6ax.Z);
-            TxtRoboInstall_XDir.Text = BaseUtils.StrF3Triple(originVec3d_xdir_robo6ax.X, originVec3d_xdir_robo6ax.Y, originVec3d_xdir_robo6ax.Z);
-            TxtRoboInstall_ZDir.Text = BaseUtils.StrF3Triple(originVec3d_zdir_robo6ax.X, originVec3d_zdir_robo6ax.Y, originVec3d_zdir_robo6ax.Z);
+            Point3d installOrigin = data.RoboInstall.Robo6AxInstallOrigin;
+            Vector3d installXDir = data.RoboInstall.Robo6AxInstallXDir;
+            Vector3d installZDir = data.RoboInstall.Robo6AxInstallZDir;
+            TxtRoboInstall_Origin.Text = BaseUtils.StrF3Triple(installOrigin.X, installOrigin.Y, installOrigin.Z);
+            TxtRoboInstall_XDir.Text = BaseUtils.StrF3Triple(installXDir.X, installXDir.Y, installXDir.Z);
+            TxtRoboInstall_ZDir.Text = BaseUtils.StrF3Triple(installZDir.X, installZDir.Y, installZDir.Z);
 
             _urdfJointCenter = null;
             _urdfJointDir = null;
@@ -209,9 +209,9 @@ namespace ELVOVEX.Forms
                 if (data.AxisConfig.MachineAxis == MachineAxis.Robo6AxURDF)
                 {
                     // インポートした URDF の jointCenter/jointDir をコピーして保存
-                    if (_urdfJointCenter != null && _urdfJointCenter.Length == 6)
+                    if (_urdfJointCenter != null && _urdfJointCenter.Length == Robo6AxURDFKinematics.JointCount)
                         data.RoboInstall.Robo6AxURDFJointCenter = (Point3d[])_urdfJointCenter.Clone();
-                    if (_urdfJointDir != null && _urdfJointDir.Length == 6)
+                    if (_urdfJointDir != null && _urdfJointDir.Length == Robo6AxURDFKinematics.JointCount)
                         data.RoboInstall.Robo6AxURDFJointDir = (Vector3d[])_urdfJointDir.Clone();
                 }
 
@@ -238,7 +238,7 @@ namespace ELVOVEX.Forms
                 MessageBoxButtons.OK, MessageBoxIcon.Warning);
         }
 
-        /// <summary>Subdivide Rot_Deg が正の値であることを検証する（Step 12）。</summary>
+        /// <summary>Subdivide Rot_Deg が正の値であることを検証する。</summary>
         private bool ValidateSubdivideRotDeg()
         {
             if (!MachineData2Rules.IsRotaryAxis(CurrentAxis())) return true;
@@ -502,13 +502,13 @@ namespace ELVOVEX.Forms
             // ---- WorkOffsetTable 重複・*STD チェック（Add/Edit 共通）----
             if (_editingWorkOffsetTable != null)
             {
-                var _seenCodes = new System.Collections.Generic.HashSet<string>();
+                var seenCodes = new System.Collections.Generic.HashSet<string>();
                 var dupErrors = new System.Collections.Generic.List<string>();
-                for (int i = 1; i < 100; i++)
+                for (int i = 1; i < WorkOffsetTable.Size; i++)
                 {
                     string code = _editingWorkOffsetTable.GetOffsetSystem(i)?.OffsetCode;
                     if (string.IsNullOrEmpty(code)) continue;
-                    if (!_seenCodes.Add(code))
+                    if (!seenCodes.Add(code))
                         dupErrors.Add($"[{i}] {code}");
                 }
                 if (dupErrors.Count > 0)
@@ -518,7 +518,7 @@ namespace ELVOVEX.Forms
                         CamPropRes.MsgDupCheckErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
                 }
-                if (_editingWorkOffsetTable.DetectSameOffsetCode("*STD") < 0)
+                if (_editingWorkOffsetTable.DetectSameOffsetCode(WorkOffsetTable.StdCode) < 0)
                 {
                     System.Windows.Forms.MessageBox.Show(
                         CamPropRes.MsgStdPoseMissing,
@@ -615,8 +615,7 @@ namespace ELVOVEX.Forms
             sfd.InitialDirectory = System.Environment.GetFolderPath(System.Environment.SpecialFolder.DesktopDirectory);
             sfd.Filter = CamPropRes.FilterGCode;
             sfd.FileName = "GCODE.txt";
-            DialogResult outputMsg = sfd.ShowDialog();
-            if (outputMsg == DialogResult.OK)
+            if (sfd.ShowDialog() == DialogResult.OK)
             {
                 TxtPostCode_SaveFileName.Text = sfd.FileName;
             }
@@ -628,8 +627,7 @@ namespace ELVOVEX.Forms
             ofd.Title = CamPropRes.MsgSelectExecFile;
             ofd.InitialDirectory = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFiles);
             ofd.Filter = CamPropRes.FilterExe;
-            DialogResult outputMsg = ofd.ShowDialog();
-            if (outputMsg == DialogResult.OK)
+            if (ofd.ShowDialog() == DialogResult.OK)
             {
                 TxtPostCode_ExecFileName.Text = ofd.FileName;
             }

@@ -21,8 +21,7 @@ public sealed class ToolDataControlMap2
     {
         foreach (var entry in _entries)
         {
-            var rawValue = entry.GetValue(data);
-            SetControlValue(entry.InputControl, entry.DataProperty.PropertyType, rawValue);
+            SetControlValue(entry.InputControl, entry.DataProperty.PropertyType, entry.GetValue(data));
         }
     }
 

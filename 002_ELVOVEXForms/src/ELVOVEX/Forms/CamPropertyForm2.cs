@@ -118,25 +118,25 @@ namespace ELVOVEX.Forms
         /// </summary>
         private void FormModeChanged(object sender, EventArgs e)
         {
-            bool onlyViewMode = false;
+            bool anyTabEditing = false;
 
             while (true)
             {
                 if (this.UC_Machine.FormMode != Cam_UI_Machine2.EnumFormMode.Browse)
                 {
-                    onlyViewMode = true;
+                    anyTabEditing = true;
                     break;
                 }
 
                 if (this.UC_Tool.FormMode != Cam_UI_Tool2.EnumFormMode.Browse)
                 {
-                    onlyViewMode = true;
+                    anyTabEditing = true;
                     break;
                 }
 
                 if (this.UC_Path.FormMode != Cam_UI_Path2.EnumFormMode.Browse)
                 {
-                    onlyViewMode = true;
+                    anyTabEditing = true;
                     break;
                 }
 
@@ -144,11 +144,11 @@ namespace ELVOVEX.Forms
             }
 
             // いずれかのタブが参照以外のときメニューを抑止する.
-            this.BtnManageAll.Enabled = !onlyViewMode;
+            this.BtnManageAll.Enabled = !anyTabEditing;
 
 
             // 編集モードかそうでないかで外観に違いを出したい場合はこちらに記述します。
-            if (onlyViewMode)
+            if (anyTabEditing)
             {
                 this.BtnFormDialogOK.Enabled = false;
                 this.BtnFormDialogOK.BackColor = System.Drawing.Color.LightGray;

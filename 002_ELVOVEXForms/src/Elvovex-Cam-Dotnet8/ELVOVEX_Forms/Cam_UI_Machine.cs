@@ -314,9 +314,9 @@ namespace ELVOVEX.Forms {
 
 		public bool FormToData(MachineData data) {
 			try {
-				string _name = this.CbxName.Text.Trim();
-				while (_name.StartsWith("*")) _name = _name.Substring(1);
-				data.Name = _name;
+				string name = this.CbxName.Text.Trim();
+				while (name.StartsWith("*")) name = name.Substring(1);
+				data.Name = name;
 
 				data.CodeType = this.TxtCodeType.Text;
 				data.StartCode = BaseUtils.NormalizeEol(this.TxtStartCode.Text);
@@ -466,7 +466,7 @@ namespace ELVOVEX.Forms {
 			if (this._editingWorkOffsetTable != null) {
 				var seenCodes = new HashSet<string>();
 				var dupList = new List<string>();
-				for (int idx = 1; idx < 100; idx++) {
+				for (int idx = 1; idx < WorkOffsetTable.Size; idx++) {
 					var sys = this._editingWorkOffsetTable.GetOffsetSystem(idx);
 					string code = sys?.OffsetCode ?? "";
 					if (string.IsNullOrEmpty(code)) continue;
@@ -479,7 +479,7 @@ namespace ELVOVEX.Forms {
 						CamPropRes.MsgDupCheckErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 					return;
 				}
-				if (this._editingWorkOffsetTable.DetectSameOffsetCode("*STD") < 0) {
+				if (this._editingWorkOffsetTable.DetectSameOffsetCode(WorkOffsetTable.StdCode) < 0) {
 					MessageBox.Show(CamPropRes.MsgStdPoseMissing,
 						CamPropRes.MsgDupCheckErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 					return;
@@ -691,7 +691,7 @@ namespace ELVOVEX.Forms {
 				DefaultCellStyle = { Alignment = DataGridViewContentAlignment.MiddleRight }
 			});
 
-			for (int i = 0; i < 100; i++) {
+			for (int i = 0; i < SimTable.Size; i++) {
 				this.DGV_SimTable.Rows.Add(new object[] { i, simTable.GetName(i), simTable.GetValue(i).ToString("G") });
 			}
 
@@ -785,7 +785,7 @@ namespace ELVOVEX.Forms {
 				});
 			}
 
-			for (int i = 1; i < 100; i++) {
+			for (int i = 1; i < WorkOffsetTable.Size; i++) {
 				var system = woTable.GetOffsetSystem(i);
 				if (system == null) continue;
 				
