@@ -115,7 +115,7 @@ namespace ELVOVEX.Libs
             if (Math.Sqrt(dx * dx + dy * dy) < 1e-6) return true;
 
             var segment = new LineCurve(aPrimeCut, aNextCut);
-            var segProjected = Curve.ProjectToPlane((Curve)segment, refPlane);
+            var segProjected = Curve.ProjectToPlane(segment, refPlane);
             if (segProjected == null) return false;
 
             double tol = doc.ModelAbsoluteTolerance > 0 ? doc.ModelAbsoluteTolerance : 1e-6;

@@ -117,7 +117,7 @@ namespace ELVOVEX.Libs
                 w.WriteBoolean("workOffsetsRelativeToStd", true);
             }
             w.WriteStartObject("workOffsets");
-            for (int i = 1; i < 100; i++)
+            for (int i = 1; i < WorkOffsetTable.Size; i++)
             {
                 var data = machine.WorkOffsetTable.GetOffsetSystem(i);
                 if (data == null || !TryNormalizeWorkCode(data.OffsetCode, out string code))

@@ -38,8 +38,8 @@ namespace ELVOVEX.Libs
             string Moving = "";
             if (MoveSim != null && MoveSim.IsInitialized)
             {
-                double pos = GetMovingPos(t, out bool IsPrefolming);
-                Moving = $"MovingPos={pos:F3}, MovingStop={IsPrefolming:F3}";
+                double pos = GetMovingPos(t, out bool stopped);
+                Moving = $"MovingPos={pos:F3}, MovingStop={stopped:F3}";
             }
 
             return $" t={t:F2} Task={this.TaskName}:{this.GetType().Name} TaskStartCode={this.TaskStartCode()}, TaskEndCode={this.TaskEndCode()}, " +

@@ -28,8 +28,7 @@ namespace ELVOVEX.Libs
         /// </summary>
         public static string PropertyFolder()
         {
-            string folder = System.IO.Path.Combine(DocumentAppFolder(), "property");
-            return folder;
+            return System.IO.Path.Combine(DocumentAppFolder(), "property");
         }
 
         /// <summary>
@@ -37,8 +36,7 @@ namespace ELVOVEX.Libs
         /// </summary>
         public static string MachinesFolder()
         {
-            string folder = System.IO.Path.Combine(DocumentAppFolder(), "machines");
-            return folder;
+            return System.IO.Path.Combine(DocumentAppFolder(), "machines");
         }
         /// <summary>
         /// 新スキーマ（CamPropertyData2）プレビューの保存ファイル。kind = machines / tools / paths
@@ -49,8 +47,7 @@ namespace ELVOVEX.Libs
         }
         public static string SamplesFolder()
         {
-            string folder = System.IO.Path.Combine(DocumentAppFolder(), "samples");
-            return folder;
+            return System.IO.Path.Combine(DocumentAppFolder(), "samples");
         }
 
 
@@ -59,8 +56,7 @@ namespace ELVOVEX.Libs
         /// </summary>
         public static string SimWorkFolder()
         {
-            string folder = System.IO.Path.Combine(DocumentAppFolder(), "SimWork");
-            return folder;
+            return System.IO.Path.Combine(DocumentAppFolder(), "SimWork");
         }
         /// <summary>
         /// 利用可能なプロファイル名一覧（表示順）。

@@ -13,8 +13,7 @@ namespace ELVOVEX.Libs
             }
             try
             {
-                string path2 = Path.GetFullPath(Path.Combine(base_path, rel_path_name));
-                return path2;
+                return Path.GetFullPath(Path.Combine(base_path, rel_path_name));
             }
             catch (Exception)
             {

@@ -94,7 +94,7 @@ namespace ELVOVEX.Libs
         /// <summary>
         /// 外形（CCW）と島（CW）をまとめて 1 回オフセットする。Item1 = CCW の輪郭、Item2 = CW の輪郭（残った島）。
         /// </summary>
-        public static (List<CVPolyline> Ccw, List<CVPolyline> Cw) Offset1(List<CVPolyline> loops, double distance)
+        public static (List<CVPolyline> Ccw, List<CVPolyline> Cw) OffsetOnce(List<CVPolyline> loops, double distance)
         {
             var (pieces, holes) = OffsetShape(loops, distance);
             return (pieces.Select(p => new CVPolyline(p)).ToList(), holes.Select(p => new CVPolyline(p)).ToList());

@@ -56,7 +56,7 @@ public class ZLayerToolPath
             }
         }
 
-        // Phase 16: Z ち込み生成の前に 1 回だけ、径補正リード付与の成立条件を整える
+        // Z ち込み生成の前に 1 回だけ、径補正リード付与の成立条件を整える
         PrepareRadiusCompLead(pm, idGeomList);
 
         // 8) 下穴／ポケットの Z ち込み
@@ -258,7 +258,7 @@ public class ZLayerToolPath
             RhinoObject gi = _doc.Objects.Find(cadGeomIds[i]);
             if (gi == null) continue;
 
-            // [P1-2] GetString が返しうる null を "" に正規化（ランプ判定で NullReferenceException を防止）
+            // GetString が返しうる null を "" に正規化（ランプ判定で NullReferenceException を防止）
             string oldElvovexType = CamGeomAttributes.GetTypeValue(gi.Attributes) ?? "";
             bool isRamp = oldElvovexType == "RAMP";
 
@@ -312,8 +312,8 @@ public class ZLayerToolPath
                 }
                 else
                 {
-                    // [P1] 先端径補正ありの PQ2(外周) かつ往復復路なら、ワーク近傍復路を省略して
-                    //      アプローチリード(下降 A→S) に置き換える
+                    // 先端径補正ありの PQ2(外周) かつ往復復路なら、ワーク近傍復路を省略して
+                    // アプローチリード(下降 A→S) に置き換える
                     if (TryAddRadiusCompLeadApproach(i, aZoffset, gi, crv, sCut, resultIds, createdObjectToGroup))
                     {
                         // リード(A→S) を対リンクとして追加済み
@@ -373,8 +373,8 @@ public class ZLayerToolPath
 
             if (doOut)
             {
-                // [P1] 先端径補正ありの PQ2(外周) かつ往復往路なら、ワーク近傍往路を省略して
-                //      リトラクトリード(上昇 E→A) に置き換える
+                // 先端径補正ありの PQ2(外周) かつ往復往路なら、ワーク近傍往路を省略して
+                // リトラクトリード(上昇 E→A) に置き換える
                 if (TryAddRadiusCompLeadExit(i, aZoffset, gi, crv, eCut, resultIds, createdObjectToGroup))
                 {
                     // リード(E→A, G40) を追加済み
@@ -532,11 +532,10 @@ public class ZLayerToolPath
     {
         Point3d ptLocal = CPlaneTransform.WorldToLocal(_refPlane, worldPt);
         Point3d ptLocal2 = new Point3d(ptLocal.X, ptLocal.Y, localZ);
-        Point3d ptResult = CPlaneTransform.LocalToWorld(_refPlane, ptLocal2);
-        return ptResult;
+        return CPlaneTransform.LocalToWorld(_refPlane, ptLocal2);
     }
 
-    /// <summary>座標計算方向を合わせる為に、生成をここに集約 Issue-(1.2)(2.2)</summary>
+    /// <summary>座標計算方向を合わせる為に、生成をここに集約</summary>
     private Guid AddZLine(bool isIn, Point3d ptStart, Point3d ptEnd, ObjectAttributes srcAttr, string elvovexTypeValue, string debugStr)
     {
         Guid idInter_2_Z = _doc.Objects.AddLine(new Line(ptStart, ptEnd));
@@ -613,9 +612,9 @@ public class ZLayerToolPath
     }
     #endregion
 
-    #region Phase 16: 先端径補正(G41/G42)ありの P3-1 立ち上げリード
+    #region 先端径補正(G41/G42)ありの P3-1 立ち上げリード
 
-    // ----- Phase 16: 先端径補正(G41/G42)ありの P3-1 立ち上げリード -----
+    // ----- 先端径補正(G41/G42)ありの P3-1 立ち上げリード -----
 
     /// <summary>
     /// Z 方向インサートの生成ループに入る前に、PZ1/PZ2（往復復路／往路）向けの

@@ -356,7 +356,7 @@ public class GCodeBlockSim
         int designatedWorkspaceByName = -1;
         string tempBlockStr = GBlockStr;
         var offsetCodes = new List<(int Index, string Code)>();
-        for (int i = 1; i < 100; i++)
+        for (int i = 1; i < WorkOffsetTable.Size; i++)
         {
             var off = machine.WorkOffsetTable.GetOffsetSystem(i);
             if (off != null && !string.IsNullOrEmpty(off.OffsetCode))
@@ -484,31 +484,31 @@ public class GCodeBlockSim
                             SpinSpeed = double.Parse(val);
                             break;
                         case 'X':
-                            Set_OneStream(0, val, ref existAxis, ref tempPos);
+                            SetCommandedAxis(0, val, ref existAxis, ref tempPos);
                             break;
                         case 'Y':
-                            Set_OneStream(1, val, ref existAxis, ref tempPos);
+                            SetCommandedAxis(1, val, ref existAxis, ref tempPos);
                             break;
                         case 'Z':
-                            Set_OneStream(2, val, ref existAxis, ref tempPos);
+                            SetCommandedAxis(2, val, ref existAxis, ref tempPos);
                             break;
                         case 'A':
-                            Set_OneStream(3, val, ref existAxis, ref tempPos);
+                            SetCommandedAxis(3, val, ref existAxis, ref tempPos);
                             break;
                         case 'B':
-                            Set_OneStream(4, val, ref existAxis, ref tempPos);
+                            SetCommandedAxis(4, val, ref existAxis, ref tempPos);
                             break;
                         case 'C':
-                            Set_OneStream(5, val, ref existAxis, ref tempPos);
+                            SetCommandedAxis(5, val, ref existAxis, ref tempPos);
                             break;
                         case 'U':
-                            Set_OneStream(6, val, ref existAxis, ref tempPos);
+                            SetCommandedAxis(6, val, ref existAxis, ref tempPos);
                             break;
                         case 'V':
-                            Set_OneStream(7, val, ref existAxis, ref tempPos);
+                            SetCommandedAxis(7, val, ref existAxis, ref tempPos);
                             break;
                         case 'W':
-                            Set_OneStream(8, val, ref existAxis, ref tempPos);
+                            SetCommandedAxis(8, val, ref existAxis, ref tempPos);
                             break;
                         case 'I':
                             Check_IJPos(ref tempPos);
@@ -1002,7 +1002,7 @@ public class GCodeBlockSim
             IJPos = new double[2]; // G02 or G03 で使われる2軸分
         }
     }
-    void Set_OneStream(int index, string sValue, ref bool[] existAxis, ref AxisPos tempPos)
+    void SetCommandedAxis(int index, string sValue, ref bool[] existAxis, ref AxisPos tempPos)
     {
         // SetEnablePos で指令軸として登録 (named axis LimitPlus/LimitMinus 用)
         existAxis[index] = true;

@@ -34,7 +34,7 @@ namespace ELVOVEX.Libs
 
 			if (Math.Abs(outerPreOffset) > 1e-09)
 			{
-				var preList = CVPolyline.Offset1(new List<CVPolyline> { curveCCW }, outerPreOffset).Item1;
+				var preList = CVPolyline.OffsetOnce(new List<CVPolyline> { curveCCW }, outerPreOffset).Item1;
 				curveCCW.Dispose();
 				if (preList.Count == 1)
 					curveCCW = preList[0];

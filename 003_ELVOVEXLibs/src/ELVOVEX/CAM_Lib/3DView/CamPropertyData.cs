@@ -378,10 +378,10 @@ namespace ELVOVEX.Libs
                 double[] plus = CreateArray_LimitPlus();
                 double[] minus = CreateArray_LimitMinus();
                 if (plus.Length <= 8 || minus.Length <= 8) return def;
-                var lo = new double[6];
-                var up = new double[6];
+                var lo = new double[Robo6AxURDFKinematics.JointCount];
+                var up = new double[Robo6AxURDFKinematics.JointCount];
                 // LimitMinus/LimitPlus(全9要素)の6軸部分
-                for (int i = 0; i < 6; i++)
+                for (int i = 0; i < Robo6AxURDFKinematics.JointCount; i++)
                 {
                     lo[i] = minus[3 + i];
                     up[i] = plus[3 + i];

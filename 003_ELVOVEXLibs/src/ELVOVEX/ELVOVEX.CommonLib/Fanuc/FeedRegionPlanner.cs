@@ -46,12 +46,12 @@ namespace ELVOVEX.Libs {
 
 				var idx = merged.BinarySearch(b);
 				if (idx >= 0) continue;
-				var bitewise = ~idx;
-				var nearPrev = bitewise > 0 && b - merged[bitewise - 1] <= tol;
-				var nearNext = bitewise < merged.Count && merged[bitewise] - b <= tol;
+				var insertAt = ~idx;
+				var nearPrev = insertAt > 0 && b - merged[insertAt - 1] <= tol;
+				var nearNext = insertAt < merged.Count && merged[insertAt] - b <= tol;
 				if (nearPrev || nearNext) continue;
 
-				merged.Insert(bitewise, b);
+				merged.Insert(insertAt, b);
 			}
 
 			return merged;

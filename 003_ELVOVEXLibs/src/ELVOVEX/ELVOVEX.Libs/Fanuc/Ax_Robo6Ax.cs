@@ -283,7 +283,7 @@ namespace ELVOVEX.Libs {
 
 			// 360° 折り返しを考慮しつつ、直前の姿勢に最も近い候補を選ぶ
 			var reference = new[] { prev.Pos[3], prev.Pos[4], prev.Pos[5], prev.Pos[6], prev.Pos[7], prev.Pos[8] };
-			for (var i = 0; i < 6; i++) {
+			for (var i = 0; i < Robo6AxKinematics.JointCount; i++) {
 				if (double.IsNaN(reference[i])) {
 					reference[i] = 0;
 				}
@@ -291,9 +291,9 @@ namespace ELVOVEX.Libs {
 
 			var bestCost = double.MaxValue;
 			foreach (var c in candidates) {
-				var normalized = new double[6];
+				var normalized = new double[Robo6AxKinematics.JointCount];
 				var cost = 0.0;
-				for (var i = 0; i < 6; i++) {
+				for (var i = 0; i < Robo6AxKinematics.JointCount; i++) {
 					normalized[i] = WrapNear(c[i], reference[i]);
 					cost += Math.Abs(normalized[i] - reference[i]);
 				}

@@ -41,7 +41,7 @@ public class AxisCompute_BF6Ax:AxisCompute_XYZ
         Vector3d buffVector = pv.Tangent;
         Vector3d upVector = pv.ToolAxis;
         
-        AlignBF6Ax align = (AlignBF6Ax)BuffAlign;
+        AlignBF6Ax align = BuffAlign;
 
         // パラレルケースの補正
         if(buffVector*upVector > NC_Tolerance)
@@ -78,7 +78,7 @@ public class AxisCompute_BF6Ax:AxisCompute_XYZ
     
     public override Point3d WorkPointFromAxes(AxisPos axes)
     {
-        AlignBF6Ax align = (AlignBF6Ax)BuffAlign;
+        AlignBF6Ax align = BuffAlign;
 
         BfRotation newBuffAngle = new BfRotation(
             RhinoMath.ToRadians(axes.Pos[6]),

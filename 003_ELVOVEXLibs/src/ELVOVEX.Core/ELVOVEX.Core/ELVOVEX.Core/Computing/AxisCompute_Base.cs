@@ -253,26 +253,26 @@ public abstract class AxisCompute
 
         if (depth > CheckDeepestDepth) CheckDeepestDepth = depth;
         
-        AxisPos hard = axisPosList[index];
-        AxisPos easy = axisPosList[index - 1];
-        PV3 iked = pvList.Points[index];
-        PV3 ieasy = pvList.Points[index - 1];
+        AxisPos curAxis = axisPosList[index];
+        AxisPos prevAxis = axisPosList[index - 1];
+        PV3 curPv = pvList.Points[index];
+        PV3 prevPv = pvList.Points[index - 1];
 
-        int axisCount = hard.AxisCount;
+        int axisCount = curAxis.AxisCount;
 
         // 各軸の移動量の絶対値を算出する
-        double[] movments = new double[axisCount];
+        double[] movements = new double[axisCount];
         for (int i = 0; i < axisCount; i++)
         {
-            movments[i] = Math.Abs(hard.Pos[i] - easy.Pos[i]);
+            movements[i] = Math.Abs(curAxis.Pos[i] - prevAxis.Pos[i]);
         }
 
         int maxMovAxis = -1;
-        for (int i = 3; i <= 8; i++)
+        for (int i = AX_A; i <= AX_W; i++)
         {
             if (i < axisCount)
             {
-                if (movments[i] > _SubDivideParams.MaxRotDeg)
+                if (movements[i] > _SubDivideParams.MaxRotDeg)
                 {
                     maxMovAxis = i;
                     break;
@@ -280,22 +280,22 @@ public abstract class AxisCompute
             }
         }
 
-        double maxMovDistance = iked.Pt.DistanceTo(ieasy.Pt);
+        double pvDistance = curPv.Pt.DistanceTo(prevPv.Pt);
 
-        if (maxMovDistance <= IndexRotTol || maxMovAxis == -1)
+        if (pvDistance <= IndexRotTol || maxMovAxis == -1)
         {
             // 挿入は行わない
             return 0;
         }
         // 直線移動分を二分割となるように座標を次に挿入
-        PV3 newPv = PV3.Interpolate(ieasy, iked, 0.5);
+        PV3 newPv = PV3.Interpolate(prevPv, curPv, 0.5);
 
-        AxisPos temp_pos = new AxisPos(hard);
-        DoCalc(newPv, temp_pos, easy);
+        AxisPos temp_pos = new AxisPos(curAxis);
+        DoCalc(newPv, temp_pos, prevAxis);
         
         // 一つ前との角度が３クラス以外で小さくなっていれば、
-        double maxMovDistance_After = Math.Abs(temp_pos.Pos[maxMovAxis] - easy.Pos[maxMovAxis]);
-        if (maxMovDistance_After >= movments[maxMovAxis] - 0.002)
+        double maxAxisMoveAfter = Math.Abs(temp_pos.Pos[maxMovAxis] - prevAxis.Pos[maxMovAxis]);
+        if (maxAxisMoveAfter >= movements[maxMovAxis] - 0.002)
         {
             // 効果がないので、この処理では挿入は行わないようにする
             return 0;

@@ -68,8 +68,8 @@ public class AxisCompute_XYZ : AxisCompute
         {
             AxisPos current = ret[i];
             AxisPos prev = ret[i - 1];
-            PV3 iked = pvList.Points[i];
-            PV3 ieasy = pvList.Points[i - 1];
+            PV3 currentPv = pvList.Points[i];
+            PV3 prevPv = pvList.Points[i - 1];
 
             if (current.Tag == TAG_Retract)
             {
@@ -81,7 +81,7 @@ public class AxisCompute_XYZ : AxisCompute
                 {
                     // 「移動距離÷指令軸位置距離」を出す
                     double temp_dist_multi = AxisPos.LinearDistanceAllAxis(current, prev);
-                    double temp_dist_pvpoint = iked.Pt.DistanceTo(ieasy.Pt);
+                    double temp_dist_pvpoint = currentPv.Pt.DistanceTo(prevPv.Pt);
 
                     try
                     {
