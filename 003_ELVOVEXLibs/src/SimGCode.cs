@@ -229,15 +229,7 @@ namespace ELVOVEX.Libs
                 Current.CurrentPos = (AxisPos)SimBlocks.Last().ToPos.Clone();
                 overflow = true;
 
-                Current.TaskInstances.Clear();
-                for (int i = 0; i < Tasks.Count; i++)
-                {
-                    var task = Tasks[i];
-                    if (task.StartSec <= Current.TotalSec && Current.TotalSec <= task.EndSec)
-                    {
-                        Current.TaskInstances.Add(i);
-                    }
-                }
+                UpdateTaskInstances();
                 return true;
             }
 
@@ -279,7 +271,13 @@ namespace ELVOVEX.Libs
                 overflow = true;
             }
 
-            // 現在時刻で稼働中のタスクを特定
+            UpdateTaskInstances();
+            return true;
+        }
+
+        // 現在時刻で稼働中のタスクを特定
+        private void UpdateTaskInstances()
+        {
             Current.TaskInstances.Clear();
             for (int i = 0; i < Tasks.Count; i++)
             {
@@ -289,7 +287,6 @@ namespace ELVOVEX.Libs
                     Current.TaskInstances.Add(i);
                 }
             }
-            return true;
         }
 
         //----------------------------------------------
