@@ -1,3 +1,4 @@
+using System.Globalization;
 using Rhino;
 using Rhino.Geometry;
 
@@ -24,7 +25,7 @@ public class TModelPathPoint
     // Override ToString to mimic the Pascal ToStr function
     public override string ToString()
     {
-        return $"{Pp},{Pv},{Pa},{Pc},{Kp},{Kc},{Cd},{Speed:F4},\"{SMemo}\"";
+        return $"{Pp},{Pv},{Pa},{Pc},{Kp},{Kc},{Cd},{Speed.ToString("F4", CultureInfo.InvariantCulture)},\"{SMemo}\"";
     }
 
     public void Init()

@@ -674,7 +674,7 @@ public class GCodeBlockSim
             switch (g_oneshot_code)
             {
                 case 4:
-                    DurationSec = tempPos.Pos[0];
+                    DurationSec = existAxis[0] ? tempPos.Pos[0] : Math.Max(tPValue, 0) / 1000.0; // X: 秒, P: ミリ秒
                     break;
                 default:
                     throw new Exception($"Oneshot G{g_oneshot_code} is not supported");

@@ -62,6 +62,15 @@ public class SimGCodeTests
     }
 
     [Fact]
+    public void DwellTakesXInSecondsOrPInMilliseconds()
+    {
+        var sim = Run(Machine(), "G90 G01 X20 F600", "G04 X1.5", "G04 P2500");
+        Assert.Equal(1.5, sim.SimBlocks[1].DurationSec, 6);
+        Assert.Equal(2.5, sim.SimBlocks[2].DurationSec, 6);                 // not the X of the move before
+        Assert.Equal(20, sim.SimBlocks[2].ToPos.Pos[0], 6);
+    }
+
+    [Fact]
     public void ArcsStayModalAndAFullCircleTakesItsCircumference()
     {
         var sim = Run(Machine(), "G90 G00 X10 Y0", "G02 X0 Y-10 I-10 J0 F600", "X-10 Y0 I0 J10", "G03 X-10 Y0 I10 J0");

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using Rhino.Geometry;
 
@@ -105,42 +106,42 @@ namespace OLD_DELPHI
 
                         var item = new TModelPathPoint();
                         item.Pp = new Point3d(
-                            float.Parse(parts[0]),
-                            float.Parse(parts[1]), 
-                            float.Parse(parts[2])
+                            float.Parse(parts[0], CultureInfo.InvariantCulture),
+                            float.Parse(parts[1], CultureInfo.InvariantCulture), 
+                            float.Parse(parts[2], CultureInfo.InvariantCulture)
                         );
 
                         if (parts.Length >= 20)
                         {
                             item.Pv = new Vector3d(
-                                float.Parse(parts[3]),
-                                float.Parse(parts[4]),
-                                float.Parse(parts[5])
+                                float.Parse(parts[3], CultureInfo.InvariantCulture),
+                                float.Parse(parts[4], CultureInfo.InvariantCulture),
+                                float.Parse(parts[5], CultureInfo.InvariantCulture)
                             );
                             item.Pa = new Vector3d(
-                                float.Parse(parts[6]),
-                                float.Parse(parts[7]),
-                                float.Parse(parts[8])
+                                float.Parse(parts[6], CultureInfo.InvariantCulture),
+                                float.Parse(parts[7], CultureInfo.InvariantCulture),
+                                float.Parse(parts[8], CultureInfo.InvariantCulture)
                             );
                             item.Pc = new Vector3d(
-                                float.Parse(parts[9]),
-                                float.Parse(parts[10]),
-                                float.Parse(parts[11])
+                                float.Parse(parts[9], CultureInfo.InvariantCulture),
+                                float.Parse(parts[10], CultureInfo.InvariantCulture),
+                                float.Parse(parts[11], CultureInfo.InvariantCulture)
                             );
                             item.Kp = new Point3d(
-                                float.Parse(parts[12]),
-                                float.Parse(parts[13]),
-                                float.Parse(parts[14])
+                                float.Parse(parts[12], CultureInfo.InvariantCulture),
+                                float.Parse(parts[13], CultureInfo.InvariantCulture),
+                                float.Parse(parts[14], CultureInfo.InvariantCulture)
                             );
                             item.Kc = new Vector3d(
-                                float.Parse(parts[15]),
-                                float.Parse(parts[16]),
-                                float.Parse(parts[17])
+                                float.Parse(parts[15], CultureInfo.InvariantCulture),
+                                float.Parse(parts[16], CultureInfo.InvariantCulture),
+                                float.Parse(parts[17], CultureInfo.InvariantCulture)
                             );
                             item.Cd = int.Parse(parts[18]);
-                            item.Speed = float.Parse(parts[19]);
+                            item.Speed = float.Parse(parts[19], CultureInfo.InvariantCulture);
                             if (parts.Length >= 21)
-                                item.SMemo = parts[20];
+                                item.SMemo = parts[20].Trim('"');
                         }
 
                         Add(item);
@@ -163,11 +164,11 @@ namespace OLD_DELPHI
             basePath = Path.GetFullPath(basePath);
 
             // Create BuildParam file
-            string paramPath = Path.Combine(basePath, "BuildParam.OutputFileName.bld");
+            string paramPath = Path.Combine(basePath, BuildParam.OutputFileName + ".bld");
             WriteBuildParam(paramPath);
 
             // Create main model file
-            string modelPath = Path.Combine(basePath, "BuildParam.OutputFileName");
+            string modelPath = Path.Combine(basePath, BuildParam.OutputFileName);
             FileName = modelPath;
 
             using (var sw = new StreamWriter(modelPath))
@@ -179,8 +180,10 @@ namespace OLD_DELPHI
                 sw.WriteLine("");
                 sw.WriteLine(Finishing.ConvertToString());
                 sw.WriteLine("ASCII");
-                for (int i = 0; i < 9; i++)
+                for (int i = 0; i < 10; i++)
                     sw.WriteLine("");
+                foreach (var item in this)
+                    sw.WriteLine(item.ToString());
             }
         }
     }
